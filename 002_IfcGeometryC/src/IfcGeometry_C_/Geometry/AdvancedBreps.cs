@@ -1,0 +1,207 @@
+using Grasshopper.Kernel;
+using IfcBIMmodel;
+using MatchFEM.Licensing;
+using Rhino;
+using Rhino.Geometry;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.InteropServices;
+
+namespace Geometry
+{
+    public class AdvancedBreps : MatchFEMBaseComponent
+    {
+        /// <summary>
+        /// Initializes a new instance of the AdvancedBreps class.
+        /// </summary>
+        public AdvancedBreps() : base("AdvancedBreps", "AdvancedBreps", "Convert Grasshopper Non-planar Breps into IfcAdvancedBreps geometrical representation", "MatchFEM", "02 MatchGeometry")
+        {
+        }
+
+        /// <summary>
+        /// Registers all the input parameters for this component.
+        /// </summary>
+        protected override void RegisterInputParams(GH_InputParamManager pManager)
+        {
+            pManager.AddBrepParameter("NonPlanarBreps", "NPB", "NonPlanarBreps to convert into IFC Breps geometrical representation", GH_ParamAccess.list);
+        }
+
+        /// <summary>
+        /// Registers all the output parameters for this component.
+        /// </summary>
+        protected override void RegisterOutputParams(GH_OutputParamManager pManager)
+        {
+            pManager.AddGenericParameter("IfcAdvancedBrep", "IfcFB", "IFC FacetedBreps geometrical representations for entities", GH_ParamAccess.list);
+        }
+
+        /// <summary>
+        /// This is the method that actually does the work.
+        /// </summary>
+        /// <param name="DA">The DA object can be used to retrieve data from input parameters and 
+        /// to store data in output parameters.</param>
+        protected override void SolveMatchFEMInstance(IGH_DataAccess DA)
+        {
+            // Start inputs
+            List<Brep> Brep = new List<Brep>();
+            if (!DA.GetDataList(0, Brep)) { return; }
+
+            List<bool> planarCheck = new List<bool>();
+            var tol = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
+
+            for (int i = 0; i < Brep.Count; i++)
+            {
+                foreach (var face in Brep[i].Faces)
+                {
+                    if (!face.IsPlanar(tol))
+                    {
+                        planarCheck.Add(true);
+                    }
+                    else
+                    {
+                        planarCheck.Add(false);
+                    }
+                }
+                
+                if (!Brep[i].IsSolid)
+                {
+                    this.AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "One or several Breps are not Closed Breps");
+                    return;
+                }
+            }
+
+            if (planarCheck.All(f => !f)) 
+            {
+                this.AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "All the faces of your brep are planar, please use Faceted Brep instead to simplify your model");
+                return;
+            }
+
+            List<AdvancedBrep> AdvancedBrep = new List<AdvancedBrep>();
+
+            List<List<List<int>>> EdgeIndices = new List<List<List<int>>>();
+            List<List<List<Point3d>>> OuterCurvePoints = new List<List<List<Point3d>>>();
+            List<List<List<List<Point3d>>>> InnerCurvesPoints = new List<List<List<List<Point3d>>>>();
+            List<List<List<List<int>>>> InnerCurveIndices = new List<List<List<List<int>>>>();
+            List<List<List<List<double>>>> InnerCurveWeights = new List<List<List<List<double>>>>();
+
+            List<List<List<List<double>>>> OuterCurveWeights = new List<List<List<List<double>>>>();
+
+            List<List<List<List<int>>>> PolylineIndices = new List<List<List<List<int>>>>();
+            List<List<List<List<Point3d>>>> PolylinePoints = new List<List<List<List<Point3d>>>>();
+            List<List<List<List<List<Point3d>>>>> PolylinePointsInner = new List<List<List<List<List<Point3d>>>>>();
+            List<List<List<List<List<int>>>>> PolylineIndicesInner = new List<List<List<List<List<int>>>>>();
+            List<List<List<List<List<double>>>>> PolylineWeightOuter = new List<List<List<List<List<double>>>>>();
+            List<List<List<List<List<double>>>>> PolylineWeightInner = new List<List<List<List<List<double>>>>>();
+
+            List<List<int>> FaceMainBoundsIndices = new List<List<int>>();
+            List<List<int>> FaceOuterBoundsIndices = new List<List<int>>();
+            List<List<int>> FaceInnerBoundsIndices = new List<List<int>>();
+            List<List<int>> HalfEdgeIndices = new List<List<int>>();
+
+            List<List<List<Point3d>>> FaceMainBoundsPoints = new List<List<List<Point3d>>>();
+            List<List<List<double>>> FaceMainBoundsWeights = new List<List<List<double>>>();
+            List<List<List<int>>> FacesIndices = new List<List<List<int>>>();
+
+            List<List<List<int>>> FaceInnerBoundIndices = new List<List<List<int>>>();
+            List<List<List<double>>> FaceInnerBoundWeights = new List<List<List<double>>>();
+            List<List<List<double>>> FaceOuterBoundWeights = new List<List<List<double>>>();
+
+
+            for (int i = 0; i < Brep.Count; i++) 
+            {
+                var brepEdges = AdvancedBrepEdges.brepVertices(Brep[i]);
+                var brepFaces = AdvancedBrepFaces.brepVertices(Brep[i]);
+
+                Point3d Centroid = VolumeMassProperties.Compute(Brep[i]).Centroid;
+                double Volume = VolumeMassProperties.Compute(Brep[i]).Volume;
+                EdgeIndices.Add(brepEdges.Item1);
+                OuterCurvePoints.Add(brepEdges.Item2);
+                InnerCurvesPoints.Add(brepEdges.Item3);
+                InnerCurveIndices.Add(brepEdges.Item4);
+                OuterCurveWeights.Add(brepEdges.Item5);
+                InnerCurveWeights.Add(brepEdges.Item6);
+                PolylineIndices.Add(brepEdges.Item7);
+                PolylinePoints.Add(brepEdges.Rest.Item1);
+                PolylinePointsInner.Add(brepEdges.Rest.Item2);
+                PolylineIndicesInner.Add(brepEdges.Rest.Item3);
+                PolylineWeightOuter.Add(brepEdges.Rest.Item4);
+                PolylineWeightInner.Add(brepEdges.Rest.Item5);
+
+                FaceMainBoundsIndices.Add(brepFaces.Item1);
+                FaceOuterBoundsIndices.Add(brepFaces.Item2);
+                FaceInnerBoundsIndices.Add(brepFaces.Item3);
+                HalfEdgeIndices.Add(brepFaces.Item4);
+                FaceMainBoundsPoints.Add(brepFaces.Item5);
+                FaceMainBoundsWeights.Add(brepFaces.Item6);
+                FacesIndices.Add(brepFaces.Item7);
+                FaceInnerBoundIndices.Add(brepFaces.Rest.Item1);
+                FaceInnerBoundWeights.Add(brepFaces.Rest.Item2);
+                FaceOuterBoundWeights.Add(brepFaces.Rest.Item3);
+                
+
+                if (brepEdges.Item6.Any(f1 => f1.Any(f2 => f2.Any(f3 => Math.Round(f3, 2) != 1)))
+                    || (brepEdges.Rest.Item5.Any(f1 => f1.Any(f2 => f2.Any(f3 => f3.Any(f4 => Math.Round(f4, 2) != 1))))))
+                {
+                    this.AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "One or more Breps use BSpline curves (Inner or Outer) with weights other than 1. Please avoid using circular shapes.");
+                    return;
+                }
+
+                if (brepFaces.Item6.Any(f1 => f1.Any(f2 => f2.Any(f3 => Math.Round(f3, 2) != 1))))
+                {
+                    this.AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "One or more Breps use BSpline surfaces with weights other than 1. Please avoid using circular shapes.");
+                    return;
+                }
+
+                AdvancedBrep tempBrep = new AdvancedBrep(
+                    brepEdges.Item1,
+                    brepEdges.Item2,
+                    brepEdges.Item3,
+                    brepEdges.Item4,
+                    brepEdges.Item5,
+                    brepEdges.Item6,
+                    brepEdges.Item7,
+                    brepEdges.Rest.Item1,
+                    brepEdges.Rest.Item2,
+                    brepEdges.Rest.Item3,
+                    brepEdges.Rest.Item4,
+                    brepEdges.Rest.Item5,
+                    brepFaces.Item1,
+                    brepFaces.Item2,
+                    brepFaces.Item3,
+                    brepFaces.Item4,
+                    brepFaces.Item5,
+                    brepFaces.Item6,
+                    brepFaces.Item7,
+                    brepFaces.Rest.Item1,
+                    brepFaces.Rest.Item2,
+                    brepFaces.Rest.Item3,
+                    Centroid,
+                    Volume
+                );
+
+                AdvancedBrep.Add(tempBrep);
+            }
+
+            DA.SetDataList(0, AdvancedBrep);
+        }
+
+        /// <summary>
+        /// Provides an Icon for the component.
+        /// </summary>
+        protected override System.Drawing.Bitmap Icon
+        {
+            get
+            {
+                return Properties.Resources.advBreps;
+            }
+        }
+
+        /// <summary>
+        /// Gets the unique ID for this component. Do not change this ID after release.
+        /// </summary>
+        public override Guid ComponentGuid
+        {
+            get { return new Guid("57B63EB0-C4BE-429F-BAE2-191C6ECED7A3"); }
+        }
+    }
+}
