@@ -73,8 +73,8 @@ namespace Processing
             double efficiency = Math.Round(delta / predictedDelta * 100, 3);
 
             double deltaP = Math.Round(lastSm - (lastSa + lastSb) / 2, 3);
-            double residual = Math.Round(Sm - deltaP, 3);
-            double recovery = Math.Round(delta / residual * 100, 3);
+            double residual = deltaP;
+            double recovery = Math.Round((delta - residual) / delta * 100, 3);
 
             string deflectionResults = "Deflection Results:" + "\r\n"
                 + "\r\n"
