@@ -1,0 +1,210 @@
+// Part of the stand-in for the Xbim IFC toolkit: IFC4 MeasureResource value types and value selects.
+// Same pattern and the same string-comparison choice as Ifc4x3/MeasureResource.cs (see the comment there).
+using System.Globalization;
+using Xbim.Common;
+
+namespace Xbim.Ifc4.MeasureResource
+{
+    public interface IfcValue : IExpressValueType { }
+    public interface IfcSimpleValue : IfcValue { }
+    public interface IfcMeasureValue : IfcValue { }
+    public interface IfcDerivedMeasureValue : IfcValue { }
+
+    public readonly struct IfcLabel : IfcSimpleValue
+    {
+        public string Value { get; }
+        object IExpressValueType.Value => Value;
+        public IfcLabel(string value) { Value = value; }
+        public static implicit operator IfcLabel(string value) => new IfcLabel(value);
+        public static implicit operator string(IfcLabel v) => v.Value;
+        public static bool operator ==(IfcLabel a, IfcLabel b) => a.Value == b.Value;
+        public static bool operator !=(IfcLabel a, IfcLabel b) => a.Value != b.Value;
+        public override bool Equals(object o) => o is IfcLabel v ? v.Value == Value : o is string s && s == Value;
+        public override int GetHashCode() => Value?.GetHashCode() ?? 0;
+        public override string ToString() => Value ?? "";
+    }
+
+    public readonly struct IfcText : IfcSimpleValue
+    {
+        public string Value { get; }
+        object IExpressValueType.Value => Value;
+        public IfcText(string value) { Value = value; }
+        public static implicit operator IfcText(string value) => new IfcText(value);
+        public static implicit operator string(IfcText v) => v.Value;
+        public static bool operator ==(IfcText a, IfcText b) => a.Value == b.Value;
+        public static bool operator !=(IfcText a, IfcText b) => a.Value != b.Value;
+        public override bool Equals(object o) => o is IfcText v ? v.Value == Value : o is string s && s == Value;
+        public override int GetHashCode() => Value?.GetHashCode() ?? 0;
+        public override string ToString() => Value ?? "";
+    }
+
+    public readonly struct IfcIdentifier : IfcSimpleValue
+    {
+        public string Value { get; }
+        object IExpressValueType.Value => Value;
+        public IfcIdentifier(string value) { Value = value; }
+        public static implicit operator IfcIdentifier(string value) => new IfcIdentifier(value);
+        public static implicit operator string(IfcIdentifier v) => v.Value;
+        public static bool operator ==(IfcIdentifier a, IfcIdentifier b) => a.Value == b.Value;
+        public static bool operator !=(IfcIdentifier a, IfcIdentifier b) => a.Value != b.Value;
+        public override bool Equals(object o) => o is IfcIdentifier v ? v.Value == Value : o is string s && s == Value;
+        public override int GetHashCode() => Value?.GetHashCode() ?? 0;
+        public override string ToString() => Value ?? "";
+    }
+
+    public readonly struct IfcReal : IfcSimpleValue
+    {
+        public double Value { get; }
+        object IExpressValueType.Value => Value;
+        public IfcReal(double value) { Value = value; }
+        public static implicit operator IfcReal(double value) => new IfcReal(value);
+        public static implicit operator double(IfcReal v) => v.Value;
+        public static bool operator ==(IfcReal a, IfcReal b) => a.Value == b.Value;
+        public static bool operator !=(IfcReal a, IfcReal b) => a.Value != b.Value;
+        public override bool Equals(object o) => o is IfcReal v && v.Value == Value;
+        public override int GetHashCode() => Value.GetHashCode();
+        public override string ToString() => Value.ToString(CultureInfo.InvariantCulture);
+    }
+
+    public readonly struct IfcLengthMeasure : IfcMeasureValue
+    {
+        public double Value { get; }
+        object IExpressValueType.Value => Value;
+        public IfcLengthMeasure(double value) { Value = value; }
+        public static implicit operator IfcLengthMeasure(double value) => new IfcLengthMeasure(value);
+        public static implicit operator double(IfcLengthMeasure v) => v.Value;
+        public static bool operator ==(IfcLengthMeasure a, IfcLengthMeasure b) => a.Value == b.Value;
+        public static bool operator !=(IfcLengthMeasure a, IfcLengthMeasure b) => a.Value != b.Value;
+        public override bool Equals(object o) => o is IfcLengthMeasure v && v.Value == Value;
+        public override int GetHashCode() => Value.GetHashCode();
+        public override string ToString() => Value.ToString(CultureInfo.InvariantCulture);
+    }
+
+    public readonly struct IfcPositiveLengthMeasure : IfcMeasureValue
+    {
+        public double Value { get; }
+        object IExpressValueType.Value => Value;
+        public IfcPositiveLengthMeasure(double value) { Value = value; }
+        public static implicit operator IfcPositiveLengthMeasure(double value) => new IfcPositiveLengthMeasure(value);
+        public static implicit operator double(IfcPositiveLengthMeasure v) => v.Value;
+        public static bool operator ==(IfcPositiveLengthMeasure a, IfcPositiveLengthMeasure b) => a.Value == b.Value;
+        public static bool operator !=(IfcPositiveLengthMeasure a, IfcPositiveLengthMeasure b) => a.Value != b.Value;
+        public override bool Equals(object o) => o is IfcPositiveLengthMeasure v && v.Value == Value;
+        public override int GetHashCode() => Value.GetHashCode();
+        public override string ToString() => Value.ToString(CultureInfo.InvariantCulture);
+    }
+
+    public readonly struct IfcParameterValue : IfcMeasureValue
+    {
+        public double Value { get; }
+        object IExpressValueType.Value => Value;
+        public IfcParameterValue(double value) { Value = value; }
+        public static implicit operator IfcParameterValue(double value) => new IfcParameterValue(value);
+        public static implicit operator double(IfcParameterValue v) => v.Value;
+        public static bool operator ==(IfcParameterValue a, IfcParameterValue b) => a.Value == b.Value;
+        public static bool operator !=(IfcParameterValue a, IfcParameterValue b) => a.Value != b.Value;
+        public override bool Equals(object o) => o is IfcParameterValue v && v.Value == Value;
+        public override int GetHashCode() => Value.GetHashCode();
+        public override string ToString() => Value.ToString(CultureInfo.InvariantCulture);
+    }
+
+    public readonly struct IfcPlaneAngleMeasure : IfcMeasureValue
+    {
+        public double Value { get; }
+        object IExpressValueType.Value => Value;
+        public IfcPlaneAngleMeasure(double value) { Value = value; }
+        public static implicit operator IfcPlaneAngleMeasure(double value) => new IfcPlaneAngleMeasure(value);
+        public static implicit operator double(IfcPlaneAngleMeasure v) => v.Value;
+        public static bool operator ==(IfcPlaneAngleMeasure a, IfcPlaneAngleMeasure b) => a.Value == b.Value;
+        public static bool operator !=(IfcPlaneAngleMeasure a, IfcPlaneAngleMeasure b) => a.Value != b.Value;
+        public override bool Equals(object o) => o is IfcPlaneAngleMeasure v && v.Value == Value;
+        public override int GetHashCode() => Value.GetHashCode();
+        public override string ToString() => Value.ToString(CultureInfo.InvariantCulture);
+    }
+
+    public readonly struct IfcRatioMeasure : IfcMeasureValue
+    {
+        public double Value { get; }
+        object IExpressValueType.Value => Value;
+        public IfcRatioMeasure(double value) { Value = value; }
+        public static implicit operator IfcRatioMeasure(double value) => new IfcRatioMeasure(value);
+        public static implicit operator double(IfcRatioMeasure v) => v.Value;
+        public static bool operator ==(IfcRatioMeasure a, IfcRatioMeasure b) => a.Value == b.Value;
+        public static bool operator !=(IfcRatioMeasure a, IfcRatioMeasure b) => a.Value != b.Value;
+        public override bool Equals(object o) => o is IfcRatioMeasure v && v.Value == Value;
+        public override int GetHashCode() => Value.GetHashCode();
+        public override string ToString() => Value.ToString(CultureInfo.InvariantCulture);
+    }
+
+    public readonly struct IfcInteger : IfcSimpleValue
+    {
+        public long Value { get; }
+        object IExpressValueType.Value => Value;
+        public IfcInteger(long value) { Value = value; }
+        public static implicit operator IfcInteger(long value) => new IfcInteger(value);
+        public static implicit operator long(IfcInteger v) => v.Value;
+        public static bool operator ==(IfcInteger a, IfcInteger b) => a.Value == b.Value;
+        public static bool operator !=(IfcInteger a, IfcInteger b) => a.Value != b.Value;
+        public override bool Equals(object o) => o is IfcInteger v && v.Value == Value;
+        public override int GetHashCode() => Value.GetHashCode();
+        public override string ToString() => Value.ToString(CultureInfo.InvariantCulture);
+    }
+
+    public readonly struct IfcPositiveInteger : IfcSimpleValue
+    {
+        public long Value { get; }
+        object IExpressValueType.Value => Value;
+        public IfcPositiveInteger(long value) { Value = value; }
+        public static implicit operator IfcPositiveInteger(long value) => new IfcPositiveInteger(value);
+        public static implicit operator long(IfcPositiveInteger v) => v.Value;
+        public static bool operator ==(IfcPositiveInteger a, IfcPositiveInteger b) => a.Value == b.Value;
+        public static bool operator !=(IfcPositiveInteger a, IfcPositiveInteger b) => a.Value != b.Value;
+        public override bool Equals(object o) => o is IfcPositiveInteger v && v.Value == Value;
+        public override int GetHashCode() => Value.GetHashCode();
+        public override string ToString() => Value.ToString(CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>Not in a value select; used by IfcGeometricRepresentationContext.CoordinateSpaceDimension.</summary>
+    public readonly struct IfcDimensionCount : IExpressValueType
+    {
+        public long Value { get; }
+        object IExpressValueType.Value => Value;
+        public IfcDimensionCount(long value) { Value = value; }
+        public static implicit operator IfcDimensionCount(long value) => new IfcDimensionCount(value);
+        public static implicit operator long(IfcDimensionCount v) => v.Value;
+        public static bool operator ==(IfcDimensionCount a, IfcDimensionCount b) => a.Value == b.Value;
+        public static bool operator !=(IfcDimensionCount a, IfcDimensionCount b) => a.Value != b.Value;
+        public override bool Equals(object o) => o is IfcDimensionCount v && v.Value == Value;
+        public override int GetHashCode() => Value.GetHashCode();
+        public override string ToString() => Value.ToString(CultureInfo.InvariantCulture);
+    }
+
+    public readonly struct IfcBoolean : IfcSimpleValue
+    {
+        public bool Value { get; }
+        object IExpressValueType.Value => Value;
+        public IfcBoolean(bool value) { Value = value; }
+        public static implicit operator IfcBoolean(bool value) => new IfcBoolean(value);
+        public static implicit operator bool(IfcBoolean v) => v.Value;
+        public static bool operator ==(IfcBoolean a, IfcBoolean b) => a.Value == b.Value;
+        public static bool operator !=(IfcBoolean a, IfcBoolean b) => a.Value != b.Value;
+        public override bool Equals(object o) => o is IfcBoolean v && v.Value == Value;
+        public override int GetHashCode() => Value.GetHashCode();
+        public override string ToString() => Value ? "true" : "false";
+    }
+
+    /// <summary>TRUE, FALSE or UNKNOWN (null; written .U.).</summary>
+    public readonly struct IfcLogical : IfcSimpleValue
+    {
+        public bool? Value { get; }
+        object IExpressValueType.Value => Value;
+        public IfcLogical(bool? value) { Value = value; }
+        public static implicit operator IfcLogical(bool? value) => new IfcLogical(value);
+        public static implicit operator bool?(IfcLogical v) => v.Value;
+        public static bool operator ==(IfcLogical a, IfcLogical b) => a.Value == b.Value;
+        public static bool operator !=(IfcLogical a, IfcLogical b) => a.Value != b.Value;
+        public override bool Equals(object o) => o is IfcLogical v && v.Value == Value;
+        public override int GetHashCode() => Value.GetHashCode();
+        public override string ToString() => Value == null ? "unknown" : Value.Value ? "true" : "false";
+    }
+}

@@ -1,0 +1,13 @@
+// Part of the stand-in for the Xbim IFC toolkit: namespaces the plug-in's files import that hold no class yet.
+// Each gets an internal placeholder so that its `using` resolves; remove a line once the namespace has a real type.
+namespace Xbim.Common.Geometry { internal static class NamespacePlaceholder { } }
+namespace Xbim.IO.Xml.BsConf { internal static class NamespacePlaceholder { } }
+namespace Xbim.Ifc4x3.GeometryExtensions { internal static class NamespacePlaceholder { } }
+namespace Xbim.Ifc4x3.SharedBldgElements { internal static class NamespacePlaceholder { } }
+namespace Xbim.Ifc4x3.SharedBldgServiceElements { internal static class NamespacePlaceholder { } }
+namespace Xbim.Ifc4x3.SharedFacilitiesElements { internal static class NamespacePlaceholder { } }
+namespace Xbim.Ifc4x3.MaterialResource { internal static class NamespacePlaceholder { } }
+namespace Xbim.Ifc4x3.PropertyResource { internal static class NamespacePlaceholder { } }
+namespace Xbim.Ifc4x3.ProductExtension { internal static class NamespacePlaceholder { } }
+namespace Xbim.Ifc4x3.QuantityResource { internal static class NamespacePlaceholder { } }
+namespace Xbim.Ifc4x3.ExternalReferenceResource { internal static class NamespacePlaceholder { } }
