@@ -261,18 +261,18 @@ namespace Grasshopper.Kernel
             }
         }
 
-        public class GH_InputParamManager
+        /// <summary>Adds the parameters of one side (inputs or outputs) of a component.</summary>
+        public abstract class GH_ParamManager
         {
-            private readonly GH_Component owner;
-            internal GH_InputParamManager(GH_Component owner) { this.owner = owner; }
-            protected List<IGH_Param> List => owner.Params.Input;
-            public IGH_Param this[int index] => List[index];
-            public int ParamCount => List.Count;
+            private readonly List<IGH_Param> list;
+            internal GH_ParamManager(List<IGH_Param> list) { this.list = list; }
+            public IGH_Param this[int index] => list[index];
+            public int ParamCount => list.Count;
 
             protected int Add(string type, string name, string nickname, string description, GH_ParamAccess access)
             {
-                List.Add(new GH_Param(type, name, nickname, description, access));
-                return List.Count - 1;
+                list.Add(new GH_Param(type, name, nickname, description, access));
+                return list.Count - 1;
             }
 
             public int AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access) => Add("Number", name, nickname, description, access);
@@ -287,29 +287,14 @@ namespace Grasshopper.Kernel
             public int AddColourParameter(string name, string nickname, string description, GH_ParamAccess access) => Add("Colour", name, nickname, description, access);
         }
 
-        public class GH_OutputParamManager
+        public class GH_InputParamManager : GH_ParamManager
         {
-            private readonly GH_Component owner;
-            internal GH_OutputParamManager(GH_Component owner) { this.owner = owner; }
-            protected List<IGH_Param> List => owner.Params.Output;
-            public IGH_Param this[int index] => List[index];
-            public int ParamCount => List.Count;
+            internal GH_InputParamManager(GH_Component owner) : base(owner.Params.Input) { }
+        }
 
-            protected int Add(string type, string name, string nickname, string description, GH_ParamAccess access)
-            {
-                List.Add(new GH_Param(type, name, nickname, description, access));
-                return List.Count - 1;
-            }
-
-            public int AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access) => Add("Number", name, nickname, description, access);
-            public int AddIntegerParameter(string name, string nickname, string description, GH_ParamAccess access) => Add("Integer", name, nickname, description, access);
-            public int AddTextParameter(string name, string nickname, string description, GH_ParamAccess access) => Add("Text", name, nickname, description, access);
-            public int AddBooleanParameter(string name, string nickname, string description, GH_ParamAccess access) => Add("Boolean", name, nickname, description, access);
-            public int AddGenericParameter(string name, string nickname, string description, GH_ParamAccess access) => Add("Generic", name, nickname, description, access);
-            public int AddPointParameter(string name, string nickname, string description, GH_ParamAccess access) => Add("Point", name, nickname, description, access);
-            public int AddLineParameter(string name, string nickname, string description, GH_ParamAccess access) => Add("Line", name, nickname, description, access);
-            public int AddCurveParameter(string name, string nickname, string description, GH_ParamAccess access) => Add("Curve", name, nickname, description, access);
-            public int AddBrepParameter(string name, string nickname, string description, GH_ParamAccess access) => Add("Brep", name, nickname, description, access);
+        public class GH_OutputParamManager : GH_ParamManager
+        {
+            internal GH_OutputParamManager(GH_Component owner) : base(owner.Params.Output) { }
         }
     }
 

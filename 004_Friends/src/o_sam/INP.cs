@@ -31,13 +31,14 @@ namespace IfcBIMmodel.o_sam
         public static string BuildInpText(O_SAM sim)
         {
             var inp = new StringBuilder();
-            var objects = sim.objects ?? new List<StructuralObject>();
-            var materials = sim.materials ?? new List<Material>();
-            var sections = sim.sections ?? new List<Section>();
-            var loads = (sim.loads ?? new List<Load>()).Where(l => l != null).ToList();
+            var objects = Items(sim.objects);
+            var materials = Items(sim.materials);
+            var sections = Items(sim.sections);
+            var bcs = Items(sim.bc);
+            var loads = Items(sim.loads);
 
             //instances: the assembly's, or one per object when it has none
-            var instances = (sim.assembly?.instances ?? new List<Instance>()).Where(i => i != null).ToList();
+            var instances = Items(sim.assembly?.instances);
             if (instances.Count == 0)
             {
                 foreach (var o in objects)
@@ -61,15 +62,15 @@ namespace IfcBIMmodel.o_sam
 
             foreach (var o in objects)
             {
-                var nodes = o.mesh?.nodes ?? new List<Node>();
-                var elements = o.mesh?.elements ?? new List<Element>();
+                var nodes = Items(o.mesh?.nodes);
+                var elements = Items(o.mesh?.elements);
                 var objectInstances = instances.Where(i => i.@object == o.id).ToList();
 
                 inp.AppendLine("**");
                 inp.AppendLine("** PART " + o.name);
                 inp.AppendLine("*Part, name=" + Label(o.name, "Part"));
 
-                inp.AppendLine("*Node");
+                if (nodes.Count > 0) inp.AppendLine("*Node");
                 foreach (var n in nodes)
                 {
                     inp.AppendLine($"{n.id}, {Num(n.X)}, {Num(n.Y)}, {Num(n.Z)}");
@@ -94,15 +95,13 @@ namespace IfcBIMmodel.o_sam
                 }
 
                 //node and element sets of the instances of this part
-                foreach (var set in objectInstances.SelectMany(i => i.nsets ?? new List<Nsets>()).GroupBy(s => s.name))
+                foreach (var set in objectInstances.SelectMany(i => Items(i.nsets)).GroupBy(s => s.name))
                 {
-                    inp.AppendLine("*Nset, nset=" + Label(set.Key, "Nset"));
-                    AppendIds(inp, set.SelectMany(s => s.nodeIDs ?? new List<int>()).Distinct());
+                    AppendIds(inp, "*Nset, nset=" + Label(set.Key, "Nset"), set.SelectMany(s => s.nodeIDs ?? new List<int>()));
                 }
-                foreach (var set in objectInstances.SelectMany(i => i.elsets ?? new List<Elsets>()).GroupBy(s => s.name))
+                foreach (var set in objectInstances.SelectMany(i => Items(i.elsets)).GroupBy(s => s.name))
                 {
-                    inp.AppendLine("*Elset, elset=" + Label(set.Key, "Elset"));
-                    AppendIds(inp, set.SelectMany(s => s.elementIDs ?? new List<int>()).Distinct());
+                    AppendIds(inp, "*Elset, elset=" + Label(set.Key, "Elset"), set.SelectMany(s => s.elementIDs ?? new List<int>()));
                 }
 
                 //sections: one element set for each section, material and beam axis
@@ -120,8 +119,7 @@ namespace IfcBIMmodel.o_sam
                     string materialName = first.material ?? section.material;
                     string elset = "Section-" + (++sectionCount);
 
-                    inp.AppendLine("*Elset, elset=" + elset);
-                    AppendIds(inp, group.Select(e => e.id));
+                    AppendIds(inp, "*Elset, elset=" + elset, group.Select(e => e.id));
                     inp.AppendLine($"** Section: {section.name}, material {materialName}");
                     AppendSection(inp, section, elset, materialName, materials.FirstOrDefault(m => m.name == materialName), Axis1(first, o.mesh, section));
                 }
@@ -161,7 +159,7 @@ namespace IfcBIMmodel.o_sam
 
             //springs to the ground of the elastic supports (boundary conditions [true, k])
             int springId = 0;
-            foreach (var bc in (sim.bc ?? new List<BoundaryCondition>()).Where(b => b != null))
+            foreach (var bc in bcs)
             {
                 var dofs = Dofs(bc);
                 for (int dof = 1; dof <= 6; dof++)
@@ -173,7 +171,7 @@ namespace IfcBIMmodel.o_sam
                     var springs = new List<string>();
                     foreach (var i in NodeTargets(bc.instances, instances, bc.nset))
                     {
-                        foreach (int node in i.nsets.First(s => s.name == bc.nset).nodeIDs ?? new List<int>())
+                        foreach (int node in Items(i.nsets).First(s => s.name == bc.nset).nodeIDs ?? new List<int>())
                         {
                             springs.Add($"{++springId}, {Label(i.name, "Instance")}.{node}");
                         }
@@ -215,7 +213,7 @@ namespace IfcBIMmodel.o_sam
 
             inp.AppendLine("**");
             inp.AppendLine("** BOUNDARY CONDITIONS");
-            foreach (var bc in (sim.bc ?? new List<BoundaryCondition>()).Where(b => b != null))
+            foreach (var bc in bcs)
             {
                 inp.AppendLine($"** Name: {bc.id} Type: {bc.type}");
                 if (bc.type != null && bc.type != "DISPLACEMENT")
@@ -295,8 +293,8 @@ namespace IfcBIMmodel.o_sam
                         foreach (var i in ElementTargets(load.instances, instances, distributed.elset))
                         {
                             var mesh = objects.FirstOrDefault(s => s.id == i.@object)?.mesh;
-                            var ids = i.elsets.First(s => s.name == distributed.elset).elementIDs ?? new List<int>();
-                            var beams = ids.Select(id => mesh?.elements?.FirstOrDefault(e => e.id == id)).Where(e => e != null && e.type == "BEAM").ToList();
+                            var ids = Items(i.elsets).First(s => s.name == distributed.elset).elementIDs ?? new List<int>();
+                            var beams = ids.Select(id => Items(mesh?.elements).FirstOrDefault(e => e.id == id)).Where(e => e != null && e.type == "BEAM" && ElementNodes(e).Count >= 2).ToList();
 
                             bool uniform = distributed.start <= 1e-6 && distributed.end >= 1 - 1e-6 &&
                                            Math.Abs(distributed.startValue - distributed.endValue) <= 1e-9 * Math.Max(1.0, Math.Abs(distributed.startValue));
@@ -311,8 +309,8 @@ namespace IfcBIMmodel.o_sam
                             foreach (var beam in beams)
                             {
                                 var ends = ElementNodes(beam);
-                                var a = mesh.nodes?.FirstOrDefault(n => n.id == ends[0]);
-                                var b = mesh.nodes?.FirstOrDefault(n => n.id == ends[ends.Count - 1]);
+                                var a = Items(mesh.nodes).FirstOrDefault(n => n.id == ends[0]);
+                                var b = Items(mesh.nodes).FirstOrDefault(n => n.id == ends[ends.Count - 1]);
                                 if (a == null || b == null) continue;
                                 double length = Math.Sqrt((b.X - a.X) * (b.X - a.X) + (b.Y - a.Y) * (b.Y - a.Y) + (b.Z - a.Z) * (b.Z - a.Z));
                                 double s0 = Math.Min(distributed.start, distributed.end) * length;
@@ -422,8 +420,8 @@ namespace IfcBIMmodel.o_sam
             var beam = section?.section as BeamSectionBody;
             var ends = ElementNodes(e);
             if (beam == null || e.type != "BEAM" || ends.Count < 2) return "";
-            var a = mesh?.nodes?.FirstOrDefault(n => n.id == ends[0]);
-            var b = mesh?.nodes?.FirstOrDefault(n => n.id == ends[ends.Count - 1]);
+            var a = Items(mesh?.nodes).FirstOrDefault(n => n.id == ends[0]);
+            var b = Items(mesh?.nodes).FirstOrDefault(n => n.id == ends[ends.Count - 1]);
             if (a == null || b == null) return "";
             var t = Unit(new[] { b.X - a.X, b.Y - a.Y, b.Z - a.Z });
             var z = beam.orientation != null && beam.orientation.Count == 3 ? beam.orientation.ToArray() : new[] { 0.0, 0.0, -1.0 };
@@ -491,6 +489,11 @@ namespace IfcBIMmodel.o_sam
             return e.nodes ?? e.faces?.FirstOrDefault() ?? new List<int>();
         }
 
+        private static List<T> Items<T>(List<T> list) where T : class
+        {
+            return list == null ? new List<T>() : list.Where(x => x != null).ToList();
+        }
+
         private static List<object>[] Dofs(BoundaryCondition bc)
         {
             return new[] { bc.x, bc.y, bc.z, bc.rx, bc.ry, bc.rz };
@@ -524,18 +527,19 @@ namespace IfcBIMmodel.o_sam
 
         private static IEnumerable<Instance> NodeTargets(List<string> ids, List<Instance> instances, string nset)
         {
-            return TargetsOf(ids, instances).Where(i => i.nsets != null && i.nsets.Any(s => s.name == nset));
+            return TargetsOf(ids, instances).Where(i => Items(i.nsets).Any(s => s.name == nset));
         }
 
         private static IEnumerable<Instance> ElementTargets(List<string> ids, List<Instance> instances, string elset)
         {
-            return TargetsOf(ids, instances).Where(i => i.elsets != null && i.elsets.Any(s => s.name == elset));
+            return TargetsOf(ids, instances).Where(i => Items(i.elsets).Any(s => s.name == elset));
         }
 
-        //ids, 16 a line
-        private static void AppendIds(StringBuilder inp, IEnumerable<int> ids)
+        //a set keyword and its ids, 16 a line (nothing when it has none)
+        private static void AppendIds(StringBuilder inp, string keyword, IEnumerable<int> ids)
         {
-            var list = ids.ToList();
+            var list = ids.Distinct().ToList();
+            if (list.Count > 0) inp.AppendLine(keyword);
             for (int k = 0; k < list.Count; k += 16)
             {
                 inp.AppendLine(string.Join(", ", list.Skip(k).Take(16)));
