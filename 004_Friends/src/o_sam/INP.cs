@@ -190,7 +190,7 @@ namespace IfcBIMmodel.o_sam
 
             inp.AppendLine("**");
             inp.AppendLine("** MATERIALS");
-            foreach (var m in materials.Where(m => m != null))
+            foreach (var m in materials)
             {
                 inp.AppendLine("*Material, name=" + Label(m.name, "Material"));
                 if (m.density > 0)
@@ -518,7 +518,7 @@ namespace IfcBIMmodel.o_sam
             return Restrained(dof, out k) && k == 0;
         }
 
-        //instances a load or boundary condition applies to (all when it names none)
+        //instances a load or boundary condition applies to (all when it names none), and those of them with the (non-empty) set
         private static IEnumerable<Instance> TargetsOf(List<string> ids, List<Instance> instances)
         {
             if (ids == null || ids.Count == 0) return instances;
@@ -527,12 +527,12 @@ namespace IfcBIMmodel.o_sam
 
         private static IEnumerable<Instance> NodeTargets(List<string> ids, List<Instance> instances, string nset)
         {
-            return TargetsOf(ids, instances).Where(i => Items(i.nsets).Any(s => s.name == nset));
+            return TargetsOf(ids, instances).Where(i => Items(i.nsets).Any(s => s.name == nset && s.nodeIDs != null && s.nodeIDs.Count > 0));
         }
 
         private static IEnumerable<Instance> ElementTargets(List<string> ids, List<Instance> instances, string elset)
         {
-            return TargetsOf(ids, instances).Where(i => Items(i.elsets).Any(s => s.name == elset));
+            return TargetsOf(ids, instances).Where(i => Items(i.elsets).Any(s => s.name == elset && s.elementIDs != null && s.elementIDs.Count > 0));
         }
 
         //a set keyword and its ids, 16 a line (nothing when it has none)
@@ -561,7 +561,7 @@ namespace IfcBIMmodel.o_sam
 
         private static string Num(double value)
         {
-            string s = value.ToString("R", CultureInfo.InvariantCulture);
+            string s = value.ToString("G15", CultureInfo.InvariantCulture);
             return s.IndexOfAny(new[] { '.', 'E', 'N', 'I' }) < 0 ? s + "." : s;
         }
     }
