@@ -6,8 +6,5 @@ namespace Xbim.Ifc4x3.GeometryExtensions { internal static class NamespacePlaceh
 namespace Xbim.Ifc4x3.SharedBldgElements { internal static class NamespacePlaceholder { } }
 namespace Xbim.Ifc4x3.SharedBldgServiceElements { internal static class NamespacePlaceholder { } }
 namespace Xbim.Ifc4x3.SharedFacilitiesElements { internal static class NamespacePlaceholder { } }
-namespace Xbim.Ifc4x3.MaterialResource { internal static class NamespacePlaceholder { } }
-namespace Xbim.Ifc4x3.PropertyResource { internal static class NamespacePlaceholder { } }
-namespace Xbim.Ifc4x3.ProductExtension { internal static class NamespacePlaceholder { } }
 namespace Xbim.Ifc4x3.QuantityResource { internal static class NamespacePlaceholder { } }
 namespace Xbim.Ifc4x3.ExternalReferenceResource { internal static class NamespacePlaceholder { } }
