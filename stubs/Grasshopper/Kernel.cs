@@ -18,7 +18,7 @@ namespace Grasshopper
 }
 
 namespace Grasshopper.Kernel.Parameters { }
-namespace Grasshopper.Kernel.Parameters.Hints { }
+namespace Grasshopper.Kernel.Parameters.Hints { internal static class NamespacePlaceholder { } } // so that the files' `using` resolves
 
 namespace Grasshopper.Kernel
 {

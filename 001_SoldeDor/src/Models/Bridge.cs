@@ -30,7 +30,7 @@ namespace Models
         }
         public override void CreateAttributes()
         {
-            m_attributes = new BridgeComponentAttributes(this);
+            m_attributes = new RoadComponentAttributes(this);
         }
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
         {
@@ -150,8 +150,8 @@ namespace Models
             string editorOrganisationName;
             if (editorInfo.Length == 3)
             {
-                editorFamilyName = editorInfo[0].Trim();
-                editorGivenName = editorInfo[1].Trim();
+                editorFamilyName = editorInfo[1].Trim();
+                editorGivenName = editorInfo[0].Trim();
                 editorOrganisationName = editorInfo[2].Trim();
             }
             else

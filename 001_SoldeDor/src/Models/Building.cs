@@ -40,7 +40,7 @@ namespace Models
 
         public override void CreateAttributes()
         {
-            m_attributes = new BuildingComponentAttributes(this);
+            m_attributes = new RoadComponentAttributes(this);
         }
 
         protected override void RegisterInputParams(GH_InputParamManager pManager)

@@ -80,8 +80,8 @@ namespace Models
             string[] values = editorsList.Split(',');
             if (values.Length == 3)
             {
-                fName = values[0].Trim();
-                gName = values[1].Trim();
+                fName = values[1].Trim();
+                gName = values[0].Trim();
                 organization = values[2].Trim();
 
             }
