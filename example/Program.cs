@@ -37,6 +37,7 @@ namespace MatchFEM.Example
 
             JObject definition = JObject.Parse(File.ReadAllText(args[0]));
             Directory.SetCurrentDirectory(Path.GetDirectoryName(Path.GetFullPath(args[0])));
+            Directory.CreateDirectory("out"); // where definitions write their files (example/out/, ignored by git)
             var steps = new Dictionary<string, GH_Component>();
             foreach (JObject step in definition["steps"])
             {
