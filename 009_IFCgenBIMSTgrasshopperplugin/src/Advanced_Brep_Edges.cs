@@ -28,13 +28,11 @@ namespace IfcBIMmodel
             List<List<List<double>>>, // SrfKnotsPerEdge       : IfcBSplineCurveWithKnots.Knots
             List<List<List<double>>>, // SrfWeightsPerEdge     : IfcBSplineCurveWithKnots.Weights
             List<List<List<int>>>, // SrfLoopTypePerEdge    : inner loop curve degrees
-            (
                 List<List<List<Point3d>>>, // TrmStartPtPerEdge     : inner loop curve StartNodePoints
                 List<List<List<List<Point3d>>>>, // TrmCPsPerEdge         : inner loop curve CPs
                 List<List<List<List<int>>>>, // TrmKMultiPerEdge      : inner loop curve KMultis
                 List<List<List<List<double>>>>, // TrmKnotsPerEdge       : inner loop curve Knots
                 List<List<List<List<double>>>> // TrmWeightsPerEdge     : inner loop curve Weights
-            )
         ) brepVertices(Brep brep)
         {
             List<List<int>> SrfDegreePerEdge = new List<List<int>>();
@@ -151,13 +149,11 @@ namespace IfcBIMmodel
                 SrfKnotsPerEdge,
                 SrfWeightsPerEdge,
                 SrfLoopTypePerEdge,
-                (
                     TrmStartPtPerEdge,
                     TrmCPsPerEdge,
                     TrmKMultiPerEdge,
                     TrmKnotsPerEdge,
                     TrmWeightsPerEdge
-                )
             );
         }
 

@@ -24,11 +24,9 @@ namespace IfcBIMmodel
             List<List<List<Point3d>>>, // SrfCP_Locations
             List<List<List<double>>>, // SrfCP_Weigths
             List<List<int>>, // SrfKNotsMultiplicities_u
-            (
                 List<List<int>>, //SrfKNotsMultiplicities_v
                 List<List<double>>, //SrfKNots_u
                 List<List<double>> //SrfKNots_v
-            )
         ) brepVertices(Brep brep)
         {
             List<int> SrfUDegree = new List<int>();
@@ -97,11 +95,9 @@ namespace IfcBIMmodel
                 SrfCP_Locations, // IfcControlPointListArray
                 SrfCP_Weigths, // IfcControlPointListArray
                 SrfKNotsMultiplicities_u, //Surface Spline's Knots
-                (
                     SrfKNotsMultiplicities_v, //Surface Spline's Knots
                     SrfKNots_u, //Surface Spline's Knots
                     SrfKNots_v //Surface Spline's Knots
-                )
             );
         }
 

@@ -98,8 +98,8 @@ namespace Geometry
             List<List<int>> FaceInnerBoundsIndices = new List<List<int>>();
             List<List<int>> HalfEdgeIndices = new List<List<int>>();
 
-            List<List<List<Point3d>>> FaceMainBoundsPoints = new List<List<List<Point3d>>>();
-            List<List<List<double>>> FaceMainBoundsWeights = new List<List<List<double>>>();
+            List<List<List<List<Point3d>>>> FaceMainBoundsPoints = new List<List<List<List<Point3d>>>>();
+            List<List<List<List<double>>>> FaceMainBoundsWeights = new List<List<List<List<double>>>>();
             List<List<List<int>>> FacesIndices = new List<List<List<int>>>();
 
             List<List<List<int>>> FaceInnerBoundIndices = new List<List<List<int>>>();

@@ -1,0 +1,55 @@
+namespace Geometry.Properties
+{
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "17.0.0.0")]
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+    internal class Resources
+    {
+        private static global::System.Resources.ResourceManager resourceMan;
+
+        private static global::System.Globalization.CultureInfo resourceCulture;
+
+        internal Resources()
+        {
+        }
+
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+        internal static global::System.Resources.ResourceManager ResourceManager
+        {
+            get
+            {
+                if (resourceMan == null)
+                {
+                    resourceMan = new global::System.Resources.ResourceManager("Geometry.Properties.Resources", typeof(Resources).Assembly);
+                }
+                return resourceMan;
+            }
+        }
+
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+        internal static global::System.Globalization.CultureInfo Culture
+        {
+            get { return resourceCulture; }
+            set { resourceCulture = value; }
+        }
+
+        internal static global::System.Drawing.Bitmap sweptSolid
+        {
+            get { return (global::System.Drawing.Bitmap)ResourceManager.GetObject("sweptSolid", resourceCulture); }
+        }
+
+        internal static global::System.Drawing.Bitmap breps
+        {
+            get { return (global::System.Drawing.Bitmap)ResourceManager.GetObject("breps", resourceCulture); }
+        }
+
+        internal static global::System.Drawing.Bitmap advBreps
+        {
+            get { return (global::System.Drawing.Bitmap)ResourceManager.GetObject("advBreps", resourceCulture); }
+        }
+
+        internal static global::System.Drawing.Bitmap sweptDisk
+        {
+            get { return (global::System.Drawing.Bitmap)ResourceManager.GetObject("sweptDisk", resourceCulture); }
+        }
+    }
+}
