@@ -11,3 +11,8 @@ namespace Xbim.Ifc4x3.PropertyResource { internal static class NamespacePlacehol
 namespace Xbim.Ifc4x3.ProductExtension { internal static class NamespacePlaceholder { } }
 namespace Xbim.Ifc4x3.QuantityResource { internal static class NamespacePlaceholder { } }
 namespace Xbim.Ifc4x3.ExternalReferenceResource { internal static class NamespacePlaceholder { } }
+namespace Xbim.Ifc4.SharedBldgElements { internal static class NamespacePlaceholder { } }
+namespace Xbim.Ifc4.PresentationResource { internal static class NamespacePlaceholder { } }
+namespace Xbim.Ifc4.PresentationDefinitionResource { internal static class NamespacePlaceholder { } }
+namespace Xbim.Ifc4.PresentationAppearanceResource { internal static class NamespacePlaceholder { } }
+namespace Xbim.Ifc4.ExternalReferenceResource { internal static class NamespacePlaceholder { } }

@@ -1,6 +1,7 @@
-// Part of the stand-in for the Xbim IFC toolkit: IFC4 RepresentationResource (so far the abstract bases IfcProduct needs).
+// Part of the stand-in for the Xbim IFC toolkit: IFC4 RepresentationResource (contexts, product and topology representations).
 using Xbim.Common;
 using Xbim.Ifc4.GeometryResource;
+using Xbim.Ifc4.Interfaces;
 using Xbim.Ifc4.MeasureResource;
 
 namespace Xbim.Ifc4.RepresentationResource
@@ -11,6 +12,23 @@ namespace Xbim.Ifc4.RepresentationResource
         public IfcLabel? ContextType { get; set; }
     }
 
+    public class IfcGeometricRepresentationContext : IfcRepresentationContext
+    {
+        public IfcDimensionCount CoordinateSpaceDimension { get; set; }
+        public IfcReal? Precision { get; set; }
+        public IfcAxis2Placement WorldCoordinateSystem { get; set; }
+        public IfcDirection TrueNorth { get; set; }
+    }
+
+    /// <summary>IFC4 derives the four inherited context attributes here; they are written as the inherited values.</summary>
+    public class IfcGeometricRepresentationSubContext : IfcGeometricRepresentationContext
+    {
+        public IfcGeometricRepresentationContext ParentContext { get; set; }
+        public IfcPositiveRatioMeasure? TargetScale { get; set; }
+        public IfcGeometricProjectionEnum TargetView { get; set; }
+        public IfcLabel? UserDefinedTargetView { get; set; }
+    }
+
     public abstract class IfcRepresentation : PersistEntity
     {
         public IfcRepresentationContext ContextOfItems { get; set; }
@@ -19,10 +37,16 @@ namespace Xbim.Ifc4.RepresentationResource
         public IItemSet<IfcRepresentationItem> Items { get; } = new ItemSet<IfcRepresentationItem>();
     }
 
+    public abstract class IfcShapeModel : IfcRepresentation { }
+
+    public class IfcTopologyRepresentation : IfcShapeModel { }
+
     public abstract class IfcProductRepresentation : PersistEntity
     {
         public IfcLabel? Name { get; set; }
         public IfcText? Description { get; set; }
         public IItemSet<IfcRepresentation> Representations { get; } = new ItemSet<IfcRepresentation>();
     }
+
+    public class IfcProductDefinitionShape : IfcProductRepresentation { }
 }
