@@ -17,7 +17,7 @@ namespace Grasshopper
     public static class Instances { }
 }
 
-namespace Grasshopper.Kernel.Parameters { }
+namespace Grasshopper.Kernel.Parameters { internal static class NamespacePlaceholder { } }
 namespace Grasshopper.Kernel.Parameters.Hints { }
 
 namespace Grasshopper.Kernel

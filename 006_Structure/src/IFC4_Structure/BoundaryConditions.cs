@@ -563,7 +563,7 @@ namespace Structure
                 plane.ZAxis = vectorZ;
 
 
-                Cylinder c = new Cylinder(new Circle { Radius = 0.05 + i * 0.05 + scale, Plane = plane }, 0.05 * scale);
+                Cylinder c = new Cylinder(new Circle { Radius = (0.05 + i * 0.05) * scale, Plane = plane }, 0.05 * scale);
 
                 var brep = c.ToBrep(true, true);
                 breps.Add(brep);

@@ -36,7 +36,7 @@ namespace Structure
         }
         public override void CreateAttributes()
         {
-            m_attributes = new SAComponentAttributes(this);
+            m_attributes = new Models.RoadComponentAttributes(this);
         }
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {

@@ -152,10 +152,10 @@ namespace Structure
             var innerWidth = width - thickness;
             var innerDepth = depth - thickness;
             var torsionalConstantX = 2 * thickness * innerWidth * innerWidth * innerDepth * innerDepth / (innerWidth + innerDepth);
-            var minimumSectionModulusZ = momentOfInertiaY / (depth / 2);
-            var minimumSectionModulusY = momentOfInertiaZ / (width / 2);
-            var maximumSectionModulusZ = (width*depth*depth - inWidth*inDepth*inDepth) / 4;
-            var maximumSectionModulusY = (depth*width*width - inDepth*inWidth*inWidth) / 4;
+            var minimumSectionModulusY = momentOfInertiaY / (depth / 2);
+            var minimumSectionModulusZ = momentOfInertiaZ / (width / 2);
+            var maximumSectionModulusY = (width*depth*depth - inWidth*inDepth*inDepth) / 4;
+            var maximumSectionModulusZ = (depth*width*width - inDepth*inWidth*inWidth) / 4;
 
             return new List<double>{crossSectionArea, outerPerimeter, innerPerimeter, CentreOfGravityInX, CentreOfGravityInY,
                 shearAreaZ, shearAreaY, momentOfInertiaY, momentOfInertiaZ, torsionalConstantX, minimumSectionModulusY, minimumSectionModulusZ, maximumSectionModulusY, maximumSectionModulusZ};

@@ -10,7 +10,7 @@ namespace Models
     {
         Rectangle ButtonBounds { get; set; }
 
-        public RoadComponentAttributes(Road owner) : base(owner) { }
+        public RoadComponentAttributes(GH_Component owner) : base(owner) { }
 
 
         protected override void Layout()
