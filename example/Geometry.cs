@@ -18,6 +18,7 @@ namespace MatchFEM.Example
     /// or [8 corners], the bottom four counter-clockwise seen from above, then the four above them (faces in the same order;
     /// a side whose corners are not on one plane is a twisted, bilinear face);</item>
     /// <item>"cylinder": a circle's data and "height", a closed brep (side, bottom, top) along the normal;</item>
+    /// <item>"surface": [four corners], a one-face brep (planar when the corners are on one plane);</item>
     /// <item>"colour": [r, g, b] or [r, g, b, a];</item>
     /// <item>"polycurve": [ { "line": ... }, { "arc": ... }, { "polyline": ... }, ... ], the parts joined into one curve.</item>
     /// </list>
@@ -46,6 +47,7 @@ namespace MatchFEM.Example
                         curve.Append(made is Line line ? new LineCurve(line) : (Curve)made);
                     }
                     return curve;
+                case "surface": return Brep.CreateFromCornerPoints(Point(data[0]), Point(data[1]), Point(data[2]), Point(data[3]), 0.001);
             }
             throw new ArgumentException($"Unknown value kind: {kind}");
         }

@@ -17,8 +17,8 @@ namespace Grasshopper
     public static class Instances { }
 }
 
-namespace Grasshopper.Kernel.Parameters { }
-namespace Grasshopper.Kernel.Parameters.Hints { internal static class NamespacePlaceholder { } } // so that the files' `using` resolves
+namespace Grasshopper.Kernel.Parameters { internal static class NamespacePlaceholder { } } // so that the files' `using` resolves
+namespace Grasshopper.Kernel.Parameters.Hints { internal static class NamespacePlaceholder { } }
 
 namespace Grasshopper.Kernel
 {
