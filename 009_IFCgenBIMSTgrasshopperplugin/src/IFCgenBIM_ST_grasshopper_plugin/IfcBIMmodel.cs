@@ -24,9 +24,9 @@ namespace IfcBIMmodel
 
         public string Path;
         public XbimEditorCredentials credentials;
-        public IfcBIM(string Path, XbimEditorCredentials credentials)
+        public IfcBIM(string ifcPath, XbimEditorCredentials credentials)
         {
-            this.Path = Path;
+            this.Path = ifcPath;
             this.credentials = credentials;
 
         }
