@@ -3,10 +3,8 @@
 namespace Xbim.Common.Geometry { internal static class NamespacePlaceholder { } }
 namespace Xbim.IO.Xml.BsConf { internal static class NamespacePlaceholder { } }
 namespace Xbim.Ifc4x3.GeometryExtensions { internal static class NamespacePlaceholder { } }
-namespace Xbim.Ifc4x3.SharedBldgElements { internal static class NamespacePlaceholder { } }
 namespace Xbim.Ifc4x3.SharedBldgServiceElements { internal static class NamespacePlaceholder { } }
 namespace Xbim.Ifc4x3.SharedFacilitiesElements { internal static class NamespacePlaceholder { } }
-namespace Xbim.Ifc4x3.QuantityResource { internal static class NamespacePlaceholder { } }
 namespace Xbim.Ifc4x3.ExternalReferenceResource { internal static class NamespacePlaceholder { } }
 namespace Xbim.Ifc4.SharedBldgElements { internal static class NamespacePlaceholder { } }
 namespace Xbim.Ifc4.PresentationResource { internal static class NamespacePlaceholder { } }

@@ -23,11 +23,13 @@ namespace Xbim.Ifc4x3.Kernel
     {
         /// <summary>Inverse (the convention's example): the aggregations whose RelatingObject is this.</summary>
         public IEnumerable<IfcRelAggregates> IsDecomposedBy => Model.Instances.Where<IfcRelAggregates>(r => r.RelatingObject == this);
+        public IEnumerable<IfcRelAssociates> HasAssociations => Model.Instances.Where<IfcRelAssociates>(r => r.RelatedObjects.Contains(this));
     }
 
     public abstract class IfcObject : IfcObjectDefinition
     {
         public IfcLabel? ObjectType { get; set; }
+        public IEnumerable<IfcRelDefinesByProperties> IsDefinedBy => Model.Instances.Where<IfcRelDefinesByProperties>(r => r.RelatedObjects.Contains(this));
     }
 
     public abstract class IfcProduct : IfcObject

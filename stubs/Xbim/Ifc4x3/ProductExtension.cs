@@ -1,5 +1,6 @@
 // Part of the stand-in for the Xbim IFC toolkit: IFC4.3 ProductExtension (spatial structure: site, facilities and their parts,
 // storeys; elements; containment and material association).
+using System.Collections.Generic;
 using Xbim.Common;
 using Xbim.Ifc4x3.ActorResource;
 using Xbim.Ifc4x3.Kernel;
@@ -71,6 +72,7 @@ namespace Xbim.Ifc4x3.ProductExtension
     public abstract class IfcElement : IfcProduct
     {
         public IfcIdentifier? Tag { get; set; }
+        public IEnumerable<IfcRelContainedInSpatialStructure> ContainedInStructure => Model.Instances.Where<IfcRelContainedInSpatialStructure>(r => r.RelatedElements.Contains(this));
     }
 
     public class IfcRelContainedInSpatialStructure : IfcRelConnects
