@@ -87,7 +87,7 @@ namespace Elements
                 }
             }
 
-            if (ifcType == null)
+            if (topns == null)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The element class is not an IfcElement, such as IfcDoor, IfcStair, please check your input");
                 return;

@@ -132,10 +132,10 @@ namespace IfcBIMmodel
             Vector3d axis = new Vector3d(x, y, z);
 
             Vector3d newRefDirection;
-            if (x == 0 && y == 0 && z == 1)
+            if (x == 0 && y == 0)
             {
                 newRefDirection = new Vector3d();
-                newRefDirection.X = 1;
+                newRefDirection.X = -z;
                 newRefDirection.Y = 0;
                 newRefDirection.Z = 0;
             }
