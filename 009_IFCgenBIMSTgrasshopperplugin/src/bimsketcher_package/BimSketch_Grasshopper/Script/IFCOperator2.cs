@@ -135,7 +135,7 @@ namespace IfcBIMmodel
             if (x == 0 && y == 0)
             {
                 newRefDirection = new Vector3d();
-                newRefDirection.X = -z;
+                newRefDirection.X = 1;
                 newRefDirection.Y = 0;
                 newRefDirection.Z = 0;
             }
