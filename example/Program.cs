@@ -8,6 +8,7 @@ using System.Threading;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Data;
 using Grasshopper.Kernel.Types;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace MatchFEM.Example
@@ -35,7 +36,7 @@ namespace MatchFEM.Example
                 return 0;
             }
 
-            JObject definition = JObject.Parse(File.ReadAllText(args[0]));
+            JObject definition = JObject.Load(new JsonTextReader(new StringReader(File.ReadAllText(args[0]))) { DateParseHandling = DateParseHandling.None });
             Directory.SetCurrentDirectory(Path.GetDirectoryName(Path.GetFullPath(args[0])));
             Directory.CreateDirectory("out"); // where definitions write their files (example/out/, ignored by git)
             var steps = new Dictionary<string, GH_Component>();

@@ -423,6 +423,10 @@ namespace Sensors
             {
                 TypeOfSesnor = IfcSensorTypeEnum.NOTDEFINED;
             }
+            else if (elemType == "USERDEFINED")
+            {
+                TypeOfSesnor = IfcSensorTypeEnum.USERDEFINED;
+            }
 
             mySensor.PredefinedType = TypeOfSesnor;
 

@@ -69,7 +69,7 @@ namespace Xbim.Ifc4x3.ProductExtension
         public IfcLengthMeasure? Elevation { get; set; }
     }
 
-    public abstract class IfcElement : IfcProduct
+    public abstract partial class IfcElement : IfcProduct
     {
         public IfcIdentifier? Tag { get; set; }
         public IEnumerable<IfcRelContainedInSpatialStructure> ContainedInStructure => Model.Instances.Where<IfcRelContainedInSpatialStructure>(r => r.RelatedElements.Contains(this));
