@@ -13,3 +13,5 @@ namespace Xbim.Ifc4.PresentationResource { internal static class NamespacePlaceh
 namespace Xbim.Ifc4.PresentationDefinitionResource { internal static class NamespacePlaceholder { } }
 namespace Xbim.Ifc4.PresentationAppearanceResource { internal static class NamespacePlaceholder { } }
 namespace Xbim.Ifc4.ExternalReferenceResource { internal static class NamespacePlaceholder { } }
+namespace Xbim.Ifc4.AnalysisResource { internal static class NamespacePlaceholder { } }
+namespace Xbim.Ifc4.AnalysisModelResource { internal static class NamespacePlaceholder { } }

@@ -1,5 +1,6 @@
-// Part of the stand-in for the Xbim IFC toolkit: IFC4 GeometryResource (points, directions, placements, planes).
+// Part of the stand-in for the Xbim IFC toolkit: IFC4 GeometryResource (points, directions, placements, planes, indexed poly curves).
 using Xbim.Common;
+using Xbim.Ifc4.GeometricModelResource;
 using Xbim.Ifc4.MeasureResource;
 
 namespace Xbim.Ifc4.GeometryResource
@@ -58,4 +59,18 @@ namespace Xbim.Ifc4.GeometryResource
     }
 
     public class IfcPlane : IfcElementarySurface { }
+
+    /// <summary>Select of IfcIndexedPolyCurve.Segments: IfcLineIndex, IfcArcIndex; its members are not written yet: nobody sets them.</summary>
+    public interface IfcSegmentIndexSelect : IExpressValueType { }
+
+    public abstract class IfcCurve : IfcGeometricRepresentationItem { }
+
+    public abstract class IfcBoundedCurve : IfcCurve { }
+
+    public class IfcIndexedPolyCurve : IfcBoundedCurve
+    {
+        public IfcCartesianPointList Points { get; set; }
+        public IOptionalItemSet<IfcSegmentIndexSelect> Segments { get; } = new ItemSet<IfcSegmentIndexSelect>();
+        public IfcBoolean? SelfIntersect { get; set; }
+    }
 }

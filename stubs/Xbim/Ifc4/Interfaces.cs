@@ -72,6 +72,8 @@ namespace Xbim.Ifc4.Interfaces
 
     public enum IfcGlobalOrLocalEnum { GLOBAL_COORDS, LOCAL_COORDS }
 
+    public enum IfcStructuralCurveActivityTypeEnum { CONST, LINEAR, POLYGONAL, EQUIDISTANT, SINUS, PARABOLA, DISCRETE, USERDEFINED, NOTDEFINED }
+
     public enum IfcStructuralSurfaceActivityTypeEnum { CONST, BILINEAR, DISCRETE, ISOCONTOUR, USERDEFINED, NOTDEFINED }
 
     public enum IfcProjectedOrTrueLengthEnum { PROJECTED_LENGTH, TRUE_LENGTH }

@@ -364,6 +364,34 @@ namespace Xbim.Ifc4.MeasureResource
         public override string ToString() => Value.ToString(CultureInfo.InvariantCulture);
     }
 
+    public readonly struct IfcLinearForceMeasure : IfcDerivedMeasureValue
+    {
+        public double Value { get; }
+        object IExpressValueType.Value => Value;
+        public IfcLinearForceMeasure(double value) { Value = value; }
+        public static implicit operator IfcLinearForceMeasure(double value) => new IfcLinearForceMeasure(value);
+        public static implicit operator double(IfcLinearForceMeasure v) => v.Value;
+        public static bool operator ==(IfcLinearForceMeasure a, IfcLinearForceMeasure b) => a.Value == b.Value;
+        public static bool operator !=(IfcLinearForceMeasure a, IfcLinearForceMeasure b) => a.Value != b.Value;
+        public override bool Equals(object o) => o is IfcLinearForceMeasure v && v.Value == Value;
+        public override int GetHashCode() => Value.GetHashCode();
+        public override string ToString() => Value.ToString(CultureInfo.InvariantCulture);
+    }
+
+    public readonly struct IfcLinearMomentMeasure : IfcDerivedMeasureValue
+    {
+        public double Value { get; }
+        object IExpressValueType.Value => Value;
+        public IfcLinearMomentMeasure(double value) { Value = value; }
+        public static implicit operator IfcLinearMomentMeasure(double value) => new IfcLinearMomentMeasure(value);
+        public static implicit operator double(IfcLinearMomentMeasure v) => v.Value;
+        public static bool operator ==(IfcLinearMomentMeasure a, IfcLinearMomentMeasure b) => a.Value == b.Value;
+        public static bool operator !=(IfcLinearMomentMeasure a, IfcLinearMomentMeasure b) => a.Value != b.Value;
+        public override bool Equals(object o) => o is IfcLinearMomentMeasure v && v.Value == Value;
+        public override int GetHashCode() => Value.GetHashCode();
+        public override string ToString() => Value.ToString(CultureInfo.InvariantCulture);
+    }
+
     public readonly struct IfcLinearStiffnessMeasure : IfcDerivedMeasureValue, IfcTranslationalStiffnessSelect
     {
         public double Value { get; }

@@ -1,4 +1,4 @@
-// Part of the stand-in for the Xbim IFC toolkit: IFC4 ProfileResource (parameterized profiles and their properties).
+// Part of the stand-in for the Xbim IFC toolkit: IFC4 ProfileResource (parameterized and arbitrary profiles and their properties).
 using Xbim.Common;
 using Xbim.Ifc4.GeometryResource;
 using Xbim.Ifc4.Interfaces;
@@ -62,6 +62,38 @@ namespace Xbim.Ifc4.ProfileResource
     public class IfcCircleProfileDef : IfcParameterizedProfileDef
     {
         public IfcPositiveLengthMeasure Radius { get; set; }
+    }
+
+    public class IfcCircleHollowProfileDef : IfcCircleProfileDef
+    {
+        public IfcPositiveLengthMeasure WallThickness { get; set; }
+    }
+
+    /// <summary>In IFC4 a sibling of IfcIShapeProfileDef, not a subtype.</summary>
+    public class IfcAsymmetricIShapeProfileDef : IfcParameterizedProfileDef
+    {
+        public IfcPositiveLengthMeasure BottomFlangeWidth { get; set; }
+        public IfcPositiveLengthMeasure OverallDepth { get; set; }
+        public IfcPositiveLengthMeasure WebThickness { get; set; }
+        public IfcPositiveLengthMeasure BottomFlangeThickness { get; set; }
+        public IfcNonNegativeLengthMeasure? BottomFlangeFilletRadius { get; set; }
+        public IfcPositiveLengthMeasure TopFlangeWidth { get; set; }
+        public IfcPositiveLengthMeasure? TopFlangeThickness { get; set; }
+        public IfcNonNegativeLengthMeasure? TopFlangeFilletRadius { get; set; }
+        public IfcNonNegativeLengthMeasure? BottomFlangeEdgeRadius { get; set; }
+        public IfcPlaneAngleMeasure? BottomFlangeSlope { get; set; }
+        public IfcNonNegativeLengthMeasure? TopFlangeEdgeRadius { get; set; }
+        public IfcPlaneAngleMeasure? TopFlangeSlope { get; set; }
+    }
+
+    public class IfcArbitraryClosedProfileDef : IfcProfileDef
+    {
+        public IfcCurve OuterCurve { get; set; }
+    }
+
+    public class IfcArbitraryProfileDefWithVoids : IfcArbitraryClosedProfileDef
+    {
+        public IItemSet<IfcCurve> InnerCurves { get; } = new ItemSet<IfcCurve>();
     }
 
     public class IfcProfileProperties : IfcExtendedProperties

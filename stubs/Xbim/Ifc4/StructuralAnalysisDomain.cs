@@ -74,6 +74,14 @@ namespace Xbim.Ifc4.StructuralAnalysisDomain
 
     public class IfcStructuralPointAction : IfcStructuralAction { }
 
+    public class IfcStructuralCurveAction : IfcStructuralAction
+    {
+        public IfcProjectedOrTrueLengthEnum? ProjectedOrTrue { get; set; }
+        public IfcStructuralCurveActivityTypeEnum PredefinedType { get; set; }
+    }
+
+    public class IfcStructuralLinearAction : IfcStructuralCurveAction { }
+
     public class IfcStructuralSurfaceAction : IfcStructuralAction
     {
         public IfcProjectedOrTrueLengthEnum? ProjectedOrTrue { get; set; }

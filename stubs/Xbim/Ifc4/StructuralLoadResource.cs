@@ -29,11 +29,28 @@ namespace Xbim.Ifc4.StructuralLoadResource
         public IfcTorqueMeasure? MomentZ { get; set; }
     }
 
+    public class IfcStructuralLoadLinearForce : IfcStructuralLoadStatic
+    {
+        public IfcLinearForceMeasure? LinearForceX { get; set; }
+        public IfcLinearForceMeasure? LinearForceY { get; set; }
+        public IfcLinearForceMeasure? LinearForceZ { get; set; }
+        public IfcLinearMomentMeasure? LinearMomentX { get; set; }
+        public IfcLinearMomentMeasure? LinearMomentY { get; set; }
+        public IfcLinearMomentMeasure? LinearMomentZ { get; set; }
+    }
+
     public class IfcStructuralLoadPlanarForce : IfcStructuralLoadStatic
     {
         public IfcPlanarForceMeasure? PlanarForceX { get; set; }
         public IfcPlanarForceMeasure? PlanarForceY { get; set; }
         public IfcPlanarForceMeasure? PlanarForceZ { get; set; }
+    }
+
+    /// <summary>Loads (Values) at positions along a member (Locations: a list of one length each for a curve action).</summary>
+    public class IfcStructuralLoadConfiguration : IfcStructuralLoad
+    {
+        public IItemSet<IfcStructuralLoadOrResult> Values { get; } = new ItemSet<IfcStructuralLoadOrResult>();
+        public IOptionalItemSet<IItemSet<IfcLengthMeasure>> Locations { get; } = new ItemSet<IItemSet<IfcLengthMeasure>>();
     }
 
     public abstract class IfcBoundaryCondition : PersistEntity
