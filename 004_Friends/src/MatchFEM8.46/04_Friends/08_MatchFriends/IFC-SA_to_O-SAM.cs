@@ -1293,7 +1293,7 @@ namespace Friends
                 var summary = $"Structural Analysis Model Data:\r\n" +
 
                     $"\r\nModel Name: {analysisModel.name}" +
-                    $"\r\nFile Name: {analysisModel.name}.json" +
+                    $"\r\nFile Name: {analysisModel.name}.osam" +
                     $"\r\nNumber of Nodes: {nodes.Count}" +
                     $"\r\nNumber of Elements: {elements_data.Count}" +
                     $"\r\nNumber of Sections: {sections_data.Count}" +

@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Grasshopper.Kernel;
+using IfcBIMmodel;
+using IfcBIMmodel.o_sam;
+using MatchFEM.Example;
+using Newtonsoft.Json;
+using Rhino.Geometry;
+using Xbim.Common.Step21;
+using Xbim.Ifc;
+using Xbim.IO;
+using Xunit;
+using static MatchFEM.Tests.Plugin;
+
+namespace MatchFEM.Tests
+{
+    /// <summary>The Friends converters on a structural-analysis model made with the Structure components, in a temp folder.</summary>
+    public class FriendsTests : IDisposable
+    {
+        private readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "matchfem-friends-" + Guid.NewGuid().ToString("N"))).FullName;
+        public void Dispose() => Directory.Delete(dir, true);
+
+        private static List<T> L<T>(params T[] items) => items.ToList();
+        private static object Add(object sa, string component, params (string, object)[] inputs) =>
+            Host.Value(Run(component, inputs.Prepend(("IfcSA", sa)).ToArray()), "IfcSA");
+
+        /// <summary>A steel portal frame (nodes 1 (0,0,0), 2 (0,0,3), 3 (5,0,0), 4 (5,0,3)) with a concrete deck (shell 1) on 2, 4, 5, 6,
+        /// five sections, supports at 1 (fixed) and 3 (pinned, spring about Y), nodal loads at 2 and 4 and a deck load, case "Live".</summary>
+        private object Structure()
+        {
+            var sa = Host.Value(Run("StructuralAnalysis", ("ProjectName", "Footbridge"), ("FileName", "bridge"), ("FilePath", dir), ("Editor", "Ana,Silva,MatchFEM")), "IfcSA");
+            sa = Add(sa, "Structure.Material", ("Name", "S355"), ("Description", "steel"), ("Category", "steel"),
+                ("Properties Names", L("YoungModulus", "PoissonRatio", "MassDensity")), ("Properties Values", L(210000.0, 0.3, 7850)));
+            sa = Add(sa, "Structure.Material", ("Name", "C30/37"), ("Description", "concrete"), ("Category", "concrete"),
+                ("Properties Names", L("CompressiveStrength", "YoungModulus", "PoissonRatio", "MassDensity")), ("Properties Values", L(30.0, 33000, 0.2, 2500)));
+            sa = Add(sa, "RectSection", ("Name", L("R300x500")), ("Widths", L(0.3)), ("Depths", L(0.5)));
+            sa = Add(sa, "ISection", ("Name", L("IPE300")), ("OverallWidth", L(0.15)), ("OverallDepth", L(0.3)), ("WebThickness", L(0.0071)), ("FlangeThickness", L(0.0107)));
+            sa = Add(sa, "LShapeSection", ("Name", L("L100x80")), ("Depths", L(0.1)), ("Widths", L(0.08)), ("Thicknesses", L(0.01)));
+            sa = Add(sa, "CircleSection", ("Name", L("D200")), ("Radius", L(0.1)));
+            sa = Add(sa, "RectHollowSection", ("Name", L("RHS200x100x8")), ("Widths", L(0.1)), ("Depths", L(0.2)), ("Wall Thicknesses", L(0.008)));
+            sa = Add(sa, "Frames", ("Lines", L(new Line(new Point3d(0, 0, 0), new Point3d(0, 0, 3)), new Line(new Point3d(5, 0, 0), new Point3d(5, 0, 3)),
+                new Line(new Point3d(0, 0, 3), new Point3d(5, 0, 3)))), ("Material", "S355"), ("CrossSection", "IPE300"), ("Type", "RIGID_JOINED_MEMBER"));
+            sa = Add(sa, "Shells", ("Surfaces", L(Brep.CreateFromCornerPoints(new Point3d(0, 0, 3), new Point3d(5, 0, 3), new Point3d(5, 4, 3), new Point3d(0, 4, 3), 0.001))),
+                ("Thickness", 0.2), ("Material", "C30/37"), ("Type", "SHELL"));
+            sa = Add(sa, "BoundaryConditions", ("NodesIDs", L(1, 3)), ("TranslationX", L("RIGID", "RIGID")), ("TranslationY", L("RIGID", "RIGID")),
+                ("TranslationZ", L("RIGID", "RIGID")), ("RotationX", L("RIGID", "FREE")), ("RotationY", L("RIGID", "5000")), ("RotationZ", L("RIGID", "FREE")), ("Display Scale", 0.5));
+            sa = Add(sa, "NodalLoads", ("Load Case", "Live"), ("Load Type", "LIVE"), ("NodesIDs", L(2, 4)), ("ForceX", L(10.0, 0)), ("ForceY", L(0.0, 0)),
+                ("ForceZ", L(-20.0, -20)), ("MomentX", L(0.0, 0)), ("MomentY", L(0.0, 5)), ("MomentZ", L(0.0, 0)), ("Display Scale", 0.5));
+            return Add(sa, "ShellLoads", ("Load Case", "Live"), ("Load Type", "LIVE"), ("Load Direction", "PZ"), ("ShellsIDs", L(1)), ("Load Value", L(-5.0)), ("Display Scale", 0.5));
+        }
+
+        private static GH_Component ToOsam(object sa, object folder) => Run("IFC_SAtoOSAM", ("IfcSA", sa), ("FilePath", folder));
+        private string Osam() => Text(ToOsam(Structure(), dir), "O-SAMFilePath");
+        private static O_SAM Read(string path) => JsonConvert.DeserializeObject<O_SAM>(File.ReadAllText(path), INP.CreateSerializerSettings());
+
+        [Fact]
+        public void IfcSAtoOsamWritesTheSimulation()
+        {
+            var c = ToOsam(Structure(), dir);
+            Assert.Empty(Messages(c));
+            Assert.Equal(Path.Combine(dir, "Footbridge_SA.osam"), Text(c, "O-SAMFilePath"));
+            Assert.Contains("File Name: Footbridge_SA.osam\r\nNumber of Nodes: 6\r\nNumber of Elements: 4\r\nNumber of Sections: 6", Text(c, "Conversion Results"));
+            var o = Read(Text(c, "O-SAMFilePath"));
+            Assert.Equal(("Footbridge_SA", "KILONEWTON"), (o.name, o.units.force));
+            var mesh = o.objects.Single().mesh;
+            Assert.Equal(new[] { "1: 0 0 0", "2: 0 0 3", "3: 5 0 0", "4: 5 0 3", "5: 5 4 3", "6: 0 4 3" }, mesh.nodes.Select(n => $"{n.id}: {n.X} {n.Y} {n.Z}"));
+            Assert.Equal(new[] { "1 BEAM 1,2 IPE300 S355", "2 BEAM 3,4 IPE300 S355", "3 BEAM 2,4 IPE300 S355", "4 SHELL 4,5,6,2 Shell_0.2 C30/37" },
+                mesh.elements.Select(e => $"{e.id} {e.type} {string.Join(",", e.nodes)} {o.sections.Single(s => s.id == e.section).name} {e.material}"));
+            Assert.Equal(new[] { "R300x500 RECT", "IPE300 I", "L100x80 L", "D200 CIRC", "RHS200x100x8 BOX", "Shell_0.2 SHELL SECTION" },
+                o.sections.Select(s => s.name + " " + ((s.section as BeamSectionBody)?.sectionType ?? s.type)));
+            var angle = (LSection)((BeamSectionBody)o.sections[2].section).crossSection;
+            Assert.Equal(new[] { 0.08, 0.1, 0.01, 0.01 }, new[] { angle.width, angle.depth, angle.t1, angle.t2 });
+            Assert.Equal(0.2, ((ShellSectionBody)o.sections[5].section).thickness);
+            Assert.Equal(new[] { "S355 steel ISOTROPIC 7850 210000 0.3", "C30/37 concrete ISOTROPIC 2500 33000 0.2" },
+                o.materials.Select(m => $"{m.name} {m.category} {m.type} {m.density} {m.elastic.parameters.youngModulus} {m.elastic.parameters.poissonRatio}"));
+            var instance = o.assembly.instances.Single();
+            Assert.Equal(new[] { "BCnode-1 1", "BCnode-3 3", "LoadNode-2 2", "LoadNode-4 4" }, instance.nsets.Select(s => s.name + " " + string.Join(",", s.nodeIDs)));
+            Assert.Equal(new[] { "BCnode-1 True,0 True,0 True,0 True,0 True,0 True,0", "BCnode-3 True,0 True,0 True,0 False,0 True,5000 False,0" },
+                o.bc.Select(b => b.nset + " " + string.Join(" ", new[] { b.x, b.y, b.z, b.rx, b.ry, b.rz }.Select(d => string.Join(",", d)))));
+            Assert.All(o.bc, b => Assert.Equal(instance.id, b.instances.Single()));
+            Assert.Equal("Live LIVE 0,0,0", string.Join(" | ", o.loadCases.Select(lc => $"{lc.name} {lc.type} {string.Join(",", lc.selfWeight)}")));
+            Assert.Equal(new[] { "LoadNode-2 1 10", "LoadNode-2 3 -20", "LoadNode-4 3 -20", "LoadNode-4 5 5" },
+                o.loads.Where(l => l.type == "POINT_LOAD").Select(l => (NodalLoadBody)l.body).Select(b => $"{b.nset} {b.dof} {b.value}"));
+            var deck = (SurfaceLoadBody)o.loads.Single(l => l.type == "SURFACE_LOAD").body;
+            Assert.Equal(("LoadShell-4", -5, 0, 0, 1), (deck.elset, deck.value, deck.x, deck.y, deck.z));
+            Assert.Equal(new[] { 4 }, instance.elsets.Single(s => s.name == deck.elset).elementIDs);
+            Assert.All(o.loads, l => Assert.Equal("Live", l.caseName));
+        }
+
+        [Fact]
+        public void OsamToAbaqusWritesTheInputFile()
+        {
+            var c = Run("OSAMtoAbaqus", ("O-SAMFilePath", Osam()), ("FileName", "bridge"));
+            Assert.Empty(Messages(c));
+            Assert.Equal(Path.Combine(dir, "bridge.inp"), Text(c, "AbaqusFilePath"));
+            Assert.EndsWith("Number of Nodes: 6\r\nNumber of Elements: 4\r\nNumber of Materials: 2\r\nNumber of Boundary Conditions: 2\r\nNumber of Load Steps: 1", Text(c, "Conversion Results"));
+            var inp = File.ReadAllLines(Text(c, "AbaqusFilePath")).ToList();
+            var expected = new[] { "*Node", "5, 5., 4., 3.", "*Element, type=B31", "3, 2, 4", "*Element, type=S4R", "4, 4, 5, 6, 2", "*Nset, nset=BCnode-3",
+                "*Beam Section, elset=Section-1, material=S355, temperature=GRADIENTS, section=I", "0.15, 0.3, 0.15, 0.15, 0.0107, 0.0107, 0.0071",
+                "*Shell Section, elset=Section-3, material=C30_37", "*Material, name=S355", "7850.,", "210000., 0.3", "*Spring, elset=Spring-BCnode-3-5",
+                "Footbridge_SA_Instance.BCnode-1, 1, 6", "Footbridge_SA_Instance.BCnode-3, 1, 3", "*Step, name=Live, nlgeom=NO",
+                "Footbridge_SA_Instance.LoadNode-4, 5, 5.", "Footbridge_SA_Instance.LoadShell-4-Surf, TRVEC, 5., 0., 0., -1." };
+            Assert.All(expected, line => Assert.Contains(line, inp));
+            Assert.Single(inp, l => l.StartsWith("*Step"));
+        }
+
+        [Fact]
+        public void ExportsCheckTheirFoldersModelsAndFiles()
+        {
+            var sa = Host.Value(Run("StructuralAnalysis", ("ProjectName", "Empty"), ("FileName", "empty"), ("FilePath", dir), ("Editor", "Ana,Silva,MatchFEM")), "IfcSA");
+            Assert.Equal(new[] { "Error: The path does not exist" }, Messages(ToOsam(sa, Path.Combine(dir, "missing"))));
+            using (var store = IfcStore.Create(null, XbimSchemaVersion.Ifc4, XbimStoreType.InMemoryModel)) store.SaveAs(Path.Combine(dir, "plain"));
+            Assert.Equal(new[] { "Error: There is not an IfcStructuralAnalysisModel entity, please check your file" },
+                Messages(ToOsam(new IfcSA(Path.Combine(dir, "plain.ifc"), null), dir)));
+            Assert.Equal(new[] { "Error: FilePath must be a single item, check your inputs." }, Messages(ToOsam(sa, L(dir, dir))).Distinct()); // once per solve of the two items
+
+            Func<object, GH_Component> abaqus = file => Run("OSAMtoAbaqus", ("O-SAMFilePath", file), ("FileName", "out"));
+            Assert.Equal(new[] { "Error: The file does not exist" }, Messages(abaqus(Path.Combine(dir, "missing.osam"))));
+            Assert.Equal(new[] { "Error: The specified file is not an .osam file, please check your input" }, Messages(abaqus(((IfcSA)sa).Path)));
+            File.WriteAllText(Path.Combine(dir, "text.osam"), "not json");
+            File.WriteAllText(Path.Combine(dir, "nameless.osam"), "{ \"objects\": [] }");
+            Assert.Equal(new[] { "Error: The file is not a valid O-SAM simulation" }, Messages(abaqus(Path.Combine(dir, "text.osam"))));
+            Assert.Equal(new[] { "Error: The file is not a valid O-SAM simulation" }, Messages(abaqus(Path.Combine(dir, "nameless.osam"))));
+            Assert.Equal(new[] { "Error: O-SAMFilePath must be a single item, check your inputs." }, Messages(abaqus(L("a.osam", "b.osam"))).Distinct());
+            Assert.Empty(Directory.GetFiles(dir, "*.inp"));
+        }
+    }
+}
