@@ -7,9 +7,15 @@ using IfcBIMmodel;
 using IfcBIMmodel.o_sam;
 using MatchFEM.Example;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Rhino.Geometry;
 using Xbim.Common.Step21;
 using Xbim.Ifc;
+using Xbim.Ifc4.GeometryResource;
+using Xbim.Ifc4.Interfaces;
+using Xbim.Ifc4.StructuralAnalysisDomain;
+using Xbim.Ifc4.StructuralLoadResource;
+using Xbim.Ifc4.TopologyResource;
 using Xbim.IO;
 using Xunit;
 using static MatchFEM.Tests.Plugin;
@@ -54,6 +60,20 @@ namespace MatchFEM.Tests
         private static GH_Component ToOsam(object sa, object folder) => Run("IFC_SAtoOSAM", ("IfcSA", sa), ("FilePath", folder));
         private string Osam() => Text(ToOsam(Structure(), dir), "O-SAMFilePath");
         private static O_SAM Read(string path) => JsonConvert.DeserializeObject<O_SAM>(File.ReadAllText(path), INP.CreateSerializerSettings());
+        private static GH_Component ToIfc(object file, object editor = null) =>
+            Run("OSAMtoIFC_SA", ("O-SAMFilePath", file), ("FileName", "imported"), ("Editor", editor ?? "Ana,Silva,MatchFEM"));
+
+        /// <summary>The simulation without its generated ids (GUIDs of the model, objects, instances, sections, conditions, cases and loads),
+        /// elements naming their section by name.</summary>
+        private static JObject Content(string path)
+        {
+            var o = JObject.Parse(File.ReadAllText(path));
+            var names = o["sections"].ToDictionary(s => (string)s["id"], s => (string)s["name"]);
+            foreach (var e in o.SelectTokens("objects[*].mesh.elements[*]")) e["section"] = names[(string)e["section"]];
+            o.Descendants().OfType<JProperty>().Where(p => p.Name == "id" && p.Value.Type == JTokenType.String || p.Name == "object"
+                || p.Name == "instances" && p.Value.All(t => t.Type == JTokenType.String)).ToList().ForEach(p => p.Remove());
+            return o;
+        }
 
         [Fact]
         public void IfcSAtoOsamWritesTheSimulation()
@@ -125,6 +145,61 @@ namespace MatchFEM.Tests
             Assert.Equal(new[] { "Error: The file is not a valid O-SAM simulation" }, Messages(abaqus(Path.Combine(dir, "nameless.osam"))));
             Assert.Equal(new[] { "Error: O-SAMFilePath must be a single item, check your inputs." }, Messages(abaqus(L("a.osam", "b.osam"))).Distinct());
             Assert.Empty(Directory.GetFiles(dir, "*.inp"));
+        }
+
+        [Fact]
+        public void OsamToIfcSAWritesTheModelThatConvertsBackToTheSameSimulation()
+        {
+            // the Structure model's simulation with a uniform and a varying load on the top beam (element 3, 5 m long)
+            var o = JObject.Parse(File.ReadAllText(Osam()));
+            ((JArray)o["assembly"]["instances"][0]["elsets"]).AddFirst(JObject.FromObject(new { name = "LoadFrame-3", elementIDs = new[] { 3 } }));
+            var loads = (JArray)o["loads"];
+            Func<string, double, double, double, double, JObject> frameLoad = (direction, w1, w2, x1, x2) => JObject.FromObject(new { id = Guid.NewGuid().ToString(),
+                type = "DISTRIBUTED_LOAD", caseName = "Live", instances = loads[0]["instances"], body = new { elset = "LoadFrame-3", direction, startValue = w1, endValue = w2, start = x1, end = x2 } });
+            loads[3].AddAfterSelf(frameLoad("FZ", -8.0, -8.0, 0.0, 1.0));
+            loads[4].AddAfterSelf(frameLoad("FX", 2.0, 6.0, 0.25, 0.75));
+            var input = Path.Combine(dir, "input.osam");
+            File.WriteAllText(input, o.ToString());
+
+            var c = ToIfc(input);
+            Assert.Empty(Messages(c));
+            var sa = (IfcSA)Host.Value(c, "IfcSA");
+            Assert.Equal(Path.Combine(dir, "imported.ifc"), sa.Path);
+            Assert.EndsWith("Number of Load Cases: 1\r\nNumber of Nodal Loads: 4\r\nNumber of Frame Loads: 2\r\nNumber of Shell Loads: 1", Text(c, "Conversion Results"));
+            var m = IfcStore.Open(sa.Path);
+            Assert.Equal("Footbridge_SA", (string)m.Instances.OfType<IfcStructuralAnalysisModel>().Single().Name);
+            Assert.Equal(new[] { "1", "2", "3" }, m.Instances.OfType<IfcStructuralCurveMember>().Select(b => (string)b.Name));
+            var shell = m.Instances.OfType<IfcStructuralSurfaceMember>().Single();
+            Assert.Equal("1", (string)shell.Name);
+            var deck = ((IfcPlane)((IfcFaceSurface)shell.Representation.Representations[0].Items[0]).FaceSurface).Position;
+            Assert.Equal(new[] { 2.5, 2, 3, 0, 0, 1 }, new[] { deck.Location.X, deck.Location.Y, deck.Location.Z, deck.Axis.X, deck.Axis.Y, Math.Abs(deck.Axis.Z) });
+            var actions = m.Instances.OfType<IfcStructuralCurveAction>().ToList();
+            Assert.Equal((IfcStructuralCurveActivityTypeEnum.CONST, -8.0), (actions[0].PredefinedType, ((IfcStructuralLoadLinearForce)actions[0].AppliedLoad).LinearForceZ.Value.Value));
+            Assert.IsType<IfcStructuralLinearAction>(actions[0]);
+            var varying = (IfcStructuralLoadConfiguration)actions[1].AppliedLoad;
+            Assert.Equal(new[] { 1.25, 3.75 }, varying.Locations.Select(l => (double)l[0]));
+            Assert.Equal(new[] { 2.0, 6.0 }, varying.Values.Cast<IfcStructuralLoadLinearForce>().Select(f => f.LinearForceX.Value.Value));
+
+            var back = ToOsam(sa, Directory.CreateDirectory(Path.Combine(dir, "back")).FullName);
+            Assert.Empty(Messages(back));
+            Assert.Contains("Number of Frame Loads: 2", Text(back, "Conversion Results"));
+            Assert.Equal(Content(input).ToString(), Content(Text(back, "O-SAMFilePath")).ToString());
+        }
+
+        [Fact]
+        public void OsamToIfcSAChecksItsFileAndEditor()
+        {
+            Assert.Equal(new[] { "Error: The file does not exist" }, Messages(ToIfc(Path.Combine(dir, "missing.osam"))));
+            File.WriteAllText(Path.Combine(dir, "model.json"), "{}");
+            Assert.Equal(new[] { "Error: The specified file is not an .osam file, please check your input" }, Messages(ToIfc(Path.Combine(dir, "model.json"))));
+            File.WriteAllText(Path.Combine(dir, "text.osam"), "not json");
+            File.WriteAllText(Path.Combine(dir, "nameless.osam"), "{ \"objects\": [] }");
+            Assert.Equal(new[] { "Error: The file is not a valid O-SAM simulation" }, Messages(ToIfc(Path.Combine(dir, "text.osam"))));
+            Assert.Equal(new[] { "Error: The file is not a valid O-SAM simulation" }, Messages(ToIfc(Path.Combine(dir, "nameless.osam"))));
+            File.WriteAllText(Path.Combine(dir, "empty.osam"), "{ \"name\": \"Empty\", \"objects\": [] }");
+            Assert.Equal(new[] { "Error: Editor info must be in format: name,last name,organization" }, Messages(ToIfc(Path.Combine(dir, "empty.osam"), "Ana Silva")));
+            Assert.Equal(new[] { "Error: Editor must be a single item, check your inputs." }, Messages(ToIfc(Path.Combine(dir, "empty.osam"), L("Ana,Silva,A", "Rui,Costa,B"))).Distinct());
+            Assert.Empty(Directory.GetFiles(dir, "*.ifc"));
         }
     }
 }

@@ -284,12 +284,12 @@ namespace Friends
                 var current = nodes[i];
                 var next = nodes[(i + 1) % nodes.Count];
 
-                double crossProduct = current[0] * next[1] - next[0] * current[1];
+                double crossProduct = (current[0] - nodes[0][0]) * (next[1] - nodes[0][1]) - (next[0] - nodes[0][0]) * (current[1] - nodes[0][1]);
                 area += crossProduct;
 
-                sumX += (current[0] + next[0]) * crossProduct;
-                sumY += (current[1] + next[1]) * crossProduct;
-                sumZ += (current[2] + next[2]) * crossProduct;
+                sumX += (nodes[0][0] + current[0] + next[0]) * crossProduct;
+                sumY += (nodes[0][1] + current[1] + next[1]) * crossProduct;
+                sumZ += (nodes[0][2] + current[2] + next[2]) * crossProduct;
             }
 
             area *= 0.5;

@@ -55,4 +55,4 @@ namespace Grasshopper.Kernel.Types
     }
 }
 
-namespace GH_IO.Types { }
+namespace GH_IO.Types { internal static class NamespacePlaceholder { } } // so that the files' `using` resolves

@@ -136,7 +136,7 @@ namespace Structure
 
 
         #region IfcStructuralAnalysisModel
-        private static IfcProject InitializeProject(IModel model, string projectName)
+        internal static IfcProject InitializeProject(IModel model, string projectName)
         {
             IEntityCollection entityCollection = model.Instances;
             var project = entityCollection.New<IfcProject>(p =>

@@ -991,21 +991,22 @@ namespace Friends
 
                 //FRAME LOADS
 
-                foreach (var frameLoad in ifcModel.Instances.OfType<IfcStructuralLinearAction>())
+                foreach (var frameLoad in ifcModel.Instances.OfType<IfcStructuralCurveAction>())
                 {
 
-                    //load
+                    //load: a linear force on the whole member (uniform) or a configuration of two of them at their locations
 
                     var structuralLoadConfiguration = frameLoad.AppliedLoad as IfcStructuralLoadConfiguration;
+                    var uniformLinearForce = frameLoad.AppliedLoad as IfcStructuralLoadLinearForce;
 
-                    if (structuralLoadConfiguration == null) continue;
+                    if (structuralLoadConfiguration == null && uniformLinearForce == null) continue;
 
 
-                    var linearForceStart = structuralLoadConfiguration.Values[0] as IfcStructuralLoadLinearForce;
-                    var linearForceEnd = structuralLoadConfiguration.Values[1] as IfcStructuralLoadLinearForce;
+                    var linearForceStart = uniformLinearForce ?? structuralLoadConfiguration.Values[0] as IfcStructuralLoadLinearForce;
+                    var linearForceEnd = uniformLinearForce ?? structuralLoadConfiguration.Values[1] as IfcStructuralLoadLinearForce;
 
-                    double startOnMember = (double)((structuralLoadConfiguration.Locations[0])[0]);
-                    double endOnMember = (double)((structuralLoadConfiguration.Locations[1])[0]);
+                    double startOnMember = uniformLinearForce != null ? 0.0 : (double)((structuralLoadConfiguration.Locations[0])[0]);
+                    double endOnMember = uniformLinearForce != null ? 0.0 : (double)((structuralLoadConfiguration.Locations[1])[0]);
 
 
                     //asignation of the load to the element
@@ -1036,6 +1037,8 @@ namespace Friends
 
 
                     if (frameLength < 1e-6) continue;
+
+                    if (uniformLinearForce != null) endOnMember = frameLength;
 
 
                     //fraction of the length
