@@ -5,7 +5,6 @@ namespace Xbim.IO.Xml.BsConf { internal static class NamespacePlaceholder { } }
 namespace Xbim.Ifc4x3.GeometryExtensions { internal static class NamespacePlaceholder { } }
 namespace Xbim.Ifc4x3.SharedBldgServiceElements { internal static class NamespacePlaceholder { } }
 namespace Xbim.Ifc4x3.SharedFacilitiesElements { internal static class NamespacePlaceholder { } }
-namespace Xbim.Ifc4x3.ExternalReferenceResource { internal static class NamespacePlaceholder { } }
 namespace Xbim.Ifc4.SharedBldgElements { internal static class NamespacePlaceholder { } }
 namespace Xbim.Ifc4.PresentationResource { internal static class NamespacePlaceholder { } }
 namespace Xbim.Ifc4.PresentationDefinitionResource { internal static class NamespacePlaceholder { } }
