@@ -16,6 +16,8 @@ using Xbim.Ifc4.Interfaces;
 using Xbim.Ifc4.StructuralAnalysisDomain;
 using Xbim.Ifc4.StructuralLoadResource;
 using Xbim.Ifc4.TopologyResource;
+using Xbim.Ifc4x3.ExternalReferenceResource;
+using Xbim.Ifc4x3.Kernel;
 using Xbim.IO;
 using Xunit;
 using static MatchFEM.Tests.Plugin;
@@ -200,6 +202,41 @@ namespace MatchFEM.Tests
             Assert.Equal(new[] { "Error: Editor info must be in format: name,last name,organization" }, Messages(ToIfc(Path.Combine(dir, "empty.osam"), "Ana Silva")));
             Assert.Equal(new[] { "Error: Editor must be a single item, check your inputs." }, Messages(ToIfc(Path.Combine(dir, "empty.osam"), L("Ana,Silva,A", "Rui,Costa,B"))).Distinct());
             Assert.Empty(Directory.GetFiles(dir, "*.ifc"));
+        }
+
+        [Fact]
+        public void IfcToUniclassAddsAReferencePerElementGroup()
+        {
+            var bim = Host.Value(Run("Building", ("ProjectName", "Riverside"), ("Building", "Control house"), ("Storeys", L("Ground,0.00")), ("FileName", "house"),
+                ("FilePath", dir), ("Editor", "Ada, Lovelace, MatchFEM")), "IfcBIM");
+            foreach (var (name, category) in new[] { ("C30/37", "concrete"), ("S355", "steel") })
+                bim = Host.Value(Run("Models.Material", ("IfcBIM", bim), ("Name", name), ("Description", category), ("Category", category),
+                    ("Properties Names", L("YoungModulus")), ("Properties Values", L(30000.0))), "IfcBIM");
+            var elements = new[] { ("Footings", "Pad", "C30/37", "PAD_FOOTING"), ("Columns", "C1", "C30/37", "COLUMN"), ("Columns", "C2", "S355", "COLUMN"),
+                ("Beams", "B1", "C30/37", "BEAM"), ("Beams", "B2", "S355", "BEAM"), ("Walls", "W1", "C30/37", "STANDARD"), ("Slabs", "S1", "C30/37", "FLOOR"), ("Slabs", "S2", "C30/37", "BASESLAB") };
+            foreach (var (component, name, material, type) in elements)
+            {
+                var box = Host.Values(Run("Breps", ("Breps", L(new Box(Plane.WorldXY, new Interval(0, 1), new Interval(0, 1), new Interval(0, 1)).ToBrep()))), "IfcFacetedBrep");
+                bim = Host.Value(Run(component, ("IfcBIM", bim), ("Names", L(name)), ("Material", material), (component == "Walls" ? "SpatialElement" : "SpatialElements", L("Ground")),
+                    (component == "Beams" ? "GeometricalReps" : "GeometricalRep", box), ("Type", type)), "IfcBIM");
+            }
+
+            var c = Run("IFCtoUniclass", ("IfcBIM", bim));
+            Assert.Empty(Messages(c));
+            Assert.Equal(((IfcBIM)bim).Path, ((IfcBIM)Host.Value(c, "IfcBIM")).Path);
+            Assert.StartsWith("Uniclass classification data reults:\r\n\r\nNumber of classifications: 8\r\nName of classifications: \r\nPr_20_85_13_32 Concrete foundation pads", Text(c, "Uniclass Data"));
+            using (var m = IfcStore.Open(((IfcBIM)bim).Path))
+            {
+                var uniclass = m.Instances.OfType<IfcClassification>().Single();
+                Assert.Equal(("Uniclass", "https://uniclass.thenbs.com/", "01 April 2024"), ((string)uniclass.Name, (string)uniclass.Source, (string)uniclass.Edition));
+                Assert.All(m.Instances.OfType<IfcClassificationReference>(), r => Assert.Same(uniclass, r.ReferencedSource));
+                Assert.Equal(new[] { "Pr_20_85_13_32 Concrete foundation pads: Pad", "Pr_20_85_08_15 Concrete beams: B1", "Pr_20_85_08_11 Carbon steel beams: B2",
+                    "Pr_20_85_16_15 Concrete columns: C1", "Pr_20_85_16_11 Carbon steel columns: C2", "Pr_20_93_85_14 Concrete solid wall and composite wall units: W1",
+                    "Pr_20_85_14_16 Concrete solid slabs: S1", "Pr_20_85_13_30 Concrete floating slab foundations: S2" },
+                    m.Instances.OfType<IfcRelAssociatesClassification>().Select(r => (IfcClassificationReference)r.RelatingClassification)
+                        .Select(r => $"{(string)r.Identification} {(string)r.Name}: " + string.Join(",", m.Instances.OfType<IfcRelAssociatesClassification>()
+                            .Where(a => a.RelatingClassification == r).SelectMany(a => a.RelatedObjects).Select(e => (string)((IfcRoot)e).Name))));
+            }
         }
     }
 }
