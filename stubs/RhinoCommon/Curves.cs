@@ -213,36 +213,9 @@ namespace Rhino.Geometry
         public override NurbsCurve ToNurbsCurve() => new NurbsCurve(1, new[] { a, b }, new[] { 1.0, 1.0 }, new[] { 0.0, 1 });
     }
 
-    public class PolylineCurve : Curve
-    {
-        internal List<Point3d> pts;
-        public PolylineCurve(IEnumerable<Point3d> points) { pts = points.ToList(); }
-        internal override Interval Dom => new Interval(0, Math.Max(0, pts.Count - 1));
-        int Seg(double t) => Math.Max(0, Math.Min(pts.Count - 2, (int)Math.Floor(t)));
-        public override Point3d PointAt(double t) { int i = Seg(t); return pts[i] + (pts[i + 1] - pts[i]) * (t - i); }
-        internal override Vector3d Der(double t) { int i = Seg(t); return pts[i + 1] - pts[i]; }
-        internal override double[] Breaks => Enumerable.Range(0, pts.Count).Select(i => (double)i).ToArray();
-        internal override Curve Dup() => new PolylineCurve(pts);
-        public override bool Transform(Transform xform) { pts = pts.Select(xform.Apply).ToList(); return true; }
-        public override bool Reverse() { pts.Reverse(); return true; }
-        public override NurbsCurve ToNurbsCurve() => new NurbsCurve(1, pts.ToArray(), pts.Select(_ => 1.0).ToArray(), Breaks);
-    }
-
     public struct Arc
     {
         public Arc(Plane plane, double radius, double angleRadians) : this() { Plane = plane; Radius = radius; Angle = angleRadians; }
-
-        /// <summary>Arc from startPoint through pointOnInterior to endPoint.</summary>
-        public Arc(Point3d startPoint, Point3d pointOnInterior, Point3d endPoint) : this()
-        {
-            if (!Num.Circle3(startPoint, pointOnInterior, endPoint, out var c, out var z, out var r)) throw new ArgumentException("The three points are collinear.");
-            var x = Num.Unit(startPoint - c);
-            Plane = new Plane(c, x, Vector3d.CrossProduct(z, x));
-            Radius = r;
-            var e = endPoint - c;
-            double ang = Math.Atan2(e * Plane.YAxis, e * Plane.XAxis);
-            Angle = ang <= 0 ? ang + 2 * Math.PI : ang;
-        }
 
         internal Plane Plane { get; set; }
         internal double Radius { get; set; }
