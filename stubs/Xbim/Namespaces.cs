@@ -5,9 +5,14 @@ namespace Xbim.IO.Xml.BsConf { internal static class NamespacePlaceholder { } }
 namespace Xbim.Ifc4x3.GeometryExtensions { internal static class NamespacePlaceholder { } }
 namespace Xbim.Ifc4x3.SharedBldgServiceElements { internal static class NamespacePlaceholder { } }
 namespace Xbim.Ifc4x3.SharedFacilitiesElements { internal static class NamespacePlaceholder { } }
-namespace Xbim.Ifc4x3.ExternalReferenceResource { internal static class NamespacePlaceholder { } }
 namespace Xbim.Ifc4.SharedBldgElements { internal static class NamespacePlaceholder { } }
 namespace Xbim.Ifc4.PresentationResource { internal static class NamespacePlaceholder { } }
 namespace Xbim.Ifc4.PresentationDefinitionResource { internal static class NamespacePlaceholder { } }
 namespace Xbim.Ifc4.PresentationAppearanceResource { internal static class NamespacePlaceholder { } }
 namespace Xbim.Ifc4.ExternalReferenceResource { internal static class NamespacePlaceholder { } }
+namespace Xbim.Ifc4.AnalysisResource { internal static class NamespacePlaceholder { } }
+namespace Xbim.Ifc4.AnalysisModelResource { internal static class NamespacePlaceholder { } }
+namespace Xbim.Ifc4.CostResource { internal static class NamespacePlaceholder { } }
+namespace Xbim.Ifc4.QuantityResource { internal static class NamespacePlaceholder { } }
+namespace Xbim.Ifc4.StructuralElementsDomain { internal static class NamespacePlaceholder { } }
+namespace Xbim.Ifc4.PresentationOrganizationResource { internal static class NamespacePlaceholder { } }
