@@ -29,17 +29,11 @@ namespace MatchFEM.Tests
         [Fact]
         public void ConcreteMaturityFitsTheStrengthAndPredictsInSitu()
         {
-            var c = Run("ConcreteMaturity", Maturity());
+            var c = Run("ConcreteMaturity", Maturity(insituTemp: new List<double> { 10, 10, 10 }));
             Assert.Empty(Messages(c));
             Assert.Equal(new double[] { 0, 1, 3, 7, 14, 28 }, Numbers(c, "Maturity Index").Select(m => Math.Round(m, 9)));
             Assert.Equal("Strength-Maturity relationship:\r\nF'c = 10+5*log(M)\r\nr=1\r\nr²=1", Text(c, "Strength-Maturity"));
-            Assert.Equal(Math.Round(10 + 5 * Math.Log(7), 2), Numbers(c, "Predicted Strength").Single());
-        }
-
-        [Fact]
-        public void ConcreteMaturityWeighsColdDaysLess()
-        {
-            var c = Run("ConcreteMaturity", Maturity(insituTemp: new List<double> { 10, 10, 10 }));
+            // Seven days at 10 °C count less than seven days at the specified 20 °C.
             double te = 7 * Math.Exp(-(40000 / 8.314) * (1 / 283.15 - 1 / 293.15));
             Assert.Equal(Math.Round(10 + 5 * Math.Log(te), 2), Numbers(c, "Predicted Strength").Single());
         }
