@@ -1,5 +1,4 @@
 using System.Linq;
-using Grasshopper.Kernel;
 using MatchFEM.Example;
 using Xunit;
 using static MatchFEM.Tests.Plugin;
@@ -34,7 +33,6 @@ namespace MatchFEM.Tests
             Host.Solve(c);
             Assert.Empty(Messages(c));
             Assert.Empty(Host.Values(c, "Port Messages"));
-            c.OnPingDocument().RemoveObject(c, false);
         }
     }
 }

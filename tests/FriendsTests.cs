@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Grasshopper.Kernel;
@@ -25,12 +24,8 @@ using static MatchFEM.Tests.Plugin;
 namespace MatchFEM.Tests
 {
     /// <summary>The Friends converters on a structural-analysis model made with the Structure components, in a temp folder.</summary>
-    public class FriendsTests : IDisposable
+    public class FriendsTests : TempFolder
     {
-        private readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "matchfem-friends-" + Guid.NewGuid().ToString("N"))).FullName;
-        public void Dispose() => Directory.Delete(dir, true);
-
-        private static List<T> L<T>(params T[] items) => items.ToList();
         private static object Add(object sa, string component, params (string, object)[] inputs) =>
             Host.Value(Run(component, inputs.Prepend(("IfcSA", sa)).ToArray()), "IfcSA");
 
@@ -129,7 +124,7 @@ namespace MatchFEM.Tests
         }
 
         [Fact]
-        public void ExportsCheckTheirFoldersModelsAndFiles()
+        public void ConvertersCheckTheirFoldersModelsFilesAndEditor()
         {
             var sa = Host.Value(Run("StructuralAnalysis", ("ProjectName", "Empty"), ("FileName", "empty"), ("FilePath", dir), ("Editor", "Ana,Silva,MatchFEM")), "IfcSA");
             Assert.Equal(new[] { "Error: The path does not exist" }, Messages(ToOsam(sa, Path.Combine(dir, "missing"))));
@@ -138,15 +133,22 @@ namespace MatchFEM.Tests
                 Messages(ToOsam(new IfcSA(Path.Combine(dir, "plain.ifc"), null), dir)));
             Assert.Equal(new[] { "Error: FilePath must be a single item, check your inputs." }, Messages(ToOsam(sa, L(dir, dir))).Distinct()); // once per solve of the two items
 
-            Func<object, GH_Component> abaqus = file => Run("OSAMtoAbaqus", ("O-SAMFilePath", file), ("FileName", "out"));
-            Assert.Equal(new[] { "Error: The file does not exist" }, Messages(abaqus(Path.Combine(dir, "missing.osam"))));
-            Assert.Equal(new[] { "Error: The specified file is not an .osam file, please check your input" }, Messages(abaqus(((IfcSA)sa).Path)));
             File.WriteAllText(Path.Combine(dir, "text.osam"), "not json");
             File.WriteAllText(Path.Combine(dir, "nameless.osam"), "{ \"objects\": [] }");
-            Assert.Equal(new[] { "Error: The file is not a valid O-SAM simulation" }, Messages(abaqus(Path.Combine(dir, "text.osam"))));
-            Assert.Equal(new[] { "Error: The file is not a valid O-SAM simulation" }, Messages(abaqus(Path.Combine(dir, "nameless.osam"))));
+            Func<object, GH_Component> abaqus = file => Run("OSAMtoAbaqus", ("O-SAMFilePath", file), ("FileName", "out"));
+            foreach (var read in new[] { abaqus, file => ToIfc(file) })
+            {
+                Assert.Equal(new[] { "Error: The file does not exist" }, Messages(read(Path.Combine(dir, "missing.osam"))));
+                Assert.Equal(new[] { "Error: The specified file is not an .osam file, please check your input" }, Messages(read(((IfcSA)sa).Path)));
+                foreach (var file in new[] { "text.osam", "nameless.osam" })
+                    Assert.Equal(new[] { "Error: The file is not a valid O-SAM simulation" }, Messages(read(Path.Combine(dir, file))));
+            }
             Assert.Equal(new[] { "Error: O-SAMFilePath must be a single item, check your inputs." }, Messages(abaqus(L("a.osam", "b.osam"))).Distinct());
+            File.WriteAllText(Path.Combine(dir, "empty.osam"), "{ \"name\": \"Empty\", \"objects\": [] }");
+            Assert.Equal(new[] { "Error: Editor info must be in format: name,last name,organization" }, Messages(ToIfc(Path.Combine(dir, "empty.osam"), "Ana Silva")));
+            Assert.Equal(new[] { "Error: Editor must be a single item, check your inputs." }, Messages(ToIfc(Path.Combine(dir, "empty.osam"), L("Ana,Silva,A", "Rui,Costa,B"))).Distinct());
             Assert.Empty(Directory.GetFiles(dir, "*.inp"));
+            Assert.False(File.Exists(Path.Combine(dir, "imported.ifc")));
         }
 
         [Fact]
@@ -189,43 +191,19 @@ namespace MatchFEM.Tests
         }
 
         [Fact]
-        public void OsamToIfcSAChecksItsFileAndEditor()
-        {
-            Assert.Equal(new[] { "Error: The file does not exist" }, Messages(ToIfc(Path.Combine(dir, "missing.osam"))));
-            File.WriteAllText(Path.Combine(dir, "model.json"), "{}");
-            Assert.Equal(new[] { "Error: The specified file is not an .osam file, please check your input" }, Messages(ToIfc(Path.Combine(dir, "model.json"))));
-            File.WriteAllText(Path.Combine(dir, "text.osam"), "not json");
-            File.WriteAllText(Path.Combine(dir, "nameless.osam"), "{ \"objects\": [] }");
-            Assert.Equal(new[] { "Error: The file is not a valid O-SAM simulation" }, Messages(ToIfc(Path.Combine(dir, "text.osam"))));
-            Assert.Equal(new[] { "Error: The file is not a valid O-SAM simulation" }, Messages(ToIfc(Path.Combine(dir, "nameless.osam"))));
-            File.WriteAllText(Path.Combine(dir, "empty.osam"), "{ \"name\": \"Empty\", \"objects\": [] }");
-            Assert.Equal(new[] { "Error: Editor info must be in format: name,last name,organization" }, Messages(ToIfc(Path.Combine(dir, "empty.osam"), "Ana Silva")));
-            Assert.Equal(new[] { "Error: Editor must be a single item, check your inputs." }, Messages(ToIfc(Path.Combine(dir, "empty.osam"), L("Ana,Silva,A", "Rui,Costa,B"))).Distinct());
-            Assert.Empty(Directory.GetFiles(dir, "*.ifc"));
-        }
-
-        [Fact]
         public void IfcToUniclassAddsAReferencePerElementGroup()
         {
-            var bim = Host.Value(Run("Building", ("ProjectName", "Riverside"), ("Building", "Control house"), ("Storeys", L("Ground,0.00")), ("FileName", "house"),
-                ("FilePath", dir), ("Editor", "Ada, Lovelace, MatchFEM")), "IfcBIM");
-            foreach (var (name, category) in new[] { ("C30/37", "concrete"), ("S355", "steel") })
-                bim = Host.Value(Run("Models.Material", ("IfcBIM", bim), ("Name", name), ("Description", category), ("Category", category),
-                    ("Properties Names", L("YoungModulus")), ("Properties Values", L(30000.0))), "IfcBIM");
-            var elements = new[] { ("Footings", "Pad", "C30/37", "PAD_FOOTING"), ("Columns", "C1", "C30/37", "COLUMN"), ("Columns", "C2", "S355", "COLUMN"),
-                ("Beams", "B1", "C30/37", "BEAM"), ("Beams", "B2", "S355", "BEAM"), ("Walls", "W1", "C30/37", "STANDARD"), ("Slabs", "S1", "C30/37", "FLOOR"), ("Slabs", "S2", "C30/37", "BASESLAB") };
-            foreach (var (component, name, material, type) in elements)
-            {
-                var box = Host.Values(Run("Breps", ("Breps", L(new Box(Plane.WorldXY, new Interval(0, 1), new Interval(0, 1), new Interval(0, 1)).ToBrep()))), "IfcFacetedBrep");
-                bim = Host.Value(Run(component, ("IfcBIM", bim), ("Names", L(name)), ("Material", material), (component == "Walls" ? "SpatialElement" : "SpatialElements", L("Ground")),
-                    (component == "Beams" ? "GeometricalReps" : "GeometricalRep", box), ("Type", type)), "IfcBIM");
-            }
+            var bim = House(dir, "C30/37", "S355");
+            foreach (var (component, name, material, type) in new[] { ("Footings", "Pad", "C30/37", "PAD_FOOTING"), ("Columns", "C1", "C30/37", "COLUMN"),
+                ("Columns", "C2", "S355", "COLUMN"), ("Beams", "B1", "C30/37", "BEAM"), ("Beams", "B2", "S355", "BEAM"), ("Walls", "W1", "C30/37", "STANDARD"),
+                ("Slabs", "S1", "C30/37", "FLOOR"), ("Slabs", "S2", "C30/37", "BASESLAB") })
+                bim = AddElements(component, bim, "Ground", type, material, (name, "{ box: [[0,0,0],[1,1,1]] }"));
 
             var c = Run("IFCtoUniclass", ("IfcBIM", bim));
             Assert.Empty(Messages(c));
-            Assert.Equal(((IfcBIM)bim).Path, ((IfcBIM)Host.Value(c, "IfcBIM")).Path);
+            Assert.Equal(bim.Path, Model(c).Path);
             Assert.StartsWith("Uniclass classification data reults:\r\n\r\nNumber of classifications: 8\r\nName of classifications: \r\nPr_20_85_13_32 Concrete foundation pads", Text(c, "Uniclass Data"));
-            using (var m = IfcStore.Open(((IfcBIM)bim).Path))
+            using (var m = IfcStore.Open(bim.Path))
             {
                 var uniclass = m.Instances.OfType<IfcClassification>().Single();
                 Assert.Equal(("Uniclass", "https://uniclass.thenbs.com/", "01 April 2024"), ((string)uniclass.Name, (string)uniclass.Source, (string)uniclass.Edition));

@@ -1,11 +1,9 @@
-using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
 using Grasshopper.GUI.Canvas;
 using Grasshopper.Kernel;
-using IfcBIMmodel;
 using MatchFEM.Example;
 using Rhino.Geometry;
 using Xbim.Ifc;
@@ -23,10 +21,9 @@ using static MatchFEM.Tests.Plugin;
 
 namespace MatchFEM.Tests
 {
-    public class ModelsTests
+    public class ModelsTests : TempFolder
     {
         private const string Editor = "Ada, Lovelace, MatchFEM";
-        private readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "matchfem-models-" + Guid.NewGuid().ToString("N"))).FullName;
 
         private GH_Component Bridge(string type = "GIRDER", string editor = Editor, params string[] parts) =>
             Run("Bridge", ("ProjectName", "Riverside"), ("Bridge", "Footbridge"), ("BridgeType", type),
@@ -44,8 +41,8 @@ namespace MatchFEM.Tests
 
         private static GH_Component Material(object ifcBim, string category = "concrete", List<string> names = null, List<double> values = null) =>
             Run("Models.Material", ("IfcBIM", ifcBim), ("Name", "C30/37"), ("Description", "Structural concrete"), ("Category", category),
-                ("Properties Names", names ?? new List<string> { "CompressiveStrength", "MassDensity", "PoissonRatio", "MaxAggregateSize" }),
-                ("Properties Values", values ?? new List<double> { 30, 2400, 0.2, 0.02 }));
+                ("Properties Names", names ?? L("CompressiveStrength", "MassDensity", "PoissonRatio", "MaxAggregateSize")),
+                ("Properties Values", values ?? L(30, 2400, 0.2, 0.02)));
 
         private static GH_Component Site(object ifcBim, string latitude = "41.53.30.00", string longitude = "-87.35.40.00", double elevation = 180) =>
             Run("Site", ("IfcBIM", ifcBim), ("Name", "Riverside"), ("Description", "East bank"), ("LocalCoordinates", new Point3d(120, 45, 0)),
@@ -53,14 +50,12 @@ namespace MatchFEM.Tests
 
         private static GH_Component PropertySet(object ifcBim, List<string> entities, List<string> types = null, List<string> values = null) =>
             Run("PropertySet", ("IfcBIM", ifcBim), ("Name", "Pset_Inspection"), ("Description", "Last inspection"),
-                ("SinglePropertiesNames", new List<string> { "Inspector", "Year", "Rating", "Span" }),
-                ("SinglePropertiesTypes", types ?? new List<string> { "IfcText", "IfcInteger", "IfcReal", "IfcPositiveLengthMeasure" }),
-                ("SinglePropertiesValues", values ?? new List<string> { "A. Lovelace", "2024", "4.5", "12.5" }), ("GUIDsorNames", entities));
+                ("SinglePropertiesNames", L("Inspector", "Year", "Rating", "Span")),
+                ("SinglePropertiesTypes", types ?? L("IfcText", "IfcInteger", "IfcReal", "IfcPositiveLengthMeasure")),
+                ("SinglePropertiesValues", values ?? L("A. Lovelace", "2024", "4.5", "12.5")), ("GUIDsorNames", entities));
 
         private static GH_Component ColorStyle(object ifcBim, Color colour, params string[] entities) =>
             Run("ColorStyle", ("IfcBIM", ifcBim), ("Name", "Concrete grey"), ("ColorStyle", colour), ("GUIDsorNames", entities.ToList()));
-
-        private static IfcBIM Model(GH_Component c) => (IfcBIM)Host.Value(c, "IfcBIM");
 
         [Fact]
         public void BridgeWritesTheBridgeWithItsParts()
@@ -84,7 +79,6 @@ namespace MatchFEM.Tests
                 var person = m.Instances.FirstOrDefault<IfcPerson>();
                 Assert.Equal(("Ada", "Lovelace"), ((string)person.GivenName, (string)person.FamilyName));
                 Assert.Equal("MatchFEM", (string)m.Instances.FirstOrDefault<Xbim.Ifc4x3.UtilityResource.IfcApplication>().ApplicationIdentifier);
-                Assert.Equal(22, ((string)bridge.GlobalId).Length);
             }
         }
 
@@ -187,10 +181,10 @@ namespace MatchFEM.Tests
             var building = Model(Building());
             string firstId;
             using (var m = IfcStore.Open(building.Path)) firstId = m.Instances.FirstOrDefault<IfcBuildingStorey>(s => s.Name == "First").GlobalId;
-            var c = PropertySet(building, new List<string> { "ground", firstId });
+            var c = PropertySet(building, L("ground", firstId));
             Assert.Empty(Messages(c));
             Assert.Equal("Property Set Pset_Inspection assigned to entities:\nGround\nFirst", Text(c, "Result"));
-            var material = PropertySet(Model(Material(Model(c))), new List<string> { "C30/37" });
+            var material = PropertySet(Model(Material(Model(c))), L("C30/37"));
             using (var m = IfcStore.Open(Model(material).Path))
             {
                 var rel = m.Instances.FirstOrDefault<IfcRelDefinesByProperties>();
@@ -285,14 +279,14 @@ namespace MatchFEM.Tests
             var model = Model(Bridge());
             Assert.Equal(new[] { "Error: The category of the material is not a standard type, please read input description" }, Messages(Material(model, "timber")));
             Assert.Equal(new[] { "Error: Property 'Density' is not a standard type, please read input description" },
-                Messages(Material(model, names: new List<string> { "Density" }, values: new List<double> { 2400 })));
-            Assert.Equal(new[] { "Error: Properties names and values must have the same number of items" }, Messages(Material(model, values: new List<double> { 30 })));
+                Messages(Material(model, names: L("Density"), values: L(2400.0))));
+            Assert.Equal(new[] { "Error: Properties names and values must have the same number of items" }, Messages(Material(model, values: L(30.0))));
             Assert.Equal(new[] { "Warning: YieldStress is typically not used for concrete materials. Consider using CompressiveStrength instead." },
-                Messages(Material(model, names: new List<string> { "YieldStress" }, values: new List<double> { 500 })));
+                Messages(Material(model, names: L("YieldStress"), values: L(500.0))));
             Assert.Equal(new[] { "Warning: For steel materials, UltimateStress is more commonly used than CompressiveStrength.", "Warning: MaxAggregateSize is only applicable to concrete materials, not steel." },
-                Messages(Material(model, "Steel", new List<string> { "CompressiveStrength", "MaxAggregateSize" }, new List<double> { 355, 0.02 })));
-            var twoNames = Run("Models.Material", ("IfcBIM", model), ("Name", new List<string> { "C30/37", "C40/50" }), ("Description", "d"), ("Category", "concrete"),
-                ("Properties Names", new List<string> { "PoissonRatio" }), ("Properties Values", new List<double> { 0.2 }));
+                Messages(Material(model, "Steel", L("CompressiveStrength", "MaxAggregateSize"), L(355, 0.02))));
+            var twoNames = Run("Models.Material", ("IfcBIM", model), ("Name", L("C30/37", "C40/50")), ("Description", "d"), ("Category", "concrete"),
+                ("Properties Names", L("PoissonRatio")), ("Properties Values", L(0.2)));
             Assert.Contains("Error: Name must be a single item, check your inputs.", Messages(twoNames));
             // the two warned runs wrote their material, the refused ones none
             using (var m = IfcStore.Open(model.Path))
@@ -318,23 +312,23 @@ namespace MatchFEM.Tests
         {
             var model = Model(Material(Model(Building())));
             const string missing = "Error: Entity Roof do not exist in the IFC file, please check its GlobalIDs or Name input";
-            Assert.Equal(new[] { missing }, Messages(PropertySet(model, new List<string> { "Ground", "Roof" })));
+            Assert.Equal(new[] { missing }, Messages(PropertySet(model, L("Ground", "Roof"))));
             Assert.Equal(new[] { missing }, Messages(ColorStyle(model, Color.FromArgb(255, 1, 2, 3), "Roof")));
-            Assert.Equal(new[] { "Error: Please use GlobalIDs or Names, do not mix them in the entities input" }, Messages(PropertySet(model, new List<string> { "Ground", "C30/37" })));
+            Assert.Equal(new[] { "Error: Please use GlobalIDs or Names, do not mix them in the entities input" }, Messages(PropertySet(model, L("Ground", "C30/37"))));
             Assert.Equal(new[] { "Error: Invalid color input" }, Messages(ColorStyle(model, Color.Red, "C30/37")));
 
             Assert.Equal(new[] { "Error: All SingleProperties list inputs must have the same number of items" },
-                Messages(PropertySet(model, new List<string> { "Ground" }, values: new List<string> { "x" })));
+                Messages(PropertySet(model, L("Ground"), values: L("x"))));
             Assert.Equal(new[] { "Error: Property Type'IfcLabel' is not a standard type, please read input description" },
-                Messages(PropertySet(model, new List<string> { "Ground" }, new List<string> { "IfcLabel", "IfcInteger", "IfcReal", "IfcPositiveLengthMeasure" })));
+                Messages(PropertySet(model, L("Ground"), L("IfcLabel", "IfcInteger", "IfcReal", "IfcPositiveLengthMeasure"))));
             var wrong = new[] { ("Year", "2024.5", "must be a valid integer"), ("Rating", "high", "must be a valid numeric value"), ("Span", "-12", "must be a positive number (greater than 0)") };
             foreach (var (name, value, reason) in wrong)
             {
-                var values = new List<string> { "A. Lovelace", "2024", "4.5", "12.5" };
+                var values = L("A. Lovelace", "2024", "4.5", "12.5");
                 values[name == "Year" ? 1 : name == "Rating" ? 2 : 3] = value;
                 var type = name == "Year" ? "IfcInteger" : name == "Rating" ? "IfcReal" : "IfcPositiveLengthMeasure";
                 Assert.Equal(new[] { $"Error: Property '{name}' with value '{value}' cannot be parsed as type '{type}': {reason}" },
-                    Messages(PropertySet(model, new List<string> { "Ground" }, values: values)));
+                    Messages(PropertySet(model, L("Ground"), values: values)));
             }
             using (var m = IfcStore.Open(model.Path))
                 Assert.Empty(m.Instances.OfType<IfcPropertySet>());

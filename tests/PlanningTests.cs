@@ -7,7 +7,6 @@ using Grasshopper.Kernel.Data;
 using Grasshopper.Kernel.Types;
 using IfcBIMmodel;
 using MatchFEM.Example;
-using Newtonsoft.Json.Linq;
 using Xbim.Ifc;
 using Xbim.Ifc4x3.DateTimeResource;
 using Xbim.Ifc4x3.Kernel;
@@ -18,33 +17,14 @@ using static MatchFEM.Tests.Plugin;
 
 namespace MatchFEM.Tests
 {
-    public class PlanningTests
+    public class PlanningTests : TempFolder
     {
-        private readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "matchfem-planning-" + Guid.NewGuid().ToString("N"))).FullName;
-
-        private IfcBIM Building() => Model(Run("Building", ("ProjectName", "Riverside"), ("Building", "Control house"),
-            ("Storeys", new List<string> { "Ground,0.00", "First,3.50" }), ("FileName", "house"), ("FilePath", dir), ("Editor", "Ada, Lovelace, MatchFEM")));
-
         /// <summary>The building with the materials C30/37 and S355, the columns C1 and C2 on Ground, the slab Floor and the beam Ring (USERDEFINED) on First.</summary>
         private IfcBIM Built()
         {
-            IfcBIM model = Building();
-            foreach (var (name, category) in new[] { ("C30/37", "concrete"), ("S355", "steel") })
-                model = Model(Run("Models.Material", ("IfcBIM", model), ("Name", name), ("Description", "Structural " + category), ("Category", category),
-                    ("Properties Names", new List<string> { "MassDensity" }), ("Properties Values", new List<double> { 2400 })));
-            model = Element("Columns", model, "Ground", "COLUMN", "C30/37", ("C1", "{ box: [[0,0,0],[0.3,0.3,3.5]] }"), ("C2", "{ box: [[5.7,0,0],[6,0.3,3.5]] }"));
-            model = Element("Slabs", model, "First", "FLOOR", "C30/37", ("Floor", "{ box: [[0,0,3.5],[6,4,3.7]] }"));
-            return Element("Beams", model, "First", "USERDEFINED:RING", "S355", ("Ring", "{ box: [[0,0,3.7],[6,0.3,4.2]] }"));
-        }
-
-        private static IfcBIM Element(string component, IfcBIM model, string spatial, string type, string material, params (string name, string box)[] elements)
-        {
-            var boxes = elements.Select(e => { JProperty kind = JObject.Parse(e.box).Properties().Single(); return Example.Geometry.Make(kind.Name, kind.Value); }).ToList();
-            var c = Run(component, ("IfcBIM", model), ("Names", elements.Select(e => e.name).ToList()), ("Material", material),
-                ("SpatialElements", elements.Select(e => spatial).ToList()), (component == "Beams" ? "GeometricalReps" : "GeometricalRep", Host.Values(Run("Breps", ("Breps", boxes)), "IfcFacetedBrep")),
-                ("Type", type));
-            Assert.Empty(Messages(c));
-            return Model(c);
+            IfcBIM model = AddElements("Columns", House(dir, "C30/37", "S355"), "Ground", "COLUMN", "C30/37", ("C1", "{ box: [[0,0,0],[0.3,0.3,3.5]] }"), ("C2", "{ box: [[5.7,0,0],[6,0.3,3.5]] }"));
+            model = AddElements("Slabs", model, "First", "FLOOR", "C30/37", ("Floor", "{ box: [[0,0,3.5],[6,4,3.7]] }"));
+            return AddElements("Beams", model, "First", "USERDEFINED:RING", "S355", ("Ring", "{ box: [[0,0,3.7],[6,0.3,4.2]] }"));
         }
 
         private static GH_Component Plan(IfcBIM model, string duration = "P6M", string start = "2025-01-06T08:00:00", string name = "Construction") =>
@@ -58,10 +38,6 @@ namespace MatchFEM.Tests
         private static GH_Component Schedule(IfcBIM model, string plan = "Construction", string calendar = "Site hours", string duration = "P3M") =>
             Run("WorkSchedule", ("IfcBIM", model), ("WorkPlan", plan), ("WorkCalendar", calendar), ("Name", "Structure"), ("Description", "Frame works"),
                 ("Purpose", "Raise the frame"), ("Duration", duration), ("Start", "2025-01-06T08:00:00"), ("Finish", "2025-04-04T18:00:00"));
-
-        private static IfcBIM Model(GH_Component c) => (IfcBIM)Host.Value(c, "IfcBIM");
-
-        private static List<string> L(params string[] items) => items.ToList();
 
         private static GH_Structure<GH_String> Tree(params IEnumerable<string>[] branches)
         {
@@ -83,7 +59,7 @@ namespace MatchFEM.Tests
         [Fact]
         public void WorkPlanIsDeclaredInTheProject()
         {
-            var c = Plan(Building());
+            var c = Plan(House(dir));
             Assert.Empty(Messages(c));
             Assert.Equal("Construction", Text(c, "Work Plan"));
             using (var m = IfcStore.Open(Model(c).Path))
@@ -101,7 +77,7 @@ namespace MatchFEM.Tests
         [Fact]
         public void WorkCalendarWithItsWorkTimeIsDeclaredBesideThePlan()
         {
-            var c = Calendar(Model(Plan(Building())));
+            var c = Calendar(Model(Plan(House(dir))));
             Assert.Empty(Messages(c));
             Assert.Equal("Site hours", Text(c, "Work Calendar"));
             using (var m = IfcStore.Open(Model(c).Path))
@@ -118,7 +94,7 @@ namespace MatchFEM.Tests
         [Fact]
         public void WorkScheduleIsAggregatedInThePlan()
         {
-            var c = Schedule(Model(Calendar(Model(Plan(Building())))));
+            var c = Schedule(Model(Calendar(Model(Plan(House(dir))))));
             Assert.Empty(Messages(c));
             Assert.Equal("Structure", Text(c, "Work Schedule"));
             using (var m = IfcStore.Open(Model(c).Path))
@@ -200,7 +176,7 @@ namespace MatchFEM.Tests
         [Fact]
         public void PlanningJobsRefuseBadDurationsAndDates()
         {
-            var model = Building();
+            var model = House(dir);
             Assert.Equal(new[] { "Error: Duration '6 months' is not in the ISO 8601 format PnYnMnDTnHnMnS" }, Messages(Plan(model, "6 months")));
             Assert.Equal(new[] { "Error: Duration cannot be empty" }, Messages(Plan(model, " ")));
             Assert.Equal(new[] { "Error: Start time '06/01/2025' is not in the ISO 8601 format yyyy-MM-ddTHH:mm:ss" }, Messages(Plan(model, start: "06/01/2025")));
@@ -217,7 +193,7 @@ namespace MatchFEM.Tests
         [Fact]
         public void PlanningJobsNeedAnExistingPlanCalendarAndSchedule()
         {
-            var model = Model(Calendar(Model(Plan(Building()))));
+            var model = Model(Calendar(Model(Plan(House(dir)))));
             Assert.Equal(new[] { "Error: WorkPlan 'Demolition' does not exist in the IFC file" }, Messages(Calendar(model, "Demolition")));
             Assert.Equal(new[] { "Error: WorkPlan 'Demolition' does not exist in the IFC file" }, Messages(Schedule(model, "Demolition")));
             Assert.Equal(new[] { "Error: WorkCalendar 'Night shift' does not exist in the IFC file" }, Messages(Schedule(model, calendar: "Night shift")));
@@ -230,7 +206,7 @@ namespace MatchFEM.Tests
         [Fact]
         public void TasksCheckTheirListsAndStatuses()
         {
-            var model = Building();
+            var model = House(dir);
             Assert.Equal(new[] { "Error: All required inputs must have the same number of items" }, Messages(Tasks(model, Tree(L("a", "b", "c")))));
             Assert.Equal(new[] { "Error: All required inputs must have the same number of items" }, Messages(Tasks(model, Tree(L("a"), L("b")), ("Status", L("STARTED")))));
             Assert.Equal(new[] { "Error: Optional inputs must either be empty or have the same number of items as required inputs" },
@@ -242,7 +218,7 @@ namespace MatchFEM.Tests
         [Fact]
         public void BillOfQuantitiesNeedsAnExistingFolderAndQuantities()
         {
-            var model = Building();
+            var model = House(dir);
             string missing = Path.Combine(dir, "missing");
             Assert.Equal(new[] { $"Error: The directory path does not exist: {missing}\\" }, Messages(Run("BillOfQuantities", ("IfcBIM", model), ("FilePath", missing))));
             var c = Run("BillOfQuantities", ("IfcBIM", model), ("FilePath", dir));

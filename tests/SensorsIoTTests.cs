@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Grasshopper.Kernel;
@@ -73,7 +72,7 @@ namespace MatchFEM.Tests
         [Fact]
         public void CreatedVariablesAreSeenByQueryVariables()
         {
-            var c = Run("CreateVariables", ("Thing ID", Slab), ("Variable Names", new List<string> { "core_temperature", "surface_temperature" }),
+            var c = Run("CreateVariables", ("Thing ID", Slab), ("Variable Names", L("core_temperature", "surface_temperature")),
                 ("Credentials", Credentials()), ("Do Request", true));
             Assert.Equal("Variable creation completed: 2/2 FLOAT READ_ONLY variables created successfully", Text(c, "Request Result"));
             Assert.All(Host.Values(c, "Creation Status"), s => Assert.StartsWith("✓ Success", (string)s));
@@ -82,18 +81,18 @@ namespace MatchFEM.Tests
             Assert.Contains("core_temperature", Host.Values(q, "Variables Names"));
             Assert.Contains(Host.Values(c, "Variable IDs")[1], Host.Values(q, "Variables IDs"));
 
-            var again = Run("CreateVariables", ("Thing ID", Slab), ("Variable Names", new List<string> { "core_temperature" }), ("Credentials", Credentials()), ("Do Request", true));
+            var again = Run("CreateVariables", ("Thing ID", Slab), ("Variable Names", L("core_temperature")), ("Credentials", Credentials()), ("Do Request", true));
             Assert.StartsWith("✗ Failed", (string)Host.Value(again, "Creation Status"));
         }
 
         [Fact]
         public void CreateVariablesChecksTheNames()
         {
-            var c = Run("CreateVariables", ("Thing ID", Slab), ("Variable Names", new List<string> { "ok_name", "2bad-name" }), ("Credentials", Credentials()), ("Do Request", true));
+            var c = Run("CreateVariables", ("Thing ID", Slab), ("Variable Names", L("ok_name", "2bad-name")), ("Credentials", Credentials()), ("Do Request", true));
             Assert.Equal(new[] { "Error: Variable name '2bad-name' contains invalid characters. Use only letters, numbers, and underscores, starting with a letter or underscore." }, Messages(c));
             Assert.Empty(Host.Values(c, "Variable IDs"));
             Assert.Contains("Error: Variable name at index 0 cannot be empty",
-                Messages(Run("CreateVariables", ("Thing ID", Slab), ("Variable Names", new List<string> { "" }), ("Credentials", Credentials()), ("Do Request", true))));
+                Messages(Run("CreateVariables", ("Thing ID", Slab), ("Variable Names", L("")), ("Credentials", Credentials()), ("Do Request", true))));
         }
 
         private static GH_Component FromIoT(string start, string end, params string[] variables) =>
@@ -126,11 +125,11 @@ namespace MatchFEM.Tests
         [Fact]
         public void GuidConverterDecodesIfcGlobalIds()
         {
-            var c = Run("GUIDconverter", ("IFC-GUIDs", new List<string> { "0000000000000000000000", "0100000000000000000000", "0000000000000000000001", "3$$$$$$$$$$$$$$$$$$$$$" }));
+            var c = Run("GUIDconverter", ("IFC-GUIDs", L("0000000000000000000000", "0100000000000000000000", "0000000000000000000001", "3$$$$$$$$$$$$$$$$$$$$$")));
             Assert.Equal(new object[] { "00000000-0000-0000-0000-000000000000", "01000000-0000-0000-0000-000000000000", "00000000-0000-0000-0000-000000000001", "ffffffff-ffff-ffff-ffff-ffffffffffff" },
                 Host.Values(c, "Standard GUIDs"));
 
-            var bad = Run("GUIDconverter", ("IFC-GUIDs", new List<string> { "0000000000000000000000", "4$$$$$$$$$$$$$$$$$$$$$" }));
+            var bad = Run("GUIDconverter", ("IFC-GUIDs", L("0000000000000000000000", "4$$$$$$$$$$$$$$$$$$$$$")));
             Assert.StartsWith("Error: Error for GUID 1: ", Messages(bad).Single());
             Assert.Empty(Host.Values(bad, "Standard GUIDs"));
         }

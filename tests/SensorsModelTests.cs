@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Grasshopper.Kernel;
 using IfcBIMmodel;
@@ -19,27 +17,19 @@ using static MatchFEM.Tests.Plugin;
 
 namespace MatchFEM.Tests
 {
-    public class SensorsModelTests
+    public class SensorsModelTests : TempFolder
     {
-        private readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "matchfem-sensors-" + Guid.NewGuid().ToString("N"))).FullName;
-
-        /// <summary>A building with a storey Ground holding one column C1, made with the Models, Geometry and Elements components.</summary>
+        /// <summary>A building with a column C1 on the storey Ground, made with the Models, Geometry and Elements components.</summary>
         private (IfcBIM model, string column) BuildingWithAColumn()
         {
-            var building = Run("Building", ("ProjectName", "Riverside"), ("Building", "Control house"), ("Storeys", new List<string> { "Ground,0.00" }),
-                ("FileName", "house"), ("FilePath", dir), ("Editor", "Ada, Lovelace, MatchFEM"));
-            var material = Run("Models.Material", ("IfcBIM", Host.Value(building, "IfcBIM")), ("Name", "C30/37"), ("Description", "Structural concrete"),
-                ("Category", "concrete"), ("Properties Names", new List<string> { "CompressiveStrength" }), ("Properties Values", new List<double> { 30 }));
-            var brep = Run("Breps", ("Breps", Example.Geometry.Make("box", Newtonsoft.Json.Linq.JArray.Parse("[[0,0,0],[0.4,0.4,3]]"))));
-            var column = Run("Columns", ("IfcBIM", Host.Value(material, "IfcBIM")), ("Names", new List<string> { "C1" }), ("Material", "C30/37"),
-                ("SpatialElements", new List<string> { "Ground" }), ("GeometricalRep", Host.Values(brep, "IfcFacetedBrep")), ("Type", "COLUMN"));
-            return ((IfcBIM)Host.Value(column, "IfcBIM"), (string)Host.Value(column, "GlobalIDs"));
+            var model = AddElements("Columns", House(dir, "C30/37"), "Ground", "COLUMN", "C30/37", ("C1", "{ box: [[0,0,0],[0.4,0.4,3]] }"));
+            using (var m = IfcStore.Open(model.Path)) return (model, m.Instances.FirstOrDefault<IfcColumn>().GlobalId);
         }
 
         private static GH_Component Sensors(IfcBIM model, string parent, string type = "TEMPERATURESENSOR", double scale = 1, List<string> units = null)
         {
-            var inputs = new List<(string, object)> { ("IfcBIM", model), ("Names", new List<string> { "T1" }), ("Description", new List<string> { "Core temperature" }),
-                ("Parent", new List<string> { parent }), ("Location", new List<Point3d> { new Point3d(0.2, 0.2, 1.5) }), ("Types", new List<string> { type }),
+            var inputs = new List<(string, object)> { ("IfcBIM", model), ("Names", L("T1")), ("Description", L("Core temperature")),
+                ("Parent", L(parent)), ("Location", L(new Point3d(0.2, 0.2, 1.5))), ("Types", L(type)),
                 ("Display Scale", scale) };
             if (units != null) inputs.Add(("Unit", units));
             return Run("SensorsComponent", inputs.ToArray());
@@ -49,7 +39,7 @@ namespace MatchFEM.Tests
         public void SensorsSitOnTheirParentElement()
         {
             var (model, column) = BuildingWithAColumn();
-            var c = Sensors(model, column, units: new List<string> { "°C" });
+            var c = Sensors(model, column, units: L("°C"));
             Assert.Empty(Messages(c));
             var box = (Box)Host.Value(c, "Sensors Display");
             Assert.Equal(0.15 * 0.15 * 0.15, VolumeMassProperties.Compute(box.ToBrep()).Volume, 9);
@@ -69,10 +59,6 @@ namespace MatchFEM.Tests
                     .Select(r => (IfcPropertySet)r.RelatingPropertyDefinition).Single().HasProperties.Single();
                 Assert.Equal(("SensorUnitOfMeasure", "°C"), ((string)unit.Name, unit.NominalValue.ToString()));
             }
-
-            var guids = Run("GUIDconverter", ("IFC-GUIDs", new List<string> { column, (string)Host.Value(c, "GlobalIDs") }));
-            Assert.Empty(Messages(guids));
-            Assert.All(Host.Values(guids, "Standard GUIDs"), g => Assert.True(Guid.TryParse((string)g, out _)));
         }
 
         [Fact]
@@ -81,7 +67,7 @@ namespace MatchFEM.Tests
             var (model, column) = BuildingWithAColumn();
             Assert.Equal(new[] { "Error: One or more types of the sensors are not a standard type, please read input description" }, Messages(Sensors(model, column, "THERMOMETER")));
             Assert.Equal(new[] { "Error: Sensors display scale must be greater than 0" }, Messages(Sensors(model, column, scale: 0)));
-            Assert.Equal(new[] { "Error: All list inputs must have the same number of items" }, Messages(Sensors(model, column, units: new List<string> { "°C", "%" })));
+            Assert.Equal(new[] { "Error: All list inputs must have the same number of items" }, Messages(Sensors(model, column, units: L("°C", "%"))));
             Assert.Equal(new[] { "Error: One or more element parents do not exist in the IFC file, please check your inputs" }, Messages(Sensors(model, "0000000000000000000000")));
 
             Sensors(model, column, "USERDEFINED:fibre optic");

@@ -25,12 +25,8 @@ using static MatchFEM.Tests.Plugin;
 namespace MatchFEM.Tests
 {
     /// <summary>The Structure chain, run as a user wires it: each test writes its own IFC4 analysis model in a temp folder.</summary>
-    public class StructureTests : IDisposable
+    public class StructureTests : TempFolder
     {
-        private readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "matchfem-structure-" + Guid.NewGuid().ToString("N"))).FullName;
-        public void Dispose() => Directory.Delete(dir, true);
-
-        private static List<T> L<T>(params T[] items) => items.ToList();
         private static object Sa(GH_Component c) => Host.Value(c, "IfcSA");
         private static IfcStore Open(object sa) => IfcStore.Open(((IfcSA)sa).Path);
         private static IfcStructuralPointConnection Node(IfcStore m, string id) => m.Instances.FirstOrDefault<IfcStructuralPointConnection>(n => n.Name == id);
@@ -367,25 +363,22 @@ namespace MatchFEM.Tests
         }
 
         [Fact]
-        public void SupportsAndLoadsNeedKnownNodesAndShells()
+        public void SupportsAndLoadsNeedKnownNodesShellsTypesDirectionsAndAScale()
         {
             var sa = Sa(Shells(Concrete(Portalframe())));
             Assert.Equal(new[] { "Error: One or more of the IDs are not in the pre defined nodes" }, Messages(Supports(sa, L(1, 9))));
             Assert.Equal(new[] { "Error: One or more of the IDs are not in the pre defined nodes" }, Messages(NodalLoads(sa, ids: L(2, 9))));
             Assert.Equal(new[] { "Error: The following shell IDs were not found: 7, 8" }, Messages(ShellLoads(sa, L(1, 7, 8))));
-            var m = Open(sa);
-            Assert.All(m.Instances.OfType<IfcStructuralPointConnection>(), n => Assert.Null(n.AppliedCondition));
-            Assert.Empty(m.Instances.OfType<IfcStructuralLoadCase>());
-        }
-
-        [Fact]
-        public void LoadsAndSupportsRefuseUnknownTypesDirectionsAndValues()
-        {
-            var sa = Sa(Shells(Concrete(Portalframe())));
             Assert.Equal(new[] { "Error: A load type is not a standard cases, please read input description" }, Messages(NodalLoads(sa, "TRAFFIC")));
             Assert.Equal(new[] { "Error: A load type is not a standard cases, please read input description" }, Messages(ShellLoads(sa, L(1), type: "TRAFFIC")));
             Assert.Equal(new[] { "Error: A load direction is not a standard cases, please read input description" }, Messages(ShellLoads(sa, L(1), direction: "PN")));
             Assert.Equal(new[] { "Error: One or more inputs are not RIGID, FREE or spring elasticity" }, Messages(Supports(sa, L(1), rz: "PINNED")));
+            Assert.Equal(new[] { "Error: Display scale must be greater than 0" }, Messages(Supports(sa, L(1), scale: 0)));
+            Assert.Equal(new[] { "Error: Display scale must be greater than 0" }, Messages(NodalLoads(sa, scale: -1)));
+            Assert.Equal(new[] { "Error: Display scale must be greater than 0" }, Messages(ShellLoads(sa, L(1), scale: 0)));
+            var m = Open(sa);
+            Assert.All(m.Instances.OfType<IfcStructuralPointConnection>(), n => Assert.Null(n.AppliedCondition));
+            Assert.Empty(m.Instances.OfType<IfcStructuralLoadCase>());
         }
 
         [Fact]
@@ -404,15 +397,6 @@ namespace MatchFEM.Tests
             Assert.Equal(new[] { "Error: All list inputs must have the same number of items" }, Messages(Supports(sa, L(1, 3), tx: L("RIGID"))));
             Assert.Equal(new[] { "Error: All list inputs must have the same number of items" }, Messages(NodalLoads(sa, fy: L(0.0))));
             Assert.Equal(new[] { "Error: All list inputs must have the same number of items" }, Messages(ShellLoads(sa, L(1), values: L(-5.0, -6))));
-        }
-
-        [Fact]
-        public void DisplayScaleMustBePositive()
-        {
-            var sa = Sa(Shells(Concrete(Portalframe())));
-            Assert.Equal(new[] { "Error: Display scale must be greater than 0" }, Messages(Supports(sa, L(1), scale: 0)));
-            Assert.Equal(new[] { "Error: Display scale must be greater than 0" }, Messages(NodalLoads(sa, scale: -1)));
-            Assert.Equal(new[] { "Error: Display scale must be greater than 0" }, Messages(ShellLoads(sa, L(1), scale: 0)));
         }
     }
 }
