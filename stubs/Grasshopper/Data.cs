@@ -12,7 +12,6 @@ namespace Grasshopper.Kernel.Data
         public int[] Indices { get; }
         public GH_Path(params int[] indices) { Indices = indices.Length == 0 ? new[] { 0 } : (int[])indices.Clone(); }
         public int Length => Indices.Length;
-        public int this[int i] => Indices[i];
         public override string ToString() => "{" + string.Join(";", Indices) + "}";
         public override bool Equals(object obj) => obj is GH_Path p && Indices.SequenceEqual(p.Indices);
         public override int GetHashCode() => Indices.Aggregate(17, (h, i) => h * 31 + i);
@@ -31,7 +30,6 @@ namespace Grasshopper.Kernel.Data
         IList<GH_Path> Paths { get; }
         IList get_Branch(GH_Path path);
         IEnumerable<IGH_Goo> AllData(bool skipNulls);
-        void Clear();
     }
 
     public class GH_Structure<T> : IGH_Structure where T : IGH_Goo
@@ -42,7 +40,6 @@ namespace Grasshopper.Kernel.Data
         public int PathCount => paths.Count;
         public int DataCount => branches.Values.Sum(b => b.Count);
         public IList<GH_Path> Paths => paths.AsReadOnly();
-        public IList<List<T>> Branches => paths.Select(p => branches[p]).ToList();
 
         public List<T> EnsurePath(GH_Path path)
         {
@@ -59,7 +56,6 @@ namespace Grasshopper.Kernel.Data
         public void AppendRange(IEnumerable<T> data, GH_Path path) => EnsurePath(path).AddRange(data);
         public List<T> get_DataList(int index) => branches[paths[index]];
         public List<T> get_DataList(GH_Path path) => branches.TryGetValue(path, out var b) ? b : null;
-        public List<T> get_Branch(int index) => get_DataList(index);
         IList IGH_Structure.get_Branch(GH_Path path) => get_DataList(path);
         public IEnumerable<T> AllItems(bool skipNulls) => paths.SelectMany(p => branches[p]).Where(d => !skipNulls || d != null);
         public IEnumerable<IGH_Goo> AllData(bool skipNulls) => AllItems(skipNulls).Cast<IGH_Goo>();

@@ -10,11 +10,7 @@ namespace Grasshopper.Kernel
     public interface IGH_Attributes
     {
         RectangleF Bounds { get; set; }
-        PointF Pivot { get; set; }
-        bool Selected { get; set; }
-        IGH_DocumentObject DocObject { get; }
         void PerformLayout();
-        void RenderToCanvas(GH_Canvas canvas, Graphics graphics, GH_CanvasChannel channel);
         GH_ObjectResponse RespondToMouseDown(GH_Canvas sender, GH_CanvasMouseEvent e);
     }
 
@@ -23,14 +19,12 @@ namespace Grasshopper.Kernel
         protected GH_Attributes(T owner) { Owner = owner; }
 
         public T Owner { get; }
-        public IGH_DocumentObject DocObject => Owner;
         public RectangleF Bounds { get; set; }
         public PointF Pivot { get; set; }
         public bool Selected { get; set; }
 
         public void PerformLayout() => Layout();
         protected virtual void Layout() { }
-        public void RenderToCanvas(GH_Canvas canvas, Graphics graphics, GH_CanvasChannel channel) => Render(canvas, graphics, channel);
         protected virtual void Render(GH_Canvas canvas, Graphics graphics, GH_CanvasChannel channel) { }
         public virtual GH_ObjectResponse RespondToMouseDown(GH_Canvas sender, GH_CanvasMouseEvent e) => GH_ObjectResponse.Ignore;
     }

@@ -12,13 +12,7 @@ using System.Reflection;
 using Grasshopper.Kernel.Data;
 using Grasshopper.Kernel.Types;
 
-namespace Grasshopper
-{
-    public static class Instances { }
-}
-
-namespace Grasshopper.Kernel.Parameters { internal static class NamespacePlaceholder { } } // so that the files' `using` resolves
-namespace Grasshopper.Kernel.Parameters.Hints { internal static class NamespacePlaceholder { } }
+namespace Grasshopper.Kernel.Parameters.Hints { internal static class NamespacePlaceholder { } } // so that the files' `using` resolves (Grasshopper.Kernel.Parameters too)
 
 namespace Grasshopper.Kernel
 {
@@ -30,12 +24,6 @@ namespace Grasshopper.Kernel
     {
         string Name { get; }
         string NickName { get; }
-        string Description { get; }
-        string Category { get; }
-        string SubCategory { get; }
-        Guid ComponentGuid { get; }
-        IGH_Attributes Attributes { get; }
-        GH_Document OnPingDocument();
     }
 
     public interface IGH_ActiveObject : IGH_DocumentObject
@@ -43,7 +31,6 @@ namespace Grasshopper.Kernel
         bool Locked { get; set; }
         void ExpireSolution(bool recompute);
         void AddRuntimeMessage(GH_RuntimeMessageLevel level, string text);
-        IList<string> RuntimeMessages(GH_RuntimeMessageLevel level);
     }
 
     public interface IGH_Component : IGH_ActiveObject
@@ -53,9 +40,7 @@ namespace Grasshopper.Kernel
 
     public interface IGH_Param : IGH_ActiveObject
     {
-        GH_ParamAccess Access { get; }
         bool Optional { get; set; }
-        string TypeName { get; }
         IGH_Structure VolatileData { get; }
         void AddVolatileData(GH_Path path, int index, object data);
         void AddVolatileDataList(GH_Path path, IEnumerable list);
@@ -113,11 +98,6 @@ namespace Grasshopper.Kernel
             lock (messages) return messages.Where(m => m.Key == level).Select(m => m.Value).ToList();
         }
 
-        public GH_RuntimeMessageLevel RuntimeMessageLevel
-        {
-            get { lock (messages) return messages.Count == 0 ? GH_RuntimeMessageLevel.Blank : messages.Max(m => m.Key); }
-        }
-
         public virtual void ClearRuntimeMessages() { lock (messages) messages.Clear(); }
 
         public virtual void ExpireSolution(bool recompute)
@@ -148,7 +128,6 @@ namespace Grasshopper.Kernel
         public bool Optional { get; set; }
         public override Guid ComponentGuid => Guid.Empty;
         public IGH_Structure VolatileData => data;
-        public int VolatileDataCount => data.DataCount;
         internal GH_Structure<IGH_Goo> Data => data;
 
         public void AddVolatileData(GH_Path path, int index, object value)
@@ -209,7 +188,6 @@ namespace Grasshopper.Kernel
         }
 
         public GH_ComponentParamServer Params { get; } = new GH_ComponentParamServer();
-        public string Message { get; set; }
 
         protected abstract void RegisterInputParams(GH_InputParamManager pManager);
         protected abstract void RegisterOutputParams(GH_OutputParamManager pManager);
@@ -267,7 +245,6 @@ namespace Grasshopper.Kernel
             private readonly List<IGH_Param> list;
             internal GH_ParamManager(List<IGH_Param> list) { this.list = list; }
             public IGH_Param this[int index] => list[index];
-            public int ParamCount => list.Count;
 
             protected int Add(string type, string name, string nickname, string description, GH_ParamAccess access)
             {
@@ -300,19 +277,16 @@ namespace Grasshopper.Kernel
 
     public interface IGH_DataAccess
     {
-        int Iteration { get; }
         bool GetData<T>(int index, ref T destination);
         bool GetData<T>(string name, ref T destination);
         bool GetDataList<T>(int index, List<T> list);
         bool GetDataList<T>(string name, List<T> list);
         bool GetDataTree<T>(int index, out GH_Structure<T> tree) where T : IGH_Goo;
-        bool GetDataTree<T>(string name, out GH_Structure<T> tree) where T : IGH_Goo;
         bool SetData(int index, object data);
         bool SetData(string name, object data);
         bool SetDataList(int index, IEnumerable data);
         bool SetDataList(string name, IEnumerable data);
         bool SetDataTree(int index, IGH_Structure tree);
-        bool SetDataTree(string name, IGH_Structure tree);
     }
 
     /// <summary>Hands one iteration's input data to SolveInstance and collects what it sets on the outputs.</summary>
@@ -373,8 +347,6 @@ namespace Grasshopper.Kernel
             return data.PathCount > 0;
         }
 
-        public bool GetDataTree<T>(string name, out GH_Structure<T> tree) where T : IGH_Goo => GetDataTree(InputIndex(name), out tree);
-
         private GH_Path OutputPath(GH_Param output) =>
             output.Access == GH_ParamAccess.item || iterations == 1 ? new GH_Path(0) : new GH_Path(Iteration);
 
@@ -407,8 +379,6 @@ namespace Grasshopper.Kernel
             }
             return true;
         }
-
-        public bool SetDataTree(string name, IGH_Structure tree) => SetDataTree(OutputIndex(name), tree);
 
         /// <summary>Casts a value to the type the component asks for, as Grasshopper's conversions do.</summary>
         public static bool TryCast(object value, Type type, out object result)
@@ -472,7 +442,6 @@ namespace Grasshopper.Kernel
         public delegate void GH_ScheduleDelegate(GH_Document doc);
 
         private readonly List<IGH_DocumentObject> objects = new List<IGH_DocumentObject>();
-        public IList<IGH_DocumentObject> Objects => objects.AsReadOnly();
 
         public bool AddObject(IGH_DocumentObject obj, bool update)
         {
@@ -518,7 +487,6 @@ namespace Grasshopper.Kernel
         public virtual Guid Id => Guid.Empty;
         public virtual string AuthorName => "";
         public virtual string AuthorContact => "";
-        public virtual string Version => "1.0";
     }
 
     public static class GH_Convert
