@@ -17,7 +17,6 @@ namespace Rhino.Geometry
 
         public Brep() { }
         public BrepFaceList Faces => new BrepFaceList(faces);
-        public BrepEdgeList Edges => new BrepEdgeList(edges);
         /// <summary>Closed: every edge is shared by exactly two trims.</summary>
         public bool IsSolid => faces.Count > 0 && edges.All(e => e.uses == 2);
 
@@ -481,16 +480,6 @@ namespace Rhino.Geometry.Collections
         public int Count => l.Count;
         public BrepFace this[int index] => l[index];
         public IEnumerator<BrepFace> GetEnumerator() => l.GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-    }
-
-    public class BrepEdgeList : IEnumerable<BrepEdge>
-    {
-        readonly List<BrepEdge> l;
-        internal BrepEdgeList(List<BrepEdge> edges) { l = edges; }
-        public int Count => l.Count;
-        public BrepEdge this[int index] => l[index];
-        public IEnumerator<BrepEdge> GetEnumerator() => l.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 }

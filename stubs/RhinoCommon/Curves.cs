@@ -293,7 +293,6 @@ namespace Rhino.Geometry
 
     public struct Circle
     {
-        public Circle(Plane plane, double radius) : this() { Plane = plane; Radius = radius; }
         public Plane Plane { get; set; }
         public double Radius { get; set; }
         public NurbsCurve ToNurbsCurve() => new Arc(Plane, Radius, 2 * Math.PI).ToNurbs();

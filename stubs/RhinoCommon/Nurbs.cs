@@ -230,7 +230,6 @@ namespace Rhino.Geometry.Collections
         readonly double[] k;
         internal NurbsCurveKnotList(double[] knots) { k = knots; }
         public int Count => k.Length;
-        public double this[int index] => k[index];
         /// <summary>How many knots in the list are equal to the knot at index.</summary>
         public int KnotMultiplicity(int index) => k.Count(x => x == k[index]);
         public IEnumerator<double> GetEnumerator() => ((IEnumerable<double>)k).GetEnumerator();
