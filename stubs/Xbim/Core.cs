@@ -37,7 +37,7 @@ using Xbim.IO.Step21;
 
 namespace Xbim.Common
 {
-    public interface IPersistEntity { int EntityLabel { get; } IModel Model { get; } }
+    public interface IPersistEntity { int EntityLabel { get; } }
 
     public interface IModel { IEntityCollection Instances { get; } }
 
@@ -60,7 +60,6 @@ namespace Xbim.Common
         T FirstOrDefault<T>();
         T FirstOrDefault<T>(Func<T, bool> condition);
         int Count { get; }
-        IPersistEntity this[int label] { get; }
     }
 
     public interface ITransaction : IDisposable { void Commit(); }

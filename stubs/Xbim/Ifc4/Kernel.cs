@@ -52,14 +52,6 @@ namespace Xbim.Ifc4.Kernel
 
     public abstract class IfcRelationship : IfcRoot { }
 
-    public abstract class IfcRelDecomposes : IfcRelationship { }
-
-    public class IfcRelAggregates : IfcRelDecomposes
-    {
-        public IfcObjectDefinition RelatingObject { get; set; }
-        public IItemSet<IfcObjectDefinition> RelatedObjects { get; } = new ItemSet<IfcObjectDefinition>();
-    }
-
     public abstract class IfcRelAssigns : IfcRelationship
     {
         public IItemSet<IfcObjectDefinition> RelatedObjects { get; } = new ItemSet<IfcObjectDefinition>();

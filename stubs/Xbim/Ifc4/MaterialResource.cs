@@ -16,10 +16,6 @@ namespace Xbim.Ifc4.MaterialResource
         public long Value { get; }
         object IExpressValueType.Value => Value;
         public IfcCardinalPointReference(long value) { Value = value; }
-        public static implicit operator IfcCardinalPointReference(long value) => new IfcCardinalPointReference(value);
-        public static implicit operator long(IfcCardinalPointReference v) => v.Value;
-        public static bool operator ==(IfcCardinalPointReference a, IfcCardinalPointReference b) => a.Value == b.Value;
-        public static bool operator !=(IfcCardinalPointReference a, IfcCardinalPointReference b) => a.Value != b.Value;
         public override bool Equals(object o) => o is IfcCardinalPointReference v && v.Value == Value;
         public override int GetHashCode() => Value.GetHashCode();
         public override string ToString() => Value.ToString(CultureInfo.InvariantCulture);

@@ -13,7 +13,6 @@ namespace Xbim.Ifc4.UtilityResource
         public string Value { get; }
         object IExpressValueType.Value => Value;
         public IfcGloballyUniqueId(string value) { Value = value; }
-        public static implicit operator IfcGloballyUniqueId(string value) => new IfcGloballyUniqueId(value);
         public static implicit operator string(IfcGloballyUniqueId v) => v.Value;
         public static bool operator ==(IfcGloballyUniqueId a, IfcGloballyUniqueId b) => a.Value == b.Value;
         public static bool operator !=(IfcGloballyUniqueId a, IfcGloballyUniqueId b) => a.Value != b.Value;

@@ -18,8 +18,6 @@ namespace Xbim.Ifc4x3.DateTimeResource
         public IfcDate(string value) { Value = value; }
         public static implicit operator IfcDate(string value) => new IfcDate(value);
         public static implicit operator string(IfcDate v) => v.Value;
-        public static bool operator ==(IfcDate a, IfcDate b) => a.Value == b.Value;
-        public static bool operator !=(IfcDate a, IfcDate b) => a.Value != b.Value;
         public override bool Equals(object o) => o is IfcDate v ? v.Value == Value : o is string s && s == Value;
         public override int GetHashCode() => Value?.GetHashCode() ?? 0;
         public override string ToString() => Value ?? "";
@@ -33,8 +31,6 @@ namespace Xbim.Ifc4x3.DateTimeResource
         public IfcDateTime(string value) { Value = value; }
         public static implicit operator IfcDateTime(string value) => new IfcDateTime(value);
         public static implicit operator string(IfcDateTime v) => v.Value;
-        public static bool operator ==(IfcDateTime a, IfcDateTime b) => a.Value == b.Value;
-        public static bool operator !=(IfcDateTime a, IfcDateTime b) => a.Value != b.Value;
         public override bool Equals(object o) => o is IfcDateTime v ? v.Value == Value : o is string s && s == Value;
         public override int GetHashCode() => Value?.GetHashCode() ?? 0;
         public override string ToString() => Value ?? "";
@@ -48,8 +44,6 @@ namespace Xbim.Ifc4x3.DateTimeResource
         public IfcDuration(string value) { Value = value; }
         public static implicit operator IfcDuration(string value) => new IfcDuration(value);
         public static implicit operator string(IfcDuration v) => v.Value;
-        public static bool operator ==(IfcDuration a, IfcDuration b) => a.Value == b.Value;
-        public static bool operator !=(IfcDuration a, IfcDuration b) => a.Value != b.Value;
         public override bool Equals(object o) => o is IfcDuration v ? v.Value == Value : o is string s && s == Value;
         public override int GetHashCode() => Value?.GetHashCode() ?? 0;
         public override string ToString() => Value ?? "";

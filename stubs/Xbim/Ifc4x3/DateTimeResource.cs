@@ -11,10 +11,6 @@ namespace Xbim.Ifc4x3.DateTimeResource
         public long Value { get; }
         object IExpressValueType.Value => Value;
         public IfcTimeStamp(long value) { Value = value; }
-        public static implicit operator IfcTimeStamp(long value) => new IfcTimeStamp(value);
-        public static implicit operator long(IfcTimeStamp v) => v.Value;
-        public static bool operator ==(IfcTimeStamp a, IfcTimeStamp b) => a.Value == b.Value;
-        public static bool operator !=(IfcTimeStamp a, IfcTimeStamp b) => a.Value != b.Value;
         public override bool Equals(object o) => o is IfcTimeStamp v && v.Value == Value;
         public override int GetHashCode() => Value.GetHashCode();
         public override string ToString() => Value.ToString(CultureInfo.InvariantCulture);

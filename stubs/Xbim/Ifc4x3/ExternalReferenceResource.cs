@@ -17,10 +17,6 @@ namespace Xbim.Ifc4x3.ExternalReferenceResource
         public string Value { get; }
         object IExpressValueType.Value => Value;
         public IfcURIReference(string value) { Value = value; }
-        public static implicit operator IfcURIReference(string value) => new IfcURIReference(value);
-        public static implicit operator string(IfcURIReference v) => v.Value;
-        public static bool operator ==(IfcURIReference a, IfcURIReference b) => a.Value == b.Value;
-        public static bool operator !=(IfcURIReference a, IfcURIReference b) => a.Value != b.Value;
         public override bool Equals(object o) => o is IfcURIReference v ? v.Value == Value : o is string s && s == Value;
         public override int GetHashCode() => Value?.GetHashCode() ?? 0;
         public override string ToString() => Value ?? "";

@@ -18,7 +18,6 @@ namespace Xbim.Ifc4x3.GeometryResource
         public List<IfcPositiveInteger> Value { get; }
         object IExpressValueType.Value => Value;
         public IfcLineIndex(List<IfcPositiveInteger> value) { Value = value; }
-        public static implicit operator IfcLineIndex(List<IfcPositiveInteger> value) => new IfcLineIndex(value);
         public override string ToString() => string.Join(",", Value ?? new List<IfcPositiveInteger>());
     }
 
@@ -28,7 +27,6 @@ namespace Xbim.Ifc4x3.GeometryResource
         public List<IfcPositiveInteger> Value { get; }
         object IExpressValueType.Value => Value;
         public IfcArcIndex(List<IfcPositiveInteger> value) { Value = value; }
-        public static implicit operator IfcArcIndex(List<IfcPositiveInteger> value) => new IfcArcIndex(value);
         public override string ToString() => string.Join(",", Value ?? new List<IfcPositiveInteger>());
     }
 
@@ -77,11 +75,6 @@ namespace Xbim.Ifc4x3.GeometryResource
     public abstract class IfcCurve : IfcGeometricRepresentationItem { }
 
     public abstract class IfcBoundedCurve : IfcCurve { }
-
-    public class IfcPolyline : IfcBoundedCurve
-    {
-        public IItemSet<IfcCartesianPoint> Points { get; } = new ItemSet<IfcCartesianPoint>();
-    }
 
     public class IfcIndexedPolyCurve : IfcBoundedCurve
     {

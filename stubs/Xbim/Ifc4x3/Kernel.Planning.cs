@@ -25,10 +25,6 @@ namespace Xbim.Ifc4x3.Kernel
         public bool Value { get; }
         object IExpressValueType.Value => Value;
         public IfcStrippedOptional(bool value) { Value = value; }
-        public static implicit operator IfcStrippedOptional(bool value) => new IfcStrippedOptional(value);
-        public static implicit operator bool(IfcStrippedOptional v) => v.Value;
-        public static bool operator ==(IfcStrippedOptional a, IfcStrippedOptional b) => a.Value == b.Value;
-        public static bool operator !=(IfcStrippedOptional a, IfcStrippedOptional b) => a.Value != b.Value;
         public override bool Equals(object o) => o is IfcStrippedOptional v && v.Value == Value;
         public override int GetHashCode() => Value.GetHashCode();
         public override string ToString() => Value ? "true" : "false";

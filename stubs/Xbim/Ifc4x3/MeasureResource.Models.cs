@@ -60,10 +60,6 @@ namespace Xbim.Ifc4x3.MeasureResource
         public double Value { get; }
         object IExpressValueType.Value => Value;
         public IfcAreaMeasure(double value) { Value = value; }
-        public static implicit operator IfcAreaMeasure(double value) => new IfcAreaMeasure(value);
-        public static implicit operator double(IfcAreaMeasure v) => v.Value;
-        public static bool operator ==(IfcAreaMeasure a, IfcAreaMeasure b) => a.Value == b.Value;
-        public static bool operator !=(IfcAreaMeasure a, IfcAreaMeasure b) => a.Value != b.Value;
         public override bool Equals(object o) => o is IfcAreaMeasure v && v.Value == Value;
         public override int GetHashCode() => Value.GetHashCode();
         public override string ToString() => Value.ToString(CultureInfo.InvariantCulture);
@@ -76,8 +72,6 @@ namespace Xbim.Ifc4x3.MeasureResource
         public IfcVolumeMeasure(double value) { Value = value; }
         public static implicit operator IfcVolumeMeasure(double value) => new IfcVolumeMeasure(value);
         public static implicit operator double(IfcVolumeMeasure v) => v.Value;
-        public static bool operator ==(IfcVolumeMeasure a, IfcVolumeMeasure b) => a.Value == b.Value;
-        public static bool operator !=(IfcVolumeMeasure a, IfcVolumeMeasure b) => a.Value != b.Value;
         public override bool Equals(object o) => o is IfcVolumeMeasure v && v.Value == Value;
         public override int GetHashCode() => Value.GetHashCode();
         public override string ToString() => Value.ToString(CultureInfo.InvariantCulture);
@@ -88,10 +82,6 @@ namespace Xbim.Ifc4x3.MeasureResource
         public double Value { get; }
         object IExpressValueType.Value => Value;
         public IfcMassMeasure(double value) { Value = value; }
-        public static implicit operator IfcMassMeasure(double value) => new IfcMassMeasure(value);
-        public static implicit operator double(IfcMassMeasure v) => v.Value;
-        public static bool operator ==(IfcMassMeasure a, IfcMassMeasure b) => a.Value == b.Value;
-        public static bool operator !=(IfcMassMeasure a, IfcMassMeasure b) => a.Value != b.Value;
         public override bool Equals(object o) => o is IfcMassMeasure v && v.Value == Value;
         public override int GetHashCode() => Value.GetHashCode();
         public override string ToString() => Value.ToString(CultureInfo.InvariantCulture);
@@ -102,10 +92,6 @@ namespace Xbim.Ifc4x3.MeasureResource
         public double Value { get; }
         object IExpressValueType.Value => Value;
         public IfcPositiveRatioMeasure(double value) { Value = value; }
-        public static implicit operator IfcPositiveRatioMeasure(double value) => new IfcPositiveRatioMeasure(value);
-        public static implicit operator double(IfcPositiveRatioMeasure v) => v.Value;
-        public static bool operator ==(IfcPositiveRatioMeasure a, IfcPositiveRatioMeasure b) => a.Value == b.Value;
-        public static bool operator !=(IfcPositiveRatioMeasure a, IfcPositiveRatioMeasure b) => a.Value != b.Value;
         public override bool Equals(object o) => o is IfcPositiveRatioMeasure v && v.Value == Value;
         public override int GetHashCode() => Value.GetHashCode();
         public override string ToString() => Value.ToString(CultureInfo.InvariantCulture);
@@ -118,8 +104,6 @@ namespace Xbim.Ifc4x3.MeasureResource
         public IfcNormalisedRatioMeasure(double value) { Value = value; }
         public static implicit operator IfcNormalisedRatioMeasure(double value) => new IfcNormalisedRatioMeasure(value);
         public static implicit operator double(IfcNormalisedRatioMeasure v) => v.Value;
-        public static bool operator ==(IfcNormalisedRatioMeasure a, IfcNormalisedRatioMeasure b) => a.Value == b.Value;
-        public static bool operator !=(IfcNormalisedRatioMeasure a, IfcNormalisedRatioMeasure b) => a.Value != b.Value;
         public override bool Equals(object o) => o is IfcNormalisedRatioMeasure v && v.Value == Value;
         public override int GetHashCode() => Value.GetHashCode();
         public override string ToString() => Value.ToString(CultureInfo.InvariantCulture);
@@ -130,10 +114,6 @@ namespace Xbim.Ifc4x3.MeasureResource
         public double Value { get; }
         object IExpressValueType.Value => Value;
         public IfcPressureMeasure(double value) { Value = value; }
-        public static implicit operator IfcPressureMeasure(double value) => new IfcPressureMeasure(value);
-        public static implicit operator double(IfcPressureMeasure v) => v.Value;
-        public static bool operator ==(IfcPressureMeasure a, IfcPressureMeasure b) => a.Value == b.Value;
-        public static bool operator !=(IfcPressureMeasure a, IfcPressureMeasure b) => a.Value != b.Value;
         public override bool Equals(object o) => o is IfcPressureMeasure v && v.Value == Value;
         public override int GetHashCode() => Value.GetHashCode();
         public override string ToString() => Value.ToString(CultureInfo.InvariantCulture);
@@ -144,10 +124,6 @@ namespace Xbim.Ifc4x3.MeasureResource
         public double Value { get; }
         object IExpressValueType.Value => Value;
         public IfcMassDensityMeasure(double value) { Value = value; }
-        public static implicit operator IfcMassDensityMeasure(double value) => new IfcMassDensityMeasure(value);
-        public static implicit operator double(IfcMassDensityMeasure v) => v.Value;
-        public static bool operator ==(IfcMassDensityMeasure a, IfcMassDensityMeasure b) => a.Value == b.Value;
-        public static bool operator !=(IfcMassDensityMeasure a, IfcMassDensityMeasure b) => a.Value != b.Value;
         public override bool Equals(object o) => o is IfcMassDensityMeasure v && v.Value == Value;
         public override int GetHashCode() => Value.GetHashCode();
         public override string ToString() => Value.ToString(CultureInfo.InvariantCulture);
@@ -158,10 +134,6 @@ namespace Xbim.Ifc4x3.MeasureResource
         public double Value { get; }
         object IExpressValueType.Value => Value;
         public IfcThermalExpansionCoefficientMeasure(double value) { Value = value; }
-        public static implicit operator IfcThermalExpansionCoefficientMeasure(double value) => new IfcThermalExpansionCoefficientMeasure(value);
-        public static implicit operator double(IfcThermalExpansionCoefficientMeasure v) => v.Value;
-        public static bool operator ==(IfcThermalExpansionCoefficientMeasure a, IfcThermalExpansionCoefficientMeasure b) => a.Value == b.Value;
-        public static bool operator !=(IfcThermalExpansionCoefficientMeasure a, IfcThermalExpansionCoefficientMeasure b) => a.Value != b.Value;
         public override bool Equals(object o) => o is IfcThermalExpansionCoefficientMeasure v && v.Value == Value;
         public override int GetHashCode() => Value.GetHashCode();
         public override string ToString() => Value.ToString(CultureInfo.InvariantCulture);
@@ -172,10 +144,6 @@ namespace Xbim.Ifc4x3.MeasureResource
         public double Value { get; }
         object IExpressValueType.Value => Value;
         public IfcMomentOfInertiaMeasure(double value) { Value = value; }
-        public static implicit operator IfcMomentOfInertiaMeasure(double value) => new IfcMomentOfInertiaMeasure(value);
-        public static implicit operator double(IfcMomentOfInertiaMeasure v) => v.Value;
-        public static bool operator ==(IfcMomentOfInertiaMeasure a, IfcMomentOfInertiaMeasure b) => a.Value == b.Value;
-        public static bool operator !=(IfcMomentOfInertiaMeasure a, IfcMomentOfInertiaMeasure b) => a.Value != b.Value;
         public override bool Equals(object o) => o is IfcMomentOfInertiaMeasure v && v.Value == Value;
         public override int GetHashCode() => Value.GetHashCode();
         public override string ToString() => Value.ToString(CultureInfo.InvariantCulture);
@@ -187,7 +155,6 @@ namespace Xbim.Ifc4x3.MeasureResource
         public List<long> Value { get; }
         object IExpressValueType.Value => Value;
         public IfcCompoundPlaneAngleMeasure(List<long> value) { Value = value; }
-        public static implicit operator IfcCompoundPlaneAngleMeasure(List<long> value) => new IfcCompoundPlaneAngleMeasure(value);
         public override string ToString() => string.Join(",", Value ?? new List<long>());
     }
 }

@@ -3,15 +3,15 @@
 // VALUE-TYPE PATTERN (copy it for new defined types, here and in Xbim.Ifc4.MeasureResource):
 //   readonly struct; a typed `Value` (the underlying string/double/long/bool) plus `object IExpressValueType.Value`;
 //   ONE public constructor taking the underlying value (the STEP reader uses it); implicit conversions FROM and TO the
-//   underlying type; == / != between two values; Equals/GetHashCode; ToString gives the value as text (invariant culture).
+//   underlying type and == / != between two values, where the files use them; Equals/GetHashCode; ToString gives the value as text (invariant culture).
 // STRING COMPARISONS: the files compare IfcLabel?/IfcIdentifier/IfcGloballyUniqueId with strings (`d.Name == "Bridge: " + b.Name`,
 //   `a.ApplicationIdentifier == (IfcIdentifier)"MatchFEM"`, `d.GlobalId == (IfcGloballyUniqueId)s`), cast them `(string)n.Value`,
 //   `(string)material.Name`, concatenate `"x" + IfcLabel?`, and add them to List<string>. Chosen: implicit conversions BOTH ways
 //   with string plus only ==(T, T); this compiles for every one of these uses (checked), so no ==(T, string) is added.
 //   `IfcLabel? == string` then binds to the lifted ==(T, T) with the string converted to T: value comparison, and a null
 //   IfcLabel? equals no string; `(string)` or `"x" +` of a null IfcLabel? gives null / "x". Equals(object) also accepts a
-//   string (004 calls gid.Equals((string)x)). The double-, long- and bool-based types likewise convert both ways with their
-//   underlying type (Math.Round(m, 2), (double)m, m = 0.5, Coordinates.Add(0) with an int literal).
+//   string (004 calls gid.Equals((string)x)). The double-, long- and bool-based types likewise convert with their
+//   underlying type where the files do (Math.Round(m, 2), (double)m, m = 0.5, Coordinates.Add(0) with an int literal).
 using System.Globalization;
 using Xbim.Common;
 
@@ -43,8 +43,6 @@ namespace Xbim.Ifc4x3.MeasureResource
         public IfcText(string value) { Value = value; }
         public static implicit operator IfcText(string value) => new IfcText(value);
         public static implicit operator string(IfcText v) => v.Value;
-        public static bool operator ==(IfcText a, IfcText b) => a.Value == b.Value;
-        public static bool operator !=(IfcText a, IfcText b) => a.Value != b.Value;
         public override bool Equals(object o) => o is IfcText v ? v.Value == Value : o is string s && s == Value;
         public override int GetHashCode() => Value?.GetHashCode() ?? 0;
         public override string ToString() => Value ?? "";
@@ -71,8 +69,6 @@ namespace Xbim.Ifc4x3.MeasureResource
         public IfcReal(double value) { Value = value; }
         public static implicit operator IfcReal(double value) => new IfcReal(value);
         public static implicit operator double(IfcReal v) => v.Value;
-        public static bool operator ==(IfcReal a, IfcReal b) => a.Value == b.Value;
-        public static bool operator !=(IfcReal a, IfcReal b) => a.Value != b.Value;
         public override bool Equals(object o) => o is IfcReal v && v.Value == Value;
         public override int GetHashCode() => Value.GetHashCode();
         public override string ToString() => Value.ToString(CultureInfo.InvariantCulture);
@@ -85,8 +81,6 @@ namespace Xbim.Ifc4x3.MeasureResource
         public IfcLengthMeasure(double value) { Value = value; }
         public static implicit operator IfcLengthMeasure(double value) => new IfcLengthMeasure(value);
         public static implicit operator double(IfcLengthMeasure v) => v.Value;
-        public static bool operator ==(IfcLengthMeasure a, IfcLengthMeasure b) => a.Value == b.Value;
-        public static bool operator !=(IfcLengthMeasure a, IfcLengthMeasure b) => a.Value != b.Value;
         public override bool Equals(object o) => o is IfcLengthMeasure v && v.Value == Value;
         public override int GetHashCode() => Value.GetHashCode();
         public override string ToString() => Value.ToString(CultureInfo.InvariantCulture);
@@ -99,8 +93,6 @@ namespace Xbim.Ifc4x3.MeasureResource
         public IfcPositiveLengthMeasure(double value) { Value = value; }
         public static implicit operator IfcPositiveLengthMeasure(double value) => new IfcPositiveLengthMeasure(value);
         public static implicit operator double(IfcPositiveLengthMeasure v) => v.Value;
-        public static bool operator ==(IfcPositiveLengthMeasure a, IfcPositiveLengthMeasure b) => a.Value == b.Value;
-        public static bool operator !=(IfcPositiveLengthMeasure a, IfcPositiveLengthMeasure b) => a.Value != b.Value;
         public override bool Equals(object o) => o is IfcPositiveLengthMeasure v && v.Value == Value;
         public override int GetHashCode() => Value.GetHashCode();
         public override string ToString() => Value.ToString(CultureInfo.InvariantCulture);
@@ -113,37 +105,7 @@ namespace Xbim.Ifc4x3.MeasureResource
         public IfcParameterValue(double value) { Value = value; }
         public static implicit operator IfcParameterValue(double value) => new IfcParameterValue(value);
         public static implicit operator double(IfcParameterValue v) => v.Value;
-        public static bool operator ==(IfcParameterValue a, IfcParameterValue b) => a.Value == b.Value;
-        public static bool operator !=(IfcParameterValue a, IfcParameterValue b) => a.Value != b.Value;
         public override bool Equals(object o) => o is IfcParameterValue v && v.Value == Value;
-        public override int GetHashCode() => Value.GetHashCode();
-        public override string ToString() => Value.ToString(CultureInfo.InvariantCulture);
-    }
-
-    public readonly struct IfcPlaneAngleMeasure : IfcMeasureValue
-    {
-        public double Value { get; }
-        object IExpressValueType.Value => Value;
-        public IfcPlaneAngleMeasure(double value) { Value = value; }
-        public static implicit operator IfcPlaneAngleMeasure(double value) => new IfcPlaneAngleMeasure(value);
-        public static implicit operator double(IfcPlaneAngleMeasure v) => v.Value;
-        public static bool operator ==(IfcPlaneAngleMeasure a, IfcPlaneAngleMeasure b) => a.Value == b.Value;
-        public static bool operator !=(IfcPlaneAngleMeasure a, IfcPlaneAngleMeasure b) => a.Value != b.Value;
-        public override bool Equals(object o) => o is IfcPlaneAngleMeasure v && v.Value == Value;
-        public override int GetHashCode() => Value.GetHashCode();
-        public override string ToString() => Value.ToString(CultureInfo.InvariantCulture);
-    }
-
-    public readonly struct IfcRatioMeasure : IfcMeasureValue
-    {
-        public double Value { get; }
-        object IExpressValueType.Value => Value;
-        public IfcRatioMeasure(double value) { Value = value; }
-        public static implicit operator IfcRatioMeasure(double value) => new IfcRatioMeasure(value);
-        public static implicit operator double(IfcRatioMeasure v) => v.Value;
-        public static bool operator ==(IfcRatioMeasure a, IfcRatioMeasure b) => a.Value == b.Value;
-        public static bool operator !=(IfcRatioMeasure a, IfcRatioMeasure b) => a.Value != b.Value;
-        public override bool Equals(object o) => o is IfcRatioMeasure v && v.Value == Value;
         public override int GetHashCode() => Value.GetHashCode();
         public override string ToString() => Value.ToString(CultureInfo.InvariantCulture);
     }
@@ -155,8 +117,6 @@ namespace Xbim.Ifc4x3.MeasureResource
         public IfcInteger(long value) { Value = value; }
         public static implicit operator IfcInteger(long value) => new IfcInteger(value);
         public static implicit operator long(IfcInteger v) => v.Value;
-        public static bool operator ==(IfcInteger a, IfcInteger b) => a.Value == b.Value;
-        public static bool operator !=(IfcInteger a, IfcInteger b) => a.Value != b.Value;
         public override bool Equals(object o) => o is IfcInteger v && v.Value == Value;
         public override int GetHashCode() => Value.GetHashCode();
         public override string ToString() => Value.ToString(CultureInfo.InvariantCulture);
@@ -168,9 +128,6 @@ namespace Xbim.Ifc4x3.MeasureResource
         object IExpressValueType.Value => Value;
         public IfcPositiveInteger(long value) { Value = value; }
         public static implicit operator IfcPositiveInteger(long value) => new IfcPositiveInteger(value);
-        public static implicit operator long(IfcPositiveInteger v) => v.Value;
-        public static bool operator ==(IfcPositiveInteger a, IfcPositiveInteger b) => a.Value == b.Value;
-        public static bool operator !=(IfcPositiveInteger a, IfcPositiveInteger b) => a.Value != b.Value;
         public override bool Equals(object o) => o is IfcPositiveInteger v && v.Value == Value;
         public override int GetHashCode() => Value.GetHashCode();
         public override string ToString() => Value.ToString(CultureInfo.InvariantCulture);
@@ -183,9 +140,6 @@ namespace Xbim.Ifc4x3.MeasureResource
         object IExpressValueType.Value => Value;
         public IfcDimensionCount(long value) { Value = value; }
         public static implicit operator IfcDimensionCount(long value) => new IfcDimensionCount(value);
-        public static implicit operator long(IfcDimensionCount v) => v.Value;
-        public static bool operator ==(IfcDimensionCount a, IfcDimensionCount b) => a.Value == b.Value;
-        public static bool operator !=(IfcDimensionCount a, IfcDimensionCount b) => a.Value != b.Value;
         public override bool Equals(object o) => o is IfcDimensionCount v && v.Value == Value;
         public override int GetHashCode() => Value.GetHashCode();
         public override string ToString() => Value.ToString(CultureInfo.InvariantCulture);
@@ -197,9 +151,6 @@ namespace Xbim.Ifc4x3.MeasureResource
         object IExpressValueType.Value => Value;
         public IfcBoolean(bool value) { Value = value; }
         public static implicit operator IfcBoolean(bool value) => new IfcBoolean(value);
-        public static implicit operator bool(IfcBoolean v) => v.Value;
-        public static bool operator ==(IfcBoolean a, IfcBoolean b) => a.Value == b.Value;
-        public static bool operator !=(IfcBoolean a, IfcBoolean b) => a.Value != b.Value;
         public override bool Equals(object o) => o is IfcBoolean v && v.Value == Value;
         public override int GetHashCode() => Value.GetHashCode();
         public override string ToString() => Value ? "true" : "false";
@@ -212,9 +163,6 @@ namespace Xbim.Ifc4x3.MeasureResource
         object IExpressValueType.Value => Value;
         public IfcLogical(bool? value) { Value = value; }
         public static implicit operator IfcLogical(bool? value) => new IfcLogical(value);
-        public static implicit operator bool?(IfcLogical v) => v.Value;
-        public static bool operator ==(IfcLogical a, IfcLogical b) => a.Value == b.Value;
-        public static bool operator !=(IfcLogical a, IfcLogical b) => a.Value != b.Value;
         public override bool Equals(object o) => o is IfcLogical v && v.Value == Value;
         public override int GetHashCode() => Value.GetHashCode();
         public override string ToString() => Value == null ? "unknown" : Value.Value ? "true" : "false";
