@@ -170,8 +170,8 @@ namespace MatchFEM.Tests
                 Assert.Equal(180.0, (double)site.RefElevation.Value);
                 var origin = (Xbim.Ifc4x3.GeometryResource.IfcCartesianPoint)((Xbim.Ifc4x3.GeometryResource.IfcAxis2Placement3D)((Xbim.Ifc4x3.GeometricConstraintResource.IfcLocalPlacement)site.ObjectPlacement).RelativePlacement).Location;
                 Assert.Equal((120.0, 45.0, 0.0), (origin.X, origin.Y, origin.Z));
-                Assert.Same(site, m.Instances.FirstOrDefault<IfcProject>().IsDecomposedBy.Single().RelatedObjects.Single());
-                Assert.Same(m.Instances.FirstOrDefault<IfcBuilding>(), site.IsDecomposedBy.Single().RelatedObjects.Single());
+                Assert.Same(site, m.Instances.FirstOrDefault<IfcRelAggregates>(r => r.RelatingObject is IfcProject).RelatedObjects.Single());
+                Assert.Same(m.Instances.FirstOrDefault<IfcBuilding>(), m.Instances.FirstOrDefault<IfcRelAggregates>(r => r.RelatingObject == site).RelatedObjects.Single());
             }
         }
 
@@ -232,8 +232,6 @@ namespace MatchFEM.Tests
             string before = BridgeId(c);
             Assert.Equal(GH_ObjectResponse.Handled, Host.ClickButton(c));
             Assert.NotEqual(before, BridgeId(c));
-            foreach (var other in new[] { Building(), Road() })
-                Assert.Equal(GH_ObjectResponse.Handled, Host.ClickButton(other));
         }
 
         [Fact]

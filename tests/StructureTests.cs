@@ -358,7 +358,7 @@ namespace MatchFEM.Tests
             var twisted = Brep.CreateFromCornerPoints(new Point3d(0, 0, 0), new Point3d(1, 0, 0), new Point3d(1, 1, 1), new Point3d(0, 1, 0), 0.001);
             Assert.Equal(new[] { "Error: One or more surfaces are not planar" }, Messages(Shells(sa, twisted)));
             Assert.Equal(new[] { "Error: One or more breps has more than 1 face, breps must have only one face to convert them to shells" },
-                Messages(Shells(sa, new Box(Plane.WorldXY, new Interval(0, 1), new Interval(0, 1), new Interval(0, 1)).ToBrep())));
+                Messages(Shells(sa, new Box(new Plane(new Point3d(0, 0, 0), Vector3d.ZAxis), new Interval(0, 1), new Interval(0, 1), new Interval(0, 1)).ToBrep())));
             Assert.Equal(new[] { "Error: Thickness must be greater than 0" }, Messages(Shells(sa, thickness: 0)));
         }
 

@@ -452,14 +452,6 @@ namespace Grasshopper.Kernel
             return true;
         }
 
-        public bool RemoveObject(IGH_DocumentObject obj, bool update)
-        {
-            if (!(obj is GH_DocumentObject o) || !objects.Remove(obj)) return false;
-            o.RemovedFromDocument(this);
-            o.document = null;
-            return true;
-        }
-
         /// <summary>Solves every expired object.</summary>
         public void NewSolution(bool expireAllObjects)
         {

@@ -14,7 +14,7 @@
 //   or the select interface. Example: `public IfcLabel? Name { get; set; }`, `public IItemSet<IfcFace> CfsFaces { get; } = new ItemSet<IfcFace>();`
 // * Everything else is get-only (not an item set) or a method and is never written: inverse attributes, derived values,
 //   helpers such as SetXYZ or X/Y/Z. Inverse attributes are IEnumerable<T> computed from the relationship objects, e.g.
-//   `public IEnumerable<IfcRelAggregates> IsDecomposedBy => Model.Instances.Where<IfcRelAggregates>(r => r.RelatingObject == this);`
+//   `public IEnumerable<IfcRelAssociates> HasAssociations => Model.Instances.Where<IfcRelAssociates>(r => r.RelatedObjects.Contains(this));`
 //   (Ifc4x3 IfcObjectDefinition). Entities are created through model.Instances.New<T>() so that Model is set.
 // * Select: a public interface in the namespace Xbim names, implemented by its members (IfcAxis2Placement, IfcDefinitionSelect);
 //   a select of value types extends IExpressValueType (IfcValue, IfcSimpleValue, IfcMeasureValue, IfcSegmentIndexSelect).

@@ -21,8 +21,6 @@ namespace Xbim.Ifc4x3.Kernel
 
     public abstract class IfcObjectDefinition : IfcRoot, IfcDefinitionSelect
     {
-        /// <summary>Inverse (the convention's example): the aggregations whose RelatingObject is this.</summary>
-        public IEnumerable<IfcRelAggregates> IsDecomposedBy => Model.Instances.Where<IfcRelAggregates>(r => r.RelatingObject == this);
         public IEnumerable<IfcRelAssociates> HasAssociations => Model.Instances.Where<IfcRelAssociates>(r => r.RelatedObjects.Contains(this));
         /// <summary>Not an IFC attribute (Xbim's helper): the material of the first material association, or null.</summary>
         public MaterialResource.IfcMaterialSelect Material => System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.OfType<ProductExtension.IfcRelAssociatesMaterial>(HasAssociations))?.RelatingMaterial;
