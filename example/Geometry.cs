@@ -7,17 +7,17 @@ using Rhino.Geometry;
 namespace MatchFEM.Example
 {
     /// <summary>
-    /// Geometry as a user would draw it in Rhino, from a definition's { "kind": data }. Points and vectors are [x, y, z].
+    /// Geometry as a user would draw it in Rhino, from a definition's { "kind": data }. Points are [x, y, z].
     /// It is made with the RhinoCommon members the plug-in calls, and Brep.CreateFromBox and Cylinder.ToBrep.
     /// <list type="bullet">
-    /// <item>"point": [x, y, z]; "vector": [x, y, z]; "line": [start, end];</item>
+    /// <item>"point": [x, y, z]; "line": [start, end];</item>
     /// <item>"polyline": [p0, p1, ...], its straight segments joined into one curve; "arc": [start, point on the arc, end];</item>
-    /// <item>"circle": { "center": p, "normal": v (default [0, 0, 1]), "radius": r };</item>
     /// <item>"box": [corner, opposite corner], a closed brep along the world axes; its faces are the sides at the first
     /// corner's y, the second corner's x, the second corner's y, the first corner's x, then the bottom and the top;
     /// or [8 corners], the bottom four counter-clockwise seen from above, then the four above them (faces in the same order;
     /// a side whose corners are not on one plane is a twisted, bilinear face);</item>
-    /// <item>"cylinder": a circle's data and "height", a closed brep (side, bottom, top) along the normal;</item>
+    /// <item>"cylinder": { "center": p, "normal": [x, y, z] (default [0, 0, 1]), "radius": r, "height": h }, a closed brep
+    /// (side, bottom, top) along the normal;</item>
     /// <item>"surface": [four corners], a one-face brep (planar when the corners are on one plane);</item>
     /// <item>"colour": [r, g, b] or [r, g, b, a];</item>
     /// <item>"polycurve": [ { "line": ... }, { "arc": ... }, { "polyline": ... }, ... ], the parts joined into one curve.</item>
@@ -30,11 +30,9 @@ namespace MatchFEM.Example
             switch (kind)
             {
                 case "point": return Point(data);
-                case "vector": return new Vector3d((double)data[0], (double)data[1], (double)data[2]);
                 case "line": return new Line(Point(data[0]), Point(data[1]));
                 case "polyline": return PolylineFrom(data);
                 case "arc": return ArcFrom(Point(data[0]), Point(data[1]), Point(data[2]));
-                case "circle": return CircleFrom(data);
                 case "box": return data.Count() == 8 ? Brep.CreateFromBox(data.Select(Point)) : BoxFrom(Point(data[0]), Point(data[1]));
                 case "cylinder": return new Cylinder(CircleFrom(data), (double)data["height"]).ToBrep(true, true);
                 case "colour": return Color.FromArgb(data.Count() > 3 ? (int)data[3] : 255, (int)data[0], (int)data[1], (int)data[2]);

@@ -22,7 +22,7 @@ namespace IoTPlatform
     ///   GET  /iot/v2/things                                               bearer token + X-Organization on every /iot/v2 call
     ///   GET  /iot/v2/things/{id}/properties
     ///   POST /iot/v2/things/{id}/properties                               JSON: name, variable_name, type, permission, update_strategy
-    ///   GET  /iot/v2/things/{id}/properties/{pid}/timeseries?from=…&to=…&desc=false
+    ///   GET  /iot/v2/things/{id}/properties/{pid}/timeseries?from=…&to=…
     /// </summary>
     public sealed class PlatformServer : IDisposable
     {
@@ -42,8 +42,6 @@ namespace IoTPlatform
         /// <summary>Base address to give the client (IoT.BaseUrl), e.g. http://127.0.0.1:5050</summary>
         public string Url => $"http://127.0.0.1:{Port}";
 
-        public bool IsRunning => listener != null && listener.IsListening;
-
         /// <summary>Loads the things, variables, readings and client of a data file (null: an empty platform)</summary>
         public PlatformServer(string dataFile)
         {
@@ -62,7 +60,7 @@ namespace IoTPlatform
             }
             foreach (var thing in (data["things"] as JArray) ?? new JArray())
             {
-                var thingData = new ThingData { Id = (string)thing["id"], Name = (string)thing["name"], DeviceId = (string)thing["device_id"] };
+                var thingData = new ThingData { Id = (string)thing["id"], Name = (string)thing["name"] };
                 foreach (var property in (thing["properties"] as JArray) ?? new JArray())
                 {
                     var propertyData = new PropertyData
@@ -293,7 +291,7 @@ namespace IoTPlatform
             return (201, PropertyJson(thing, property));
         }
 
-        // readings with from <= time <= to, oldest first unless desc=true
+        // readings with from <= time <= to, oldest first
         private (int, JToken) TimeSeries(PropertyData property, System.Collections.Specialized.NameValueCollection query)
         {
             DateTime? from = ParseTime(query["from"]);
@@ -306,26 +304,17 @@ namespace IoTPlatform
             {
                 return (400, Error("from must be before to"));
             }
-            var points = property.Readings.Where(r => r.time >= from && r.time <= to).ToList();
-            if (string.Equals(query["desc"], "true", StringComparison.OrdinalIgnoreCase))
-            {
-                points.Reverse();
-            }
+            var points = property.Readings.Where(r => r.time >= from && r.time <= to);
             return (200, new JObject
             {
-                ["data"] = new JArray(points.Select(p => new JObject { ["time"] = FormatTime(p.time), ["value"] = p.value })),
-                ["count_values"] = points.Count,
-                ["from_date"] = FormatTime(from.Value),
-                ["to_date"] = FormatTime(to.Value)
+                ["data"] = new JArray(points.Select(p => new JObject { ["time"] = FormatTime(p.time), ["value"] = p.value }))
             });
         }
 
         private static JObject ThingJson(ThingData thing) => new JObject
         {
             ["id"] = thing.Id,
-            ["name"] = thing.Name,
-            ["device_id"] = thing.DeviceId,
-            ["properties_count"] = thing.Properties.Count
+            ["name"] = thing.Name
         };
 
         private static JObject PropertyJson(ThingData thing, PropertyData property) => new JObject
@@ -336,9 +325,7 @@ namespace IoTPlatform
             ["type"] = property.Type,
             ["permission"] = property.Permission,
             ["update_strategy"] = property.UpdateStrategy,
-            ["thing_id"] = thing.Id,
-            ["last_value"] = property.Readings.Count > 0 ? property.Readings[property.Readings.Count - 1].value : (JToken)JValue.CreateNull(),
-            ["value_updated_at"] = property.Readings.Count > 0 ? FormatTime(property.Readings[property.Readings.Count - 1].time) : null
+            ["thing_id"] = thing.Id
         };
 
         private static JObject Error(string detail) => new JObject { ["detail"] = detail };
@@ -371,7 +358,7 @@ namespace IoTPlatform
 
         private class ThingData
         {
-            public string Id, Name, DeviceId;
+            public string Id, Name;
             public List<PropertyData> Properties = new List<PropertyData>();
         }
 

@@ -19,8 +19,6 @@ namespace IoT_API
         public string ClientSecret { get; set; }
         public string OrganizationId { get; set; }
         public string AccessToken { get; set; }
-        public string TokenType { get; set; }
-        public DateTime ExpiresAtUtc { get; set; }
 
         public override string ToString() => $"IoT credentials (organization {OrganizationId})";
     }
@@ -32,8 +30,6 @@ namespace IoT_API
     {
         public string id { get; set; }
         public string name { get; set; }
-        public string device_id { get; set; }
-        public int properties_count { get; set; }
     }
 
     /// <summary>
@@ -43,11 +39,6 @@ namespace IoT_API
     {
         public string id { get; set; }
         public string name { get; set; }
-        public string variable_name { get; set; }
-        public string type { get; set; }
-        public string permission { get; set; }
-        public string update_strategy { get; set; }
-        public string thing_id { get; set; }
     }
 
     //time series answer of the platform: {"data": [{"time": "...", "value": ...}]}
@@ -138,7 +129,7 @@ namespace IoT_API
             Credentials credentials, string thingId, string variableId, string startTime, string endTime)
         {
             string path = $"/iot/v2/things/{Uri.EscapeDataString(thingId ?? "")}/properties/{Uri.EscapeDataString(variableId ?? "")}/timeseries" +
-                          $"?from={Uri.EscapeDataString(startTime ?? "")}&to={Uri.EscapeDataString(endTime ?? "")}&desc=false";
+                          $"?from={Uri.EscapeDataString(startTime ?? "")}&to={Uri.EscapeDataString(endTime ?? "")}";
             var (series, error) = await SendAsync<TimeSeries>(credentials, HttpMethod.Get, path, null);
             if (error != null)
             {
@@ -192,8 +183,6 @@ namespace IoT_API
                         }
                         var token = JObject.Parse(text);
                         credentials.AccessToken = (string)token["access_token"];
-                        credentials.TokenType = (string)token["token_type"] ?? "Bearer";
-                        credentials.ExpiresAtUtc = DateTime.UtcNow.AddSeconds((double?)token["expires_in"] ?? 300);
                         return string.IsNullOrEmpty(credentials.AccessToken) ? "The platform returned no access token" : null;
                     }
                 }
@@ -204,21 +193,9 @@ namespace IoT_API
             }
         }
 
-        //authorized request: renews an expired token, sends the bearer token and the organization, reads the JSON answer as T
+        //authorized request: sends the bearer token and the organization, reads the JSON answer as T
         private static async Task<(T data, string error)> SendAsync<T>(Credentials credentials, HttpMethod method, string path, JObject body)
         {
-            if (credentials == null)
-            {
-                return (default(T), "Credentials are missing, connect the Login component output");
-            }
-            if (string.IsNullOrEmpty(credentials.AccessToken) || DateTime.UtcNow.AddSeconds(30) >= credentials.ExpiresAtUtc)
-            {
-                string loginError = await RequestTokenAsync(credentials);
-                if (loginError != null)
-                {
-                    return (default(T), loginError);
-                }
-            }
             try
             {
                 using (var request = new HttpRequestMessage(method, Url(path)))
