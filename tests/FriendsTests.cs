@@ -116,7 +116,7 @@ namespace MatchFEM.Tests
             var inp = File.ReadAllLines(Text(c, "AbaqusFilePath")).ToList();
             var expected = new[] { "*Node", "5, 5., 4., 3.", "*Element, type=B31", "3, 2, 4", "*Element, type=S4R", "4, 4, 5, 6, 2", "*Nset, nset=BCnode-3",
                 "*Beam Section, elset=Section-1, material=S355, temperature=GRADIENTS, section=I", "0.15, 0.3, 0.15, 0.15, 0.0107, 0.0107, 0.0071",
-                "*Shell Section, elset=Section-3, material=C30_37", "*Material, name=S355", "7850.,", "210000., 0.3", "*Spring, elset=Spring-BCnode-3-5",
+                "*Shell Section, elset=Section-3, material=C30_37", "*Material, name=S355", "7.85,", "210000000., 0.3", "*Spring, elset=Spring-BCnode-3-5",
                 "Footbridge_SA_Instance.BCnode-1, 1, 6", "Footbridge_SA_Instance.BCnode-3, 1, 3", "*Step, name=Live, nlgeom=NO",
                 "Footbridge_SA_Instance.LoadNode-4, 5, 5.", "Footbridge_SA_Instance.LoadShell-4-Surf, TRVEC, 5., 0., 0., -1." };
             Assert.All(expected, line => Assert.Contains(line, inp));
@@ -177,6 +177,7 @@ namespace MatchFEM.Tests
             Assert.Equal("1", (string)shell.Name);
             var deck = ((IfcPlane)((IfcFaceSurface)shell.Representation.Representations[0].Items[0]).FaceSurface).Position;
             Assert.Equal(new[] { 2.5, 2, 3, 0, 0, 1 }, new[] { deck.Location.X, deck.Location.Y, deck.Location.Z, deck.Axis.X, deck.Axis.Y, Math.Abs(deck.Axis.Z) });
+            Assert.Equal(L(2.5, 0, 1.5), Friends.OSAMtoIFC_SA.CalculateCentroid(L(L(0.0, 0, 0), L(5.0, 0, 0), L(5.0, 0, 3), L(0.0, 0, 3))));   // a wall
             var actions = m.Instances.OfType<IfcStructuralCurveAction>().ToList();
             Assert.Equal((IfcStructuralCurveActivityTypeEnum.CONST, -8.0), (actions[0].PredefinedType, ((IfcStructuralLoadLinearForce)actions[0].AppliedLoad).LinearForceZ.Value.Value));
             Assert.IsType<IfcStructuralLinearAction>(actions[0]);

@@ -84,6 +84,8 @@ namespace MatchFEM.Tests
             var result = JObject.Parse(Text(c, "JSON Deflection Results"));
             Assert.Equal(-8.0, (double)result["SpanDeflection"][0]["delta"]);
             Assert.Equal(3, (int)result["LoadHypothesis"]);
+            Assert.Contains("Error: Data conversion failed from String to Integer", Messages(Run("Deflections", ("Bridge Span", "second"), ("Load Hypothesis", 3),
+                ("Center of Span Displacements", L(0.0, -8, -2)), ("Predicted Deflection", -10.0), ("Responsible", "R"))));
         }
 
         [Fact]

@@ -157,6 +157,7 @@ namespace MatchFEM.Tests
             var mp = Numbers(c, "Mechanical Properties Values");
             Assert.Equal(0.15, mp[0], 12);
             Assert.Equal(0.3 * Math.Pow(0.5, 3) / 12, mp[6], 12);
+            Assert.Equal(0.002817, mp[8], 6);   // torsion, Roark
             Assert.Equal(0.3 * 0.5 * 0.5 / 6, mp[9], 12);
         }
 

@@ -278,13 +278,17 @@ namespace Friends
             double sumY = 0;
             double sumZ = 0;
             double area = 0;
+            var normal = CalculateNormalVector(nodes);
 
             for (int i = 0; i < nodes.Count; i++)
             {
                 var current = nodes[i];
                 var next = nodes[(i + 1) % nodes.Count];
 
-                double crossProduct = (current[0] - nodes[0][0]) * (next[1] - nodes[0][1]) - (next[0] - nodes[0][0]) * (current[1] - nodes[0][1]);
+                // twice the fan triangle's area, signed along the face normal
+                double[] u = { current[0] - nodes[0][0], current[1] - nodes[0][1], current[2] - nodes[0][2] };
+                double[] v = { next[0] - nodes[0][0], next[1] - nodes[0][1], next[2] - nodes[0][2] };
+                double crossProduct = (u[1] * v[2] - u[2] * v[1]) * normal[0] + (u[2] * v[0] - u[0] * v[2]) * normal[1] + (u[0] * v[1] - u[1] * v[0]) * normal[2];
                 area += crossProduct;
 
                 sumX += (nodes[0][0] + current[0] + next[0]) * crossProduct;

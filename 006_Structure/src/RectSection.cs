@@ -155,7 +155,7 @@ namespace Structure
                 a = width / 2.0;
                 b = depth / 2.0;
             }
-            double J = a * Math.Pow(b, 3.0) * (5.0 - 3.36 * b / a * (1 - Math.Pow(b, 4.0) / 12 / Math.Pow(a, 4.0)));
+            double J = a * Math.Pow(b, 3.0) * (16.0 / 3.0 - 3.36 * b / a * (1 - Math.Pow(b, 4.0) / 12 / Math.Pow(a, 4.0)));
 
 
             //section modulus

@@ -198,7 +198,7 @@ namespace Grasshopper.Kernel
         public override void ClearRuntimeMessages()
         {
             base.ClearRuntimeMessages();
-            foreach (var p in Params.Input.Concat(Params.Output).OfType<GH_ActiveObject>()) p.ClearRuntimeMessages();
+            foreach (var p in Params.Output.OfType<GH_ActiveObject>()) p.ClearRuntimeMessages();   // an input keeps its conversion messages until new data comes in
         }
 
         /// <summary>Solves the component: once per iteration over its item and list inputs.</summary>

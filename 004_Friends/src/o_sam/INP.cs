@@ -12,6 +12,9 @@ namespace IfcBIMmodel.o_sam
     //Abaqus input file (.inp) of an O-SAM simulation, and the JSON settings to read an .osam file
     public static class INP
     {
+        //the .inp is written in kN, m and tonne: the model's Young's moduli (MPa) in kN/m², its densities (kg/m³) in t/m³
+        private const double KilonewtonPerSquareMetre = 1000.0, TonnePerKilogram = 0.001;
+
         /// <summary>
         /// Settings to read an .osam file: the JSON has no type names, so the section body, the cross section and the load body
         /// are chosen from Section.type, BeamSectionBody.sectionType and Load.type
@@ -54,7 +57,7 @@ namespace IfcBIMmodel.o_sam
             inp.AppendLine("** Converted from the O-SAM simulation " + sim.id);
             if (sim.units != null)
             {
-                inp.AppendLine($"** Units: force {sim.units.force}, length {sim.units.length}, mass {sim.units.mass}, time {sim.units.time}, temperature {sim.units.temperature}");
+                inp.AppendLine($"** Units: force {sim.units.force}, length {sim.units.length}, mass TONNE, time {sim.units.time}, temperature {sim.units.temperature}");
             }
             inp.AppendLine("*Preprint, echo=NO, model=NO, history=NO, contact=NO");
 
@@ -196,7 +199,7 @@ namespace IfcBIMmodel.o_sam
                 if (m.density > 0)
                 {
                     inp.AppendLine("*Density");
-                    inp.AppendLine(Num(m.density) + ",");
+                    inp.AppendLine(Num(m.density * TonnePerKilogram) + ",");
                 }
                 if (m.elastic?.parameters != null)
                 {
@@ -205,7 +208,7 @@ namespace IfcBIMmodel.o_sam
                         inp.AppendLine($"** Elastic type {m.elastic.type} written as isotropic");
                     }
                     inp.AppendLine("*Elastic");
-                    inp.AppendLine(Num(m.elastic.parameters.youngModulus) + ", " + Num(m.elastic.parameters.poissonRatio));
+                    inp.AppendLine(Num(m.elastic.parameters.youngModulus * KilonewtonPerSquareMetre) + ", " + Num(m.elastic.parameters.poissonRatio));
                 }
             }
 
@@ -399,9 +402,9 @@ namespace IfcBIMmodel.o_sam
             {
                 var arbitrary = (ArbitrarySection)beam.crossSection;
                 double[] props = SectionProperties(arbitrary);
-                double E = material?.elastic?.parameters?.youngModulus ?? 0;
+                double E = (material?.elastic?.parameters?.youngModulus ?? 0) * KilonewtonPerSquareMetre;
                 double nu = material?.elastic?.parameters?.poissonRatio ?? 0;
-                inp.AppendLine($"*Beam General Section, elset={elset}, section=GENERAL" + (material != null && material.density > 0 ? ", density=" + Num(material.density) : ""));
+                inp.AppendLine($"*Beam General Section, elset={elset}, section=GENERAL" + (material != null && material.density > 0 ? ", density=" + Num(material.density * TonnePerKilogram) : ""));
                 inp.AppendLine(string.Join(", ", props.Select(Num)));
                 inp.AppendLine(axis1 == "" ? "0., 0., -1." : axis1);
                 inp.AppendLine(Num(E) + ", " + Num(E / (2 * (1 + nu))));

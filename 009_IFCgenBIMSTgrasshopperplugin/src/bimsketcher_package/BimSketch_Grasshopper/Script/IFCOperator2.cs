@@ -135,7 +135,7 @@ namespace IfcBIMmodel
             if (x == 0 && y == 0)
             {
                 newRefDirection = new Vector3d();
-                newRefDirection.X = 1;
+                newRefDirection.X = -z;
                 newRefDirection.Y = 0;
                 newRefDirection.Z = 0;
             }
