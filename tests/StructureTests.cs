@@ -251,6 +251,7 @@ namespace MatchFEM.Tests
             var loop = (IfcEdgeLoop)face.Bounds.Single().Bound;
             var vertices = loop.EdgeList.Select(e => e.EdgeElement.EdgeStart).ToList();
             Assert.Equal(vertices.Skip(1).Append(vertices[0]), loop.EdgeList.Select(e => e.EdgeElement.EdgeEnd));
+            Assert.Equal(vertices, loop.EdgeList.Select(e => e.EdgeStart)); // DERIVED (written *) from EdgeElement and Orientation
             Assert.Contains(Node(m, "2").Representation.Representations[0].Items[0], vertices);
             Assert.Equal(4, m.Instances.OfType<IfcRelConnectsStructuralMember>().Count(r => r.RelatingStructuralMember == shell));
             Assert.Equal("C30/37", (string)((IfcMaterial)m.Instances.OfType<IfcRelAssociatesMaterial>().Single(r => r.Name == "shell_1").RelatingMaterial).Name);

@@ -22,8 +22,8 @@
 //   constructor taking the underlying value (string, double, long, bool, bool? or a List<X>); the reader builds it through
 //   that constructor. Pattern: see Ifc4x3/MeasureResource.cs.
 // * STEP form: null $, entity #n, enum .X., bool .T./.F., IfcLogical unknown .U., real always with a point (1., 1.E-05),
-//   sets (a,b) (an empty OPTIONAL set is $), a value in a select-typed property IFCLABEL('x'). Attributes that IFC redeclares
-//   as DERIVED in a subtype (STEP *) are not modelled: the subtype just writes the inherited value.
+//   sets (a,b) (an empty OPTIONAL set is $), a value in a select-typed property IFCLABEL('x'). An attribute that IFC redeclares
+//   as DERIVED in a subtype is virtual, and the subtype overrides it get-only with the derivation: written *, skipped when read.
 // * New<T>() gives a settable property named GlobalId a fresh IFC GlobalId and one named OwnerHistory the store's owner history.
 using System;
 using System.Collections;

@@ -54,15 +54,17 @@ namespace Xbim.IO.Step21
                 return map;
             });
 
-        /// <summary>Explicit attributes in STEP order (see the conventions in Core.cs).</summary>
+        /// <summary>Explicit attributes in STEP order (see the conventions in Core.cs); one the type redeclares DERIVED is its get-only override.</summary>
         public static PropertyInfo[] Attributes(Type type) => AttributeCache.GetOrAdd(type, _ =>
         {
             var chain = new List<Type>();
             for (var t = type; t != null && t != typeof(PersistEntity); t = t.BaseType) chain.Insert(0, t);
             return chain.SelectMany(t => t.GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly)
                     .Where(p => p.GetIndexParameters().Length == 0 && (p.SetMethod?.IsPublic == true || (!p.CanWrite && IsItemSet(p.PropertyType))))
-                    .OrderBy(p => p.MetadataToken)).ToArray();
+                    .OrderBy(p => p.MetadataToken)).Select(p => type.GetProperty(p.Name)).ToArray();
         });
+
+        public static bool IsDerived(PropertyInfo p) => !p.CanWrite && !IsItemSet(p.PropertyType);
 
         public static bool IsItemSet(Type t) => t.IsGenericType && (t.GetGenericTypeDefinition() == typeof(IItemSet<>) || t.GetGenericTypeDefinition() == typeof(IOptionalItemSet<>));
 
@@ -202,7 +204,7 @@ namespace Xbim.IO.Step21
             w.Write($"FILE_SCHEMA(({S(schema)}));\nENDSEC;\nDATA;\n");
             foreach (var e in entities)
             {
-                var values = Step.Attributes(e.GetType()).Select(p => Step.Write(p.GetValue(e), p.PropertyType, true));
+                var values = Step.Attributes(e.GetType()).Select(p => Step.IsDerived(p) ? "*" : Step.Write(p.GetValue(e), p.PropertyType, true));
                 w.Write($"#{e.EntityLabel}={e.GetType().Name.ToUpperInvariant()}({string.Join(",", values)});\n");
             }
             w.Write("ENDSEC;\nEND-ISO-10303-21;\n");
@@ -264,6 +266,7 @@ namespace Xbim.IO.Step21
                 for (int i = 0; i < args.Count; i++)
                 {
                     var p = attributes[i];
+                    if (Step.IsDerived(p)) continue;
                     var value = Step.ToValue(args[i], p.PropertyType, model);
                     if (p.CanWrite) p.SetValue(entity, value);
                     else if (value != null) foreach (var item in (IList)value) ((IList)p.GetValue(entity)).Add(item);

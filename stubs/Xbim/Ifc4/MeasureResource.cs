@@ -314,13 +314,13 @@ namespace Xbim.Ifc4.MeasureResource
 
     public abstract class IfcNamedUnit : PersistEntity, IfcUnit
     {
-        /// <summary>Derived for IfcSIUnit (written as the inherited value, unset).</summary>
-        public IfcDimensionalExponents Dimensions { get; set; }
+        public virtual IfcDimensionalExponents Dimensions { get; set; }
         public IfcUnitEnum UnitType { get; set; }
     }
 
     public class IfcSIUnit : IfcNamedUnit
     {
+        public override IfcDimensionalExponents Dimensions => null; // DERIVED from Name; the exponents are not modelled
         public IfcSIPrefix? Prefix { get; set; }
         public IfcSIUnitName Name { get; set; }
     }

@@ -14,15 +14,19 @@ namespace Xbim.Ifc4.RepresentationResource
 
     public class IfcGeometricRepresentationContext : IfcRepresentationContext
     {
-        public IfcDimensionCount CoordinateSpaceDimension { get; set; }
-        public IfcReal? Precision { get; set; }
-        public IfcAxis2Placement WorldCoordinateSystem { get; set; }
-        public IfcDirection TrueNorth { get; set; }
+        public virtual IfcDimensionCount CoordinateSpaceDimension { get; set; }
+        public virtual IfcReal? Precision { get; set; }
+        public virtual IfcAxis2Placement WorldCoordinateSystem { get; set; }
+        public virtual IfcDirection TrueNorth { get; set; }
     }
 
-    /// <summary>IFC4 derives the four inherited context attributes here; they are written as the inherited values.</summary>
+    /// <summary>IFC4 derives the four inherited context attributes here from the parent context.</summary>
     public class IfcGeometricRepresentationSubContext : IfcGeometricRepresentationContext
     {
+        public override IfcDimensionCount CoordinateSpaceDimension => ParentContext?.CoordinateSpaceDimension ?? default;
+        public override IfcReal? Precision => ParentContext?.Precision;
+        public override IfcAxis2Placement WorldCoordinateSystem => ParentContext?.WorldCoordinateSystem;
+        public override IfcDirection TrueNorth => ParentContext?.TrueNorth;
         public IfcGeometricRepresentationContext ParentContext { get; set; }
         public IfcPositiveRatioMeasure? TargetScale { get; set; }
         public IfcGeometricProjectionEnum TargetView { get; set; }

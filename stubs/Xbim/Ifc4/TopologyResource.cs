@@ -16,13 +16,15 @@ namespace Xbim.Ifc4.TopologyResource
 
     public class IfcEdge : IfcTopologicalRepresentationItem
     {
-        public IfcVertex EdgeStart { get; set; }
-        public IfcVertex EdgeEnd { get; set; }
+        public virtual IfcVertex EdgeStart { get; set; }
+        public virtual IfcVertex EdgeEnd { get; set; }
     }
 
-    /// <summary>IFC4 derives EdgeStart and EdgeEnd here from EdgeElement; they are written as the inherited values.</summary>
+    /// <summary>IFC4 derives EdgeStart and EdgeEnd here from EdgeElement and Orientation.</summary>
     public class IfcOrientedEdge : IfcEdge
     {
+        public override IfcVertex EdgeStart => Orientation.Value ? EdgeElement?.EdgeStart : EdgeElement?.EdgeEnd;
+        public override IfcVertex EdgeEnd => Orientation.Value ? EdgeElement?.EdgeEnd : EdgeElement?.EdgeStart;
         public IfcEdge EdgeElement { get; set; }
         public IfcBoolean Orientation { get; set; }
     }

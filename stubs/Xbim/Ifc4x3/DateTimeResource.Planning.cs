@@ -66,7 +66,7 @@ namespace Xbim.Ifc4x3.DateTimeResource
         public IfcDate? FinishDate { get; set; }
     }
 
-    /// <summary>The times of a task; the attributes after ActualFinish (RemainingTime, Completion) are not written yet: nobody sets them.</summary>
+    /// <summary>The times of a task.</summary>
     public class IfcTaskTime : IfcSchedulingTime
     {
         public IfcTaskDurationEnum? DurationType { get; set; }
@@ -84,5 +84,7 @@ namespace Xbim.Ifc4x3.DateTimeResource
         public IfcDuration? ActualDuration { get; set; }
         public IfcDateTime? ActualStart { get; set; }
         public IfcDateTime? ActualFinish { get; set; }
+        public IfcDuration? RemainingTime { get; set; }
+        public IfcPositiveRatioMeasure? Completion { get; set; }
     }
 }

@@ -1,6 +1,7 @@
 // Part of the stand-in for the Xbim IFC toolkit: IFC4.3 ExternalReferenceResource (classifications and their references).
 using System.Globalization;
 using Xbim.Common;
+using Xbim.Ifc4x3.DateTimeResource;
 using Xbim.Ifc4x3.MeasureResource;
 
 namespace Xbim.Ifc4x3.ExternalReferenceResource
@@ -24,11 +25,11 @@ namespace Xbim.Ifc4x3.ExternalReferenceResource
 
     public abstract class IfcExternalInformation : PersistEntity { }
 
-    /// <summary>EditionDate (an IfcDate, after Edition) is not written yet: nobody sets it.</summary>
     public class IfcClassification : IfcExternalInformation, IfcClassificationReferenceSelect, IfcClassificationSelect
     {
         public IfcLabel? Source { get; set; }
         public IfcLabel? Edition { get; set; }
+        public IfcDate? EditionDate { get; set; }
         public IfcLabel Name { get; set; }
         public IfcText? Description { get; set; }
         public IfcURIReference? Specification { get; set; }

@@ -47,9 +47,9 @@ namespace Xbim.Ifc4x3.Kernel
         public IfcControl RelatingControl { get; set; }
     }
 
-    /// <summary>The trailing QuantityInProcess is not written yet: nobody sets it.</summary>
     public class IfcRelAssignsToProcess : IfcRelAssigns
     {
         public IfcProcessSelect RelatingProcess { get; set; }
+        public IfcMeasureWithUnit QuantityInProcess { get; set; }
     }
 }

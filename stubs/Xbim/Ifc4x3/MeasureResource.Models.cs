@@ -26,12 +26,13 @@ namespace Xbim.Ifc4x3.MeasureResource
 
     public abstract class IfcNamedUnit : PersistEntity, IfcUnit
     {
-        public IfcDimensionalExponents Dimensions { get; set; }
+        public virtual IfcDimensionalExponents Dimensions { get; set; }
         public IfcUnitEnum UnitType { get; set; }
     }
 
     public class IfcSIUnit : IfcNamedUnit
     {
+        public override IfcDimensionalExponents Dimensions => null; // DERIVED from Name; the exponents are not modelled
         public IfcSIPrefix? Prefix { get; set; }
         public IfcSIUnitName Name { get; set; }
     }
@@ -48,6 +49,12 @@ namespace Xbim.Ifc4x3.MeasureResource
         public IfcDerivedUnitEnum UnitType { get; set; }
         public IfcLabel? UserDefinedType { get; set; }
         public IfcLabel? Name { get; set; }
+    }
+
+    public class IfcMeasureWithUnit : PersistEntity
+    {
+        public IfcValue ValueComponent { get; set; }
+        public IfcUnit UnitComponent { get; set; }
     }
 
     public class IfcUnitAssignment : PersistEntity

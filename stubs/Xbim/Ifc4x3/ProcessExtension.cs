@@ -1,5 +1,4 @@
 // Part of the stand-in for the Xbim IFC toolkit: IFC4.3 ProcessExtension (work plans, work schedules, work calendars and tasks).
-// The trailing PredefinedType of each (and a calendar's ExceptionTimes) are not written yet: nobody sets them.
 using Xbim.Common;
 using Xbim.Ifc4x3.ActorResource;
 using Xbim.Ifc4x3.DateTimeResource;
@@ -8,6 +7,19 @@ using Xbim.Ifc4x3.MeasureResource;
 
 namespace Xbim.Ifc4x3.ProcessExtension
 {
+    public enum IfcWorkPlanTypeEnum { ACTUAL, BASELINE, PLANNED, USERDEFINED, NOTDEFINED }
+
+    public enum IfcWorkScheduleTypeEnum { ACTUAL, BASELINE, PLANNED, USERDEFINED, NOTDEFINED }
+
+    public enum IfcWorkCalendarTypeEnum { FIRSTSHIFT, SECONDSHIFT, THIRDSHIFT, USERDEFINED, NOTDEFINED }
+
+    public enum IfcTaskTypeEnum
+    {
+        ADJUSTMENT, ATTENDANCE, CALIBRATION, CONSTRUCTION, DEMOLITION, DISMANTLE, DISPOSAL, EMERGENCY, INSPECTION, INSTALLATION,
+        LOGISTIC, MAINTENANCE, MOVE, OPERATION, REMOVAL, RENOVATION, SAFETY, SHUTDOWN, STARTUP, TESTING, TROUBLESHOOTING,
+        USERDEFINED, NOTDEFINED
+    }
+
     public abstract class IfcWorkControl : IfcControl
     {
         public IfcDateTime CreationDate { get; set; }
@@ -19,13 +31,21 @@ namespace Xbim.Ifc4x3.ProcessExtension
         public IfcDateTime? FinishTime { get; set; }
     }
 
-    public class IfcWorkPlan : IfcWorkControl { }
+    public class IfcWorkPlan : IfcWorkControl
+    {
+        public IfcWorkPlanTypeEnum? PredefinedType { get; set; }
+    }
 
-    public class IfcWorkSchedule : IfcWorkControl { }
+    public class IfcWorkSchedule : IfcWorkControl
+    {
+        public IfcWorkScheduleTypeEnum? PredefinedType { get; set; }
+    }
 
     public class IfcWorkCalendar : IfcControl
     {
         public IOptionalItemSet<IfcWorkTime> WorkingTimes { get; } = new ItemSet<IfcWorkTime>();
+        public IOptionalItemSet<IfcWorkTime> ExceptionTimes { get; } = new ItemSet<IfcWorkTime>();
+        public IfcWorkCalendarTypeEnum? PredefinedType { get; set; }
     }
 
     public class IfcTask : IfcProcess
@@ -35,5 +55,6 @@ namespace Xbim.Ifc4x3.ProcessExtension
         public IfcBoolean IsMilestone { get; set; }
         public IfcInteger? Priority { get; set; }
         public IfcTaskTime TaskTime { get; set; }
+        public IfcTaskTypeEnum? PredefinedType { get; set; }
     }
 }

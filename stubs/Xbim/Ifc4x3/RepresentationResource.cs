@@ -13,10 +13,10 @@ namespace Xbim.Ifc4x3.RepresentationResource
 
     public class IfcGeometricRepresentationContext : IfcRepresentationContext
     {
-        public IfcDimensionCount CoordinateSpaceDimension { get; set; }
-        public IfcReal? Precision { get; set; }
-        public IfcAxis2Placement WorldCoordinateSystem { get; set; }
-        public IfcDirection TrueNorth { get; set; }
+        public virtual IfcDimensionCount CoordinateSpaceDimension { get; set; }
+        public virtual IfcReal? Precision { get; set; }
+        public virtual IfcAxis2Placement WorldCoordinateSystem { get; set; }
+        public virtual IfcDirection TrueNorth { get; set; }
     }
 
     public abstract class IfcRepresentation : PersistEntity

@@ -35,6 +35,15 @@ namespace Xbim.Ifc4x3.SharedBldgElements
 
     public enum IfcDoorTypeEnum { BOOM_BARRIER, DOOR, GATE, TRAPDOOR, TURNSTILE, USERDEFINED, NOTDEFINED }
 
+    public enum IfcDoorTypeOperationEnum
+    {
+        DOUBLE_DOOR_DOUBLE_SWING, DOUBLE_DOOR_FOLDING, DOUBLE_DOOR_LIFTING_VERTICAL, DOUBLE_DOOR_SINGLE_SWING,
+        DOUBLE_DOOR_SINGLE_SWING_OPPOSITE_LEFT, DOUBLE_DOOR_SINGLE_SWING_OPPOSITE_RIGHT, DOUBLE_DOOR_SLIDING, DOUBLE_SWING_LEFT,
+        DOUBLE_SWING_RIGHT, FOLDING_TO_LEFT, FOLDING_TO_RIGHT, LIFTING_HORIZONTAL, LIFTING_VERTICAL_LEFT, LIFTING_VERTICAL_RIGHT,
+        REVOLVING, REVOLVING_VERTICAL, ROLLINGUP, SINGLE_SWING_LEFT, SINGLE_SWING_RIGHT, SLIDING_TO_LEFT, SLIDING_TO_RIGHT,
+        SWING_FIXED_LEFT, SWING_FIXED_RIGHT, USERDEFINED, NOTDEFINED
+    }
+
     public enum IfcStairTypeEnum
     {
         CURVED_RUN_STAIR, DOUBLE_RETURN_STAIR, HALF_TURN_STAIR, HALF_WINDING_STAIR, LADDER, QUARTER_TURN_STAIR, QUARTER_WINDING_STAIR,
@@ -72,12 +81,13 @@ namespace Xbim.Ifc4x3.SharedBldgElements
         public IfcWallTypeEnum? PredefinedType { get; set; }
     }
 
-    /// <summary>Its last attributes, OperationType and UserDefinedOperationType, are not written yet: nobody sets them.</summary>
     public class IfcDoor : IfcBuiltElement
     {
         public IfcPositiveLengthMeasure? OverallHeight { get; set; }
         public IfcPositiveLengthMeasure? OverallWidth { get; set; }
         public IfcDoorTypeEnum? PredefinedType { get; set; }
+        public IfcDoorTypeOperationEnum? OperationType { get; set; }
+        public IfcLabel? UserDefinedOperationType { get; set; }
     }
 
     public class IfcStair : IfcBuiltElement

@@ -15,8 +15,8 @@ namespace Xbim.Ifc4x3.TopologyResource
 
     public class IfcEdge : IfcTopologicalRepresentationItem
     {
-        public IfcVertex EdgeStart { get; set; }
-        public IfcVertex EdgeEnd { get; set; }
+        public virtual IfcVertex EdgeStart { get; set; }
+        public virtual IfcVertex EdgeEnd { get; set; }
     }
 
     public class IfcEdgeCurve : IfcEdge
@@ -28,6 +28,8 @@ namespace Xbim.Ifc4x3.TopologyResource
     /// <summary>The inherited EdgeStart and EdgeEnd are DERIVED here (from EdgeElement and Orientation).</summary>
     public class IfcOrientedEdge : IfcEdge
     {
+        public override IfcVertex EdgeStart => Orientation.Value ? EdgeElement?.EdgeStart : EdgeElement?.EdgeEnd;
+        public override IfcVertex EdgeEnd => Orientation.Value ? EdgeElement?.EdgeEnd : EdgeElement?.EdgeStart;
         public IfcEdge EdgeElement { get; set; }
         public IfcBoolean Orientation { get; set; }
     }
