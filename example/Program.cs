@@ -113,7 +113,7 @@ namespace MatchFEM.Example
         private static string Format(IGH_Goo goo)
         {
             object value = goo?.ScriptVariable();
-            string text = value is double d ? d.ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(value, CultureInfo.InvariantCulture) ?? "<null>";
+            string text = value is double d ? d.ToString("R", CultureInfo.InvariantCulture) : value == null ? "<null>" : Convert.ToString(value, CultureInfo.InvariantCulture);
             return text.Replace("\r\n", "\n").Replace("\n", "\n      ");
         }
     }

@@ -162,6 +162,7 @@ namespace MatchFEM.Tests
                 type = "DISTRIBUTED_LOAD", caseName = "Live", instances = loads[0]["instances"], body = new { elset = "LoadFrame-3", direction, startValue = w1, endValue = w2, start = x1, end = x2 } });
             loads[3].AddAfterSelf(frameLoad("FZ", -8.0, -8.0, 0.0, 1.0));
             loads[4].AddAfterSelf(frameLoad("FX", 2.0, 6.0, 0.25, 0.75));
+            loads[5].AddAfterSelf(frameLoad("FY", 3.0, 3.0, 0.2, 0.6));
             var input = Path.Combine(dir, "input.osam");
             File.WriteAllText(input, o.ToString());
 
@@ -169,7 +170,7 @@ namespace MatchFEM.Tests
             Assert.Empty(Messages(c));
             var sa = (IfcSA)Host.Value(c, "IfcSA");
             Assert.Equal(Path.Combine(dir, "imported.ifc"), sa.Path);
-            Assert.EndsWith("Number of Load Cases: 1\r\nNumber of Nodal Loads: 4\r\nNumber of Frame Loads: 2\r\nNumber of Shell Loads: 1", Text(c, "Conversion Results"));
+            Assert.EndsWith("Number of Load Cases: 1\r\nNumber of Nodal Loads: 4\r\nNumber of Frame Loads: 3\r\nNumber of Shell Loads: 1", Text(c, "Conversion Results"));
             var m = IfcStore.Open(sa.Path);
             Assert.Equal("Footbridge_SA", (string)m.Instances.OfType<IfcStructuralAnalysisModel>().Single().Name);
             Assert.Equal(new[] { "1", "2", "3" }, m.Instances.OfType<IfcStructuralCurveMember>().Select(b => (string)b.Name));
@@ -184,11 +185,56 @@ namespace MatchFEM.Tests
             var varying = (IfcStructuralLoadConfiguration)actions[1].AppliedLoad;
             Assert.Equal(new[] { 1.25, 3.75 }, varying.Locations.Select(l => (double)l[0]));
             Assert.Equal(new[] { 2.0, 6.0 }, varying.Values.Cast<IfcStructuralLoadLinearForce>().Select(f => f.LinearForceX.Value.Value));
+            // a uniform load on a part of the member keeps its locations
+            Assert.Equal(new[] { 1.0, 3.0 }, ((IfcStructuralLoadConfiguration)actions[2].AppliedLoad).Locations.Select(l => (double)l[0]));
 
             var back = ToOsam(sa, Directory.CreateDirectory(Path.Combine(dir, "back")).FullName);
             Assert.Empty(Messages(back));
-            Assert.Contains("Number of Frame Loads: 2", Text(back, "Conversion Results"));
+            Assert.Contains("Number of Frame Loads: 3", Text(back, "Conversion Results"));
             Assert.Equal(Content(input).ToString(), Content(Text(back, "O-SAMFilePath")).ToString());
+        }
+
+        [Fact]
+        public void ConvertersTakeWhatOtherToolsLeaveOut()
+        {
+            // a beam whose section is not in the simulation comes in without a profile
+            var json = JObject.Parse(File.ReadAllText(Osam()));
+            json.SelectToken("objects[0].mesh.elements[2]")["section"] = "none";
+            File.WriteAllText(Path.Combine(dir, "partial.osam"), json.ToString());
+            var imported = ToIfc(Path.Combine(dir, "partial.osam"));
+            Assert.Empty(Messages(imported));
+            Assert.Empty(Messages(ToOsam(Host.Value(imported, "IfcSA"), Directory.CreateDirectory(Path.Combine(dir, "back")).FullName)));
+
+            // a model from another tool: a material without properties, an angle without its width and name, an I without its top flange
+            // thickness, a load case without self weight, and a load on beam 3 with all six components, zeros for the unused ones
+            var sa = (IfcSA)Structure();
+            using (var m = IfcStore.Open(sa.Path))
+            {
+                using (var txn = m.BeginTransaction("Other tool"))
+                {
+                    m.Instances.New<Xbim.Ifc4.MaterialResource.IfcMaterial>(x => x.Name = "Timber");
+                    m.Instances.New<Xbim.Ifc4.ProfileResource.IfcLShapeProfileDef>(p => { p.Depth = 0.1; p.Thickness = 0.01; });
+                    m.Instances.New<Xbim.Ifc4.ProfileResource.IfcAsymmetricIShapeProfileDef>(p => { p.ProfileName = "Girder"; p.OverallDepth = 0.5;
+                        p.BottomFlangeWidth = 0.3; p.TopFlangeWidth = 0.2; p.BottomFlangeThickness = 0.02; p.WebThickness = 0.01; });
+                    m.Instances.New<IfcStructuralLoadCase>(l => { l.Name = "Wind"; l.PredefinedType = IfcLoadGroupTypeEnum.LOAD_CASE; l.ActionSource = IfcActionSourceTypeEnum.WIND_W; });
+                    var action = m.Instances.New<IfcStructuralLinearAction>(a => a.AppliedLoad = m.Instances.New<IfcStructuralLoadLinearForce>(f =>
+                        { f.LinearForceX = 0; f.LinearForceY = 0; f.LinearForceZ = -8; f.LinearMomentX = 0; f.LinearMomentY = 0; f.LinearMomentZ = 0; }));
+                    m.Instances.New<IfcRelConnectsStructuralActivity>(r => { r.RelatedStructuralActivity = action; r.RelatingElement = m.Instances.FirstOrDefault<IfcStructuralCurveMember>(b => b.Name == "3"); });
+                    m.Instances.OfType<Xbim.Ifc4.Kernel.IfcRelAssignsToGroup>().First(r => r.RelatedObjects.OfType<IfcStructuralPointAction>().Any()).RelatedObjects.Add(action);
+                    txn.Commit();
+                }
+                m.SaveAs(sa.Path);
+            }
+            var c = ToOsam(sa, dir);
+            Assert.Empty(Messages(c));
+            var o = Read(Text(c, "O-SAMFilePath"));
+            Assert.Equal((0.0, 0.0), o.materials.Where(x => x.name == "Timber").Select(x => (x.density, x.elastic.parameters.youngModulus)).Single());
+            var crossSections = o.sections.Select(s => (s.section as BeamSectionBody)?.crossSection).ToList();
+            Assert.Equal(new[] { 0.08, 0.1 }, crossSections.OfType<LSection>().Select(l => l.width));
+            Assert.Equal(0.02, crossSections.OfType<ISection>().Single(i => i.depth == 0.5).topFlangeThickness);
+            Assert.Equal(new[] { 0.0, 0, 0 }, o.loadCases.Single(l => l.name == "Wind").selfWeight);
+            var frame = (DistributedLoadBody)o.loads.Single(l => l.type == "DISTRIBUTED_LOAD").body;
+            Assert.Equal(("FZ", -8.0, -8.0), (frame.direction, frame.startValue, frame.endValue));
         }
 
         [Fact]

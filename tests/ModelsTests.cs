@@ -28,7 +28,7 @@ namespace MatchFEM.Tests
         private GH_Component Bridge(string type = "GIRDER", string editor = Editor, params string[] parts) =>
             Run("Bridge", ("ProjectName", "Riverside"), ("Bridge", "Footbridge"), ("BridgeType", type),
                 ("BridgeParts", (parts.Length > 0 ? parts : new[] { "Deck, deck", "Stay, USERDEFINED:cable" }).ToList()),
-                ("FileName", "footbridge"), ("FilePath", dir), ("Editor", editor));
+                ("FileName", "footbridge.ifc"), ("FilePath", dir), ("Editor", editor));
 
         private GH_Component Building(string editor = Editor, string path = null, params string[] storeys) =>
             Run("Building", ("ProjectName", "Riverside"), ("Building", "Control house"),
@@ -44,7 +44,7 @@ namespace MatchFEM.Tests
                 ("Properties Names", names ?? L("CompressiveStrength", "MassDensity", "PoissonRatio", "MaxAggregateSize")),
                 ("Properties Values", values ?? L(30, 2400, 0.2, 0.02)));
 
-        private static GH_Component Site(object ifcBim, string latitude = "41.53.30.00", string longitude = "-87.35.40.00", double elevation = 180) =>
+        private static GH_Component Site(object ifcBim, string latitude = "41.53.30.00", string longitude = "-87.35.40.25", double elevation = 180) =>
             Run("Site", ("IfcBIM", ifcBim), ("Name", "Riverside"), ("Description", "East bank"), ("LocalCoordinates", new Point3d(120, 45, 0)),
                 ("Latitude", latitude), ("Longitude", longitude), ("Elevation", elevation));
 
@@ -166,12 +166,19 @@ namespace MatchFEM.Tests
             {
                 var site = m.Instances.FirstOrDefault<IfcSite>();
                 Assert.Equal(new long[] { 41, 53, 30, 0 }, site.RefLatitude.Value.Value);
-                Assert.Equal(new long[] { -87, -35, -40, 0 }, site.RefLongitude.Value.Value);
+                Assert.Equal(new long[] { -87, -35, -40, -250000 }, site.RefLongitude.Value.Value);
                 Assert.Equal(180.0, (double)site.RefElevation.Value);
                 var origin = (Xbim.Ifc4x3.GeometryResource.IfcCartesianPoint)((Xbim.Ifc4x3.GeometryResource.IfcAxis2Placement3D)((Xbim.Ifc4x3.GeometricConstraintResource.IfcLocalPlacement)site.ObjectPlacement).RelativePlacement).Location;
                 Assert.Equal((120.0, 45.0, 0.0), (origin.X, origin.Y, origin.Z));
                 Assert.Same(site, m.Instances.FirstOrDefault<IfcRelAggregates>(r => r.RelatingObject is IfcProject).RelatedObjects.Single());
                 Assert.Same(m.Instances.FirstOrDefault<IfcBuilding>(), m.Instances.FirstOrDefault<IfcRelAggregates>(r => r.RelatingObject == site).RelatedObjects.Single());
+            }
+            // a second site keeps the first under the project and takes the building from it
+            using (var m = IfcStore.Open(Model(Site(Model(c))).Path))
+            {
+                var sites = m.Instances.OfType<IfcSite>().ToList();
+                Assert.Equal(sites, m.Instances.FirstOrDefault<IfcRelAggregates>(r => r.RelatingObject is IfcProject).RelatedObjects.Cast<IfcSite>());
+                Assert.Same(sites[1], m.Instances.OfType<IfcRelAggregates>().Single(r => r.RelatedObjects.Contains(m.Instances.FirstOrDefault<IfcBuilding>())).RelatingObject);
             }
         }
 
@@ -313,7 +320,7 @@ namespace MatchFEM.Tests
             Assert.Equal(new[] { missing }, Messages(PropertySet(model, L("Ground", "Roof"))));
             Assert.Equal(new[] { missing }, Messages(ColorStyle(model, Color.FromArgb(255, 1, 2, 3), "Roof")));
             Assert.Equal(new[] { "Error: Please use GlobalIDs or Names, do not mix them in the entities input" }, Messages(PropertySet(model, L("Ground", "C30/37"))));
-            Assert.Equal(new[] { "Error: Invalid color input" }, Messages(ColorStyle(model, Color.Red, "C30/37")));
+            Assert.Equal(new[] { "Error: Invalid color input" }, Messages(ColorStyle(model, Color.Empty, "C30/37")));
 
             Assert.Equal(new[] { "Error: All SingleProperties list inputs must have the same number of items" },
                 Messages(PropertySet(model, L("Ground"), values: L("x"))));

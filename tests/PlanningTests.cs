@@ -85,7 +85,7 @@ namespace MatchFEM.Tests
                 var calendar = m.Instances.FirstOrDefault<Xbim.Ifc4x3.ProcessExtension.IfcWorkCalendar>();
                 Assert.Equal(("Site hours", "Weekdays"), ((string)calendar.Name, (string)calendar.Description));
                 var time = calendar.WorkingTimes.Single();
-                Assert.Equal(("2025-01-06T08:00:00", "2025-07-04T18:00:00"), ((string)time.StartDate, (string)time.FinishDate));
+                Assert.Equal(("2025-01-06", "2025-07-04"), ((string)time.StartDate, (string)time.FinishDate));
                 Assert.Equal(new object[] { m.Instances.FirstOrDefault<IfcWorkPlan>(), calendar },
                     m.Instances.FirstOrDefault<IfcRelDeclares>(r => r.Name == "Construction").RelatedDefinitions);
             }
@@ -171,6 +171,17 @@ namespace MatchFEM.Tests
             IGH_Structure pie = Host.Output(c, "PieChart").VolatileData;
             Assert.Equal(new[] { "{0} 0.63(Ground) 5.70(First)", "{1} 0.63(IfcColumn) 4.80(IfcSlab) 0.90(IfcBeam)", "{2} 0.63(COLUMN) 4.80(FLOOR) 0.90(RING)", "{3} 5.43(C30/37) 0.90(S355)" },
                 pie.Paths.Select(p => p + " " + string.Join(" ", pie.get_Branch(p).Cast<object>())));
+
+            // a decimal comma on the machine and a quote in a name keep the columns
+            model = AddElements("Columns", model, "Ground", "COLUMN", "C30/37", ("Post \"P1\"", "{ box: [[3,0,0],[3.3,0.3,1]] }"));
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var csv = File.ReadAllLines(Text(Run("BillOfQuantities", ("IfcBIM", model), ("FilePath", dir), ("FileName", "house_boq")), "CSVPath"));
+                Assert.EndsWith(",\"Post \"\"P1\"\"\",\"IfcColumn\",\"COLUMN\",\"C30/37\",0.090", csv.Single(l => l.Contains("Post")));
+            }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
         }
 
         [Fact]

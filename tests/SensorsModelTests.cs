@@ -59,6 +59,17 @@ namespace MatchFEM.Tests
                     .Select(r => (IfcPropertySet)r.RelatingPropertyDefinition).Single().HasProperties.Single();
                 Assert.Equal(("SensorUnitOfMeasure", "°C"), ((string)unit.Name, unit.NominalValue.ToString()));
             }
+
+            // a parent held in no storey gives a sensor held in none
+            string beam;
+            using (var m = IfcStore.Open(model.Path))
+            {
+                using (var txn = m.BeginTransaction("Beam")) { beam = m.Instances.New<IfcBeam>(b => b.Name = "B1").GlobalId; txn.Commit(); }
+                m.SaveAs(model.Path);
+            }
+            Assert.Empty(Messages(Sensors(model, beam)));
+            using (var m = IfcStore.Open(model.Path))
+                Assert.Null(m.Instances.OfType<IfcSensor>().Last().IsContainedIn);
         }
 
         [Fact]

@@ -233,6 +233,11 @@ namespace MatchFEM.Tests
             Assert.IsType<IfcIShapeProfileDef>(profile.Profile);
             var group = m.Instances.OfType<IfcStructuralAnalysisModel>().Single().IsGroupedBy.Single();
             Assert.Equal(7, group.RelatedObjects.Count);
+
+            // the same lines once more add no frames
+            var again = Frames(Sa(c));
+            Assert.Equal(new object[] { "1", "2", "3" }, Host.Values(again, "Frames IDs"));
+            Assert.Equal(3, Open(Sa(again)).Instances.OfType<IfcStructuralCurveMember>().Count());
         }
 
         [Fact]

@@ -103,7 +103,7 @@ namespace Friends
 
             //assigning CrossSection Type
 
-            var profileDef = model.Instances.FirstOrDefault<IfcProfileProperties>(d => d.Name == (IfcIdentifier)crossSection).ProfileDefinition;
+            var profileDef = model.Instances.FirstOrDefault<IfcProfileProperties>(d => d.Name == (IfcIdentifier)crossSection)?.ProfileDefinition;
 
 
             var ifcMaterial = model.Instances.FirstOrDefault<IfcMaterial>(d => d.Name == (IfcLabel)material);

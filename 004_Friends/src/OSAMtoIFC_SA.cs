@@ -275,10 +275,11 @@ namespace Friends
       return slf;
     }
 
-    static private IfcStructuralCurveAction CreateFrameLoad(IfcStore model, int frameID, IfcRelAssignsToGroup LGroup, string LoadDir, double X1, double X2, double W1, double W2)
+    static private IfcStructuralCurveAction CreateFrameLoad(IfcStore model, int frameID, IfcRelAssignsToGroup LGroup, string LoadDir, double X1, double X2, double W1, double W2, double length)
     {
       IfcStructuralCurveAction curLoad;
-      if (Math.Abs(W1 - W2) <= Math.Max(Math.Abs(W1), Math.Abs(W2)) * FrameLoadUniformRelTol + FrameLoadUniformAbsTol)
+      // a constant action covers the whole member; a part of it takes the load configuration at X1 and X2
+      if (X1 == 0 && X2 == length && Math.Abs(W1 - W2) <= Math.Max(Math.Abs(W1), Math.Abs(W2)) * FrameLoadUniformRelTol + FrameLoadUniformAbsTol)
       {
         IfcStructuralLinearAction slla = model.Instances.New<IfcStructuralLinearAction>();
         slla.PredefinedType = IfcStructuralCurveActivityTypeEnum.CONST;

@@ -219,7 +219,7 @@ namespace Rhino.Geometry
 
         internal Plane Plane { get; set; }
         internal double Radius { get; set; }
-        internal double Angle { get; set; }
+        public double Angle { get; set; }
         public Point3d StartPoint => PointAt(0);
         public Point3d MidPoint => PointAt(Angle / 2);
         public Point3d EndPoint => PointAt(Angle);

@@ -160,7 +160,7 @@ namespace Rhino.Geometry
             }
         }
 
-        internal static Transform Identity => new Transform { m00 = 1, m11 = 1, m22 = 1, m33 = 1 };
+        public static Transform Identity => new Transform { m00 = 1, m11 = 1, m22 = 1, m33 = 1 };
 
         public static Transform Translation(Vector3d motion)
         {

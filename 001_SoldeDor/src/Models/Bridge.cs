@@ -173,6 +173,10 @@ namespace Models
 
             };
             string ifcFilePath = Path.Combine(filePath, fileName);
+            if (!ifcFilePath.EndsWith(".ifc", StringComparison.OrdinalIgnoreCase))
+            {
+                ifcFilePath += ".ifc";
+            }
             using (var model = IfcStore.Create(credentials, XbimSchemaVersion.Ifc4x3, Xbim.IO.XbimStoreType.EsentDatabase))
             {
                 using (var txn = model.BeginTransaction("Creating content"))
@@ -190,7 +194,7 @@ namespace Models
                 IfcOwnershipUtils.ApplyHeader(model, ifcFilePath);
                 model.SaveAs(ifcFilePath, Xbim.IO.StorageType.Ifc);
 
-                var ifcModel = new IfcBIM(ifcFilePath + ".ifc", credentials);
+                var ifcModel = new IfcBIM(ifcFilePath, credentials);
                 DA.SetData(0, ifcModel);
             }
 

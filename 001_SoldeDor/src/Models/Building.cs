@@ -139,6 +139,10 @@ namespace Models
                 
             };
             string fileDir = Path.Combine(filePath, fileName);
+            if (!fileDir.EndsWith(".ifc", StringComparison.OrdinalIgnoreCase))
+            {
+                fileDir += ".ifc";
+            }
             using (var model = IfcStore.Create(credentials, XbimSchemaVersion.Ifc4x3, XbimStoreType.EsentDatabase))
             {             
                 using (var txn = model.BeginTransaction("Creating content"))
@@ -166,7 +170,7 @@ namespace Models
 
 
                 // Output representation
-                IfcBIM modelBIM = new IfcBIM(fileDir + ".ifc", credentials);
+                IfcBIM modelBIM = new IfcBIM(fileDir, credentials);
                 DA.SetData(0, modelBIM);
             }
         }

@@ -50,7 +50,7 @@ namespace Geometry
 
             for (int i = 0; i < Breps.Count; i++)
             {
-                if (Breps[i].Faces.Count <= sFaces[i] || Breps[i].Faces.Count <= eFaces[i])
+                if (Breps[i].Faces.Count <= sFaces[i] || Breps[i].Faces.Count <= eFaces[i] || sFaces[i] < 0 || eFaces[i] < 0)
                 { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Brep number " + i + " have indices of faces greater than the total number of faces"); return; }
             }
 
@@ -235,7 +235,7 @@ namespace Geometry
 
                 if (testVectorP == "Z" && realTestVectorP == "Y" || testVectorP == "Z" && realTestVectorP == "X" || testVectorP == "Y" && realTestVectorP == "X")
                 {
-                    Transform mirror = new Transform();
+                    Transform mirror = Transform.Identity;
                     mirror[1, 1] = 0;
                     mirror[2, 2] = 0;
                     mirror[1, 2] = 1;
@@ -244,13 +244,13 @@ namespace Geometry
                     addFace.Transform(mirror);
                 }
 
-                Transform invertYAxis = new Transform();
+                Transform invertYAxis = Transform.Identity;
                 invertYAxis[1, 1] = -1;
                 invertYAxis[2, 2] = 1;
                 addFace.Transform(invertYAxis);
 
 
-                Transform invertZAxis = new Transform();
+                Transform invertZAxis = Transform.Identity;
                 invertZAxis[1, 1] = 1;
                 invertZAxis[2, 2] = -1;
                 addFace.Transform(invertZAxis);
@@ -336,7 +336,7 @@ namespace Geometry
                             {
                                 Vector3d sdTan = item.TangentAtStart;
                                 Vector3d edTan = item.TangentAtEnd;
-                                int points = (int)Math.Ceiling((Vector3d.VectorAngle(sdTan, edTan) * 180 / Math.PI) / 360 * 30);
+                                int points = (int)Math.Ceiling(((item.TryGetArc(out Arc arc) ? arc.Angle : Vector3d.VectorAngle(sdTan, edTan)) * 180 / Math.PI) / 360 * 30);
 
                                 var polySeg = item.DivideByCount(points, true);
 
@@ -398,7 +398,7 @@ namespace Geometry
                                 {
                                     Vector3d sdTan = item.TangentAtStart;
                                     Vector3d edTan = item.TangentAtEnd;
-                                    int points = (int)Math.Ceiling((Vector3d.VectorAngle(sdTan, edTan) * 180 / Math.PI) / 360 * 30);
+                                    int points = (int)Math.Ceiling(((item.TryGetArc(out Arc arc) ? arc.Angle : Vector3d.VectorAngle(sdTan, edTan)) * 180 / Math.PI) / 360 * 30);
 
 
                                     var polySeg = item.DivideByCount(points, true);

@@ -65,6 +65,12 @@ namespace Processing
                 return;
             }
 
+            if (predictedStrain == 0)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Predicted strain cannot be zero");
+                return;
+            }
+
             // Calcular strain usando a fórmula: µε= Quarter-Bridge-Factor⋅(mV/V)/GF⋅1000
 
             List<double> strainValues = new List<double>();

@@ -245,7 +245,7 @@ namespace Sensors
 
             if (model.Instances.FirstOrDefault<IfcBridge>() == null)
             {
-                ifcLocalPlacement1.PlacementRelTo = model.Instances.FirstOrDefault<IfcBuilding>().ObjectPlacement;
+                ifcLocalPlacement1.PlacementRelTo = model.Instances.FirstOrDefault<IfcBuilding>()?.ObjectPlacement;
             }
             else
             {
@@ -257,10 +257,10 @@ namespace Sensors
 
             var defaultElem = model.Instances.OfType<IfcElement>().First(d => d.GlobalId == (IfcGloballyUniqueId)parent);
 
-            var containerName = defaultElem.IsContainedIn.Name;
+            var containerName = defaultElem.IsContainedIn?.Name;
             string spatialStrucName = containerName.HasValue ? (string)containerName.Value : null;
 
-            model.Instances.FirstOrDefault<IfcRelContainedInSpatialStructure>(d => d.Name == (IfcLabel)spatialStrucName).RelatedElements.Add(mySensor);
+            model.Instances.FirstOrDefault<IfcRelContainedInSpatialStructure>(d => d.Name == (IfcLabel)spatialStrucName)?.RelatedElements.Add(mySensor);
 
             var relParticulate = model.Instances.New<IfcRelConnectsElements>();
             

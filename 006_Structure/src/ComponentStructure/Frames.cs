@@ -322,14 +322,28 @@ namespace Structure
                         maxElementID = existingElementIds.Max();
                     }
 
+                    // Existing frames by the key of their end points, so that the same lines are not added again
+                    var existedFrameDic = new Dictionary<string, string>();
+                    foreach (var frame in existedFrames)
+                    {
+                        var edge = frame.Representation.Representations[0].Items[0] as IfcEdge;
+                        var ptStart = (edge?.EdgeStart as IfcVertexPoint)?.VertexGeometry as IfcCartesianPoint;
+                        var ptEnd = (edge?.EdgeEnd as IfcVertexPoint)?.VertexGeometry as IfcCartesianPoint;
+                        if (ptStart != null && ptEnd != null)
+                        {
+                            existedFrameDic[CreateLineKey(ptStart.X, ptStart.Y, ptStart.Z, ptEnd.X, ptEnd.Y, ptEnd.Z)] = frame.Name;
+                        }
+                    }
+
                     // Create frames using pre-computed IfcPoints
                     for (int i = 0; i < feLines.Count; i++)
                     {
                         var currentLine = feLines[i];
-                        Point3d PtStart = currentLine.PointAtLength(0); ;
+                        // Line ends take the node they were culled into
+                        Point3d PtStart = TreatedNodesPtsList.OrderBy(p => p.DistanceTo(currentLine.PointAtLength(0))).First(); ;
                         currentLine = feLines[i];
                         Line LineI = feLines[i];
-                        Point3d PtEnd = currentLine.PointAtLength(LineI.Length);
+                        Point3d PtEnd = TreatedNodesPtsList.OrderBy(p => p.DistanceTo(currentLine.PointAtLength(LineI.Length))).First();
                         // Round coordinates to 3 decimal places to match lookup keys
                         double Xi = Math.Round(PtStart.X, 3);
                         double Yi = Math.Round(PtStart.Y, 3);
@@ -338,8 +352,16 @@ namespace Structure
                         double Yj = Math.Round(PtEnd.Y, 3);
                         double Zj = Math.Round(PtEnd.Z, 3);
                         
+                        string lineKey = CreateLineKey(Xi, Yi, Zi, Xj, Yj, Zj);
+                        if (existedFrameDic.ContainsKey(lineKey))
+                        {
+                            FramesIds.Add(existedFrameDic[lineKey]);
+                            FLines.Add(feLines[i]);
+                            continue;
+                        }
+
                         // Frame numbering continues after the existing maximum
-                        int elementID = maxElementID + i + 1;
+                        int elementID = ++maxElementID;
                         var element = CreateElement(model, relAssigns, elementID.ToString(), 
                             Xi, Yi, Zi, Xj, Yj, Zj, Vx, Vy, Vz,
                             NewVertexPoints, NewPoints, Material, CrossSection, type);

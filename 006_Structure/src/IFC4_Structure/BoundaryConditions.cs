@@ -578,15 +578,15 @@ namespace Structure
             double dz = 0;
             if (aux == 1)
             {
-                dx = 0.5;
+                dx = 0.5 * scale;
             }
             if (aux == 2)
             {
-                dy = 0.5;
+                dy = 0.5 * scale;
             }
             if (aux == 3)
             {
-                dz = 0.5;
+                dz = 0.5 * scale;
             }
             for (int i = 0; i < 3; i++)
             {

@@ -124,7 +124,10 @@ namespace Education
                 }
                 currentPortName = string.Empty;
                 currentBaudRate = 0;
-                messageBuffer.Clear();
+                lock (messageLock)
+                {
+                    messageBuffer.Clear();
+                }
             }
             catch (Exception ex)
             {

@@ -263,7 +263,7 @@ public static class GHInputUtils
                         {
                             Vector3d tangentAtStart = segment.TangentAtStart;
                             Vector3d tangentAtEnd = segment.TangentAtEnd;
-                            int numberOfPoints = (int)Math.Ceiling((Vector3d.VectorAngle(tangentAtStart, tangentAtEnd) * 180 / Math.PI) / 360 * 30);
+                            int numberOfPoints = (int)Math.Ceiling(((segment.TryGetArc(out Arc arc) ? arc.Angle : Vector3d.VectorAngle(tangentAtStart, tangentAtEnd)) * 180 / Math.PI) / 360 * 30);
                             double[] pointsParameters = segment.DivideByCount(numberOfPoints, true);
 
                             for (int i = 1; i < pointsParameters.Length; i++)
@@ -313,7 +313,7 @@ public static class GHInputUtils
                             {
                                 Vector3d tangentAtStart = segment.TangentAtStart;
                                 Vector3d tangentAtEnd = segment.TangentAtEnd;
-                                int numberOfPoints = (int)Math.Ceiling((Vector3d.VectorAngle(tangentAtStart, tangentAtEnd) * 180 / Math.PI) / 360 * 30);
+                                int numberOfPoints = (int)Math.Ceiling(((segment.TryGetArc(out Arc arc) ? arc.Angle : Vector3d.VectorAngle(tangentAtStart, tangentAtEnd)) * 180 / Math.PI) / 360 * 30);
                                 double[] pointsParameters = segment.DivideByCount(numberOfPoints, true);
 
                                 for (int i = 1; i < pointsParameters.Length; i++)
@@ -412,7 +412,7 @@ public static class GHInputUtils
                             {
                                 Vector3d tangentAtStart = segment.TangentAtStart;
                                 Vector3d tangentAtEnd = segment.TangentAtEnd;
-                                int numberOfPoints = (int)Math.Ceiling((Vector3d.VectorAngle(tangentAtStart, tangentAtEnd) * 180 / Math.PI) / 360 * 30);
+                                int numberOfPoints = (int)Math.Ceiling(((segment.TryGetArc(out Arc arc) ? arc.Angle : Vector3d.VectorAngle(tangentAtStart, tangentAtEnd)) * 180 / Math.PI) / 360 * 30);
                                 double[] pointsParameters = segment.DivideByCount(numberOfPoints, true);
 
                                 for (int i = 1; i < pointsParameters.Length; i++)
@@ -436,7 +436,7 @@ public static class GHInputUtils
                 //adding points at the start of segments
                 List<List<Curve>> innerLoopsSegments = new List<List<Curve>>();
 
-                for (int holeIndex = 0; holeIndex < loopCurves.Count; holeIndex++)
+                for (int holeIndex = 0; faceInnerPoints != null && holeIndex < loopCurves.Count; holeIndex++)
                 {
                     innerLoopsSegments.Add(new List<Curve>());
                     faceInnerPoints.Add(new List<Point3d>());
@@ -468,7 +468,7 @@ public static class GHInputUtils
                                 {
                                     Vector3d tangentAtStart = segment.TangentAtStart;
                                     Vector3d tangentAtEnd = segment.TangentAtEnd;
-                                    int numberOfPoints = (int)Math.Ceiling((Vector3d.VectorAngle(tangentAtStart, tangentAtEnd) * 180 / Math.PI) / 360 * 30);
+                                    int numberOfPoints = (int)Math.Ceiling(((segment.TryGetArc(out Arc arc) ? arc.Angle : Vector3d.VectorAngle(tangentAtStart, tangentAtEnd)) * 180 / Math.PI) / 360 * 30);
                                     double[] pointsParameters = segment.DivideByCount(numberOfPoints, true);
 
                                     for (int i = 1; i < pointsParameters.Length; i++)

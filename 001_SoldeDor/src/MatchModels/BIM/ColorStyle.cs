@@ -53,7 +53,7 @@ namespace Models
 
             //Evaluation of input color
             string pattern = @"^Color \[A=\d{1,3}, R=\d{1,3}, G=\d{1,3}, B=\d{1,3}\]$";
-            string actualValue = cColor.ToString();
+            string actualValue = cColor.IsNamedColor ? Color.FromArgb(cColor.ToArgb()).ToString() : cColor.ToString();
 
             if (!Regex.IsMatch(actualValue, pattern))
             {

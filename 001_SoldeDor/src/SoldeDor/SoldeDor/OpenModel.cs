@@ -68,7 +68,11 @@ namespace Models
             }
 
             string newFilePath = Path.Combine(newPath, newFileName);
-            if (newFilePath + ".ifc" == path)
+            if (!newFilePath.EndsWith(".ifc", StringComparison.OrdinalIgnoreCase))
+            {
+                newFilePath += ".ifc";
+            }
+            if (newFilePath == path)
             {
                 AddRuntimeMessage(Grasshopper.Kernel.GH_RuntimeMessageLevel.Error, "New file name and path is the same as the existing file");
                 return;
@@ -115,7 +119,7 @@ namespace Models
 
                 // Guardar en el archivo de salida
                 model.SaveAs(newFilePath, StorageType.Ifc);
-                var ifcB = new IfcBIM(newFilePath+".ifc", editor);
+                var ifcB = new IfcBIM(newFilePath, editor);
                 DA.SetData("IfcBIM", ifcB);
             }
         }

@@ -147,7 +147,8 @@ namespace Models
 
             foreach (string v in values)
             {
-                if (!long.TryParse(v.Trim(), out long number))
+                // The fourth part is the fraction of a second, kept in millionths
+                if (!long.TryParse(result.Count == 3 ? v.Trim().PadRight(6, '0').Substring(0, 6) : v.Trim(), out long number))
                 {
                     error = "is not in the correct format, please read input description";
                     return false;
@@ -185,8 +186,8 @@ namespace Models
             site.ObjectPlacement = siteLocalPlacement;
 
             var project = model.Instances.FirstOrDefault<IfcProject>();
-            var currentAggregates = model.Instances.FirstOrDefault<IfcRelAggregates>(d => d.RelatingObject == project);
-            currentAggregates.RelatedObjects.Clear();
+            var currentAggregates = model.Instances.FirstOrDefault<IfcRelAggregates>(d => d.RelatingObject == project)
+                ?? model.Instances.New<IfcRelAggregates>(d => d.RelatingObject = project);
             currentAggregates.RelatedObjects.Add(site);
 
             var aggregates = model.Instances.New<IfcRelAggregates>();
@@ -210,6 +211,14 @@ namespace Models
                 if (existingBuilding != null)
                 {
                     aggregates.RelatedObjects.Add(existingBuilding);
+                }
+            }
+            // The facility now hangs from the site only
+            foreach (var other in model.Instances.OfType<IfcRelAggregates>().Where(r => r != aggregates).ToList())
+            {
+                foreach (var facility in aggregates.RelatedObjects)
+                {
+                    other.RelatedObjects.Remove(facility);
                 }
             }
             return site;

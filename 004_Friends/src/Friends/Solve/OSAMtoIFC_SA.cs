@@ -46,7 +46,7 @@ namespace Friends
                 this.AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The file does not exist"); return;
             }
 
-            if (Path.GetExtension(simulationFilePath) != ".osam")
+            if (!string.Equals(Path.GetExtension(simulationFilePath), ".osam", StringComparison.OrdinalIgnoreCase))
             {
                 this.AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The specified file is not an .osam file, please check your input"); return;
             }
@@ -85,6 +85,10 @@ namespace Friends
                 EditorsOrganisationName = editorParts[2].Trim()
             };
 
+            if (!fileName.EndsWith(".ifc", StringComparison.OrdinalIgnoreCase))
+            {
+                fileName += ".ifc";
+            }
             var fullFilePath = Path.Combine(Path.GetDirectoryName(simulationFilePath), fileName);
 
             // mesh, sets and sections of the simulation
@@ -223,7 +227,7 @@ namespace Friends
                             {
                                 var ends = elements.First(e => e.id == frameId).nodes.Select(id => nodes.First(n => n.id == id)).ToList();
                                 double length = Math.Sqrt(Math.Pow(ends[1].X - ends[0].X, 2) + Math.Pow(ends[1].Y - ends[0].Y, 2) + Math.Pow(ends[1].Z - ends[0].Z, 2));
-                                CreateFrameLoad(model, frameId, loadGroup, distributed.direction, distributed.start * length, distributed.end * length, distributed.startValue, distributed.endValue);
+                                CreateFrameLoad(model, frameId, loadGroup, distributed.direction, distributed.start * length, distributed.end * length, distributed.startValue, distributed.endValue, length);
                             }
                         }
                         else if (load.body is SurfaceLoadBody surface)
@@ -245,7 +249,7 @@ namespace Friends
                 var summary = $"IFC Structural Analysis Model Data:\r\n" +
 
                     $"\r\nModel Name: {sim.name}" +
-                    $"\r\nFile Name: {fileName}.ifc" +
+                    $"\r\nFile Name: {fileName}" +
                     $"\r\nNumber of Nodes: {model.Instances.OfType<IfcStructuralPointConnection>().Count()}" +
                     $"\r\nNumber of Frames: {model.Instances.OfType<IfcStructuralCurveMember>().Count()}" +
                     $"\r\nNumber of Shells: {model.Instances.OfType<IfcStructuralSurfaceMember>().Count()}" +
@@ -257,7 +261,7 @@ namespace Friends
                     $"\r\nNumber of Frame Loads: {model.Instances.OfType<IfcStructuralCurveAction>().Count()}" +
                     $"\r\nNumber of Shell Loads: {model.Instances.OfType<IfcStructuralPlanarAction>().Count()}";
 
-                DA.SetData(0, new IfcSA(fullFilePath + ".ifc", credentials));
+                DA.SetData(0, new IfcSA(fullFilePath, credentials));
                 DA.SetData(1, summary);
             }
         }

@@ -54,7 +54,7 @@ namespace Friends
                 return;
             }
 
-            if (Path.GetExtension(simulationFilePath) != ".osam")
+            if (!string.Equals(Path.GetExtension(simulationFilePath), ".osam", StringComparison.OrdinalIgnoreCase))
             {
                 this.AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The specified file is not an .osam file, please check your input");
                 return;

@@ -94,6 +94,10 @@ namespace Structure
             };
 
             var fullFilePath = Path.Combine(filePath, fileName);
+            if (!fullFilePath.EndsWith(".ifc", StringComparison.OrdinalIgnoreCase))
+            {
+                fullFilePath += ".ifc";
+            }
 
             using (var storeSA = IfcStore.Create(credentials, Xbim.Common.Step21.XbimSchemaVersion.Ifc4x1, Xbim.IO.XbimStoreType.EsentDatabase))
             {
@@ -129,7 +133,7 @@ namespace Structure
                 }
                 IfcOwnershipUtils.ApplyHeaderStructural(storeSA, fullFilePath);
                 storeSA.SaveAs(fullFilePath, StorageType.Ifc);
-                var ifcSA = new IfcSA(fullFilePath + ".ifc", credentials);
+                var ifcSA = new IfcSA(fullFilePath, credentials);
                 DA.SetData(0, ifcSA);
             }
         }

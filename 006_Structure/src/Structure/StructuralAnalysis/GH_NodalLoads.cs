@@ -453,21 +453,21 @@ namespace Structure
 
             if (dirYx == -1)
             {
-                dislx = 0.9;
+                dislx = 0.9 * scale;
                 vectorY.X = 0.0;
                 vectorY.Y = 1.0;
                 vectorY.Z = 0.0;
-                deslDislZ = 0.5;
+                deslDislZ = 0.5 * scale;
             }
             if (dirYz == 1)
             {
-                disly = 0.9;
-                deslDislZ = 0.5;
+                disly = 0.9 * scale;
+                deslDislZ = 0.5 * scale;
             }
             if (dirZz == -1)
             {
-                dislz = -0.9;
-                deslDislY = 0.5;
+                dislz = -0.9 * scale;
+                deslDislY = 0.5 * scale;
             }
 
             //------- Creating the load ICON -------

@@ -52,7 +52,7 @@ namespace Planning
 
         public static string GetCurrentDateTimeISO()
         {
-            return DateTime.Now.ToString(ISO_DATETIME_FORMAT);
+            return DateTime.Now.ToString(ISO_DATETIME_FORMAT, CultureInfo.InvariantCulture);
         }
     }
 }

@@ -102,8 +102,9 @@ namespace Planning
             workcalendar.Description = (IfcText?)description;
 
             var worktime = model.Instances.New<Xbim.Ifc4x3.DateTimeResource.IfcWorkTime>();
-            worktime.StartDate = (IfcDate?)start;
-            worktime.FinishDate = (IfcDate?)finish;
+            // The work time keeps the dates of the start and finish date-times
+            worktime.StartDate = (IfcDate?)start.Substring(0, 10);
+            worktime.FinishDate = (IfcDate?)finish.Substring(0, 10);
             workcalendar.WorkingTimes.Add(worktime);
 
             model.Instances.FirstOrDefault<Xbim.Ifc4x3.Kernel.IfcRelDeclares>(d => d.Name == WPname).RelatedDefinitions.Add(workcalendar);

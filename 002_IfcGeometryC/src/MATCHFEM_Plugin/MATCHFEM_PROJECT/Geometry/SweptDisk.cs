@@ -219,6 +219,12 @@ namespace Geometry
                 //if is a solid swept, just intruce a bredp
                 {
                     var breps = Brep.CreatePipe(polyCurve, Radiuses[i], false, PipeCapMode.Flat, false, 0.001, 0.001);
+
+                    if (breps == null || breps.Length == 0)
+                    {
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Invalid solid swept try less complex geometry.");
+                        return;
+                    }
                     
                     // Compute the mass properties of the solid swept
                     var massProperties = Rhino.Geometry.VolumeMassProperties.Compute(breps);

@@ -115,7 +115,7 @@ namespace Friends
 
                     IfcExtendedProperties eProperty = (IfcExtendedProperties)materialProperties;
 
-                    foreach (IfcPropertySingleValue property in eProperty.Properties)
+                    foreach (IfcPropertySingleValue property in eProperty?.Properties ?? Enumerable.Empty<IfcProperty>())
                     {
 
                         mProperties.Add(new Tuple<string, double>((string)property.Name, double.Parse((property.NominalValue.Value).ToString())));
@@ -203,7 +203,7 @@ namespace Friends
                                                                     (double)asIShapeProfile.BottomFlangeWidth,
                                                                     (double)asIShapeProfile.TopFlangeWidth,
                                                                     (double)asIShapeProfile.BottomFlangeThickness,
-                                                                    (double)asIShapeProfile.TopFlangeThickness.Value,
+                                                                    (double)(asIShapeProfile.TopFlangeThickness ?? asIShapeProfile.BottomFlangeThickness),
                                                                     (double)asIShapeProfile.WebThickness);
 
                     }
@@ -222,7 +222,7 @@ namespace Friends
                         sectionType = "L";
                         name = lProfile.ProfileName.HasValue ? (string)lProfile.ProfileName.Value : null;
 
-                        sectionBeam = new LSection((double)lProfile.Width.Value, (double)lProfile.Depth, (double)lProfile.Thickness, (double)lProfile.Thickness);
+                        sectionBeam = new LSection((double)(lProfile.Width ?? lProfile.Depth), (double)lProfile.Depth, (double)lProfile.Thickness, (double)lProfile.Thickness);
 
 
                     }
@@ -385,11 +385,11 @@ namespace Friends
 
                     var priProfileRef = materialAssProfileSet.ForProfileSet.MaterialProfiles.FirstOrDefault();
 
-                    var profileName = priProfileRef.Profile.ProfileName;
+                    var profileName = priProfileRef.Profile?.ProfileName;
                     string sectionRef = profileName.HasValue ? (string)profileName.Value : null;
                     var materialRef = (string)priProfileRef.Material.Name;
 
-                    if (frame.Axis != null)
+                    if (frame.Axis != null && sectionRef != null)
                     {
                         if (!allSectionOrientations.ContainsKey(sectionRef))
                         {
@@ -429,7 +429,7 @@ namespace Friends
                 {
                     if (!(section.section is BeamSectionBody bodySection)) continue;
 
-                    if (allSectionOrientations.TryGetValue(section.name, out var orientation))
+                    if (section.name != null && allSectionOrientations.TryGetValue(section.name, out var orientation))
                     {
                         bodySection.orientation = orientation;
                     }
@@ -810,7 +810,7 @@ namespace Friends
 
                         //selfweight
 
-                        var selfWeights_coefficients_load = new List<double> { (double)loadCase.SelfWeightCoefficients[0],
+                        var selfWeights_coefficients_load = loadCase.SelfWeightCoefficients.Count < 3 ? new List<double> { 0, 0, 0 } : new List<double> { (double)loadCase.SelfWeightCoefficients[0],
                                                 (double)loadCase.SelfWeightCoefficients[1],
                                                 (double)loadCase.SelfWeightCoefficients[2]
                                             };
@@ -1070,7 +1070,7 @@ namespace Friends
                     double forceStart = 0.0;
                     double forceEnd = 0.0;
 
-                    if (linearForceStart.LinearForceX.HasValue)
+                    if (linearForceStart.LinearForceX.HasValue && ((double)linearForceStart.LinearForceX.Value != 0 || (double)linearForceEnd.LinearForceX.Value != 0))
                     {
 
                         direction = "FX";
@@ -1078,35 +1078,35 @@ namespace Friends
                         forceEnd = (double)linearForceEnd.LinearForceX.Value;
                     }
 
-                    if (linearForceStart.LinearForceY.HasValue)
+                    if (linearForceStart.LinearForceY.HasValue && ((double)linearForceStart.LinearForceY.Value != 0 || (double)linearForceEnd.LinearForceY.Value != 0))
                     {
                         direction = "FY";
                         forceStart = (double)linearForceStart.LinearForceY.Value;
                         forceEnd = (double)linearForceEnd.LinearForceY.Value;
                     }
 
-                    if (linearForceStart.LinearForceZ.HasValue)
+                    if (linearForceStart.LinearForceZ.HasValue && ((double)linearForceStart.LinearForceZ.Value != 0 || (double)linearForceEnd.LinearForceZ.Value != 0))
                     {
                         direction = "FZ";
                         forceStart = (double)linearForceStart.LinearForceZ.Value;
                         forceEnd = (double)linearForceEnd.LinearForceZ.Value;
                     }
 
-                    if (linearForceStart.LinearMomentX.HasValue)
+                    if (linearForceStart.LinearMomentX.HasValue && ((double)linearForceStart.LinearMomentX.Value != 0 || (double)linearForceEnd.LinearMomentX.Value != 0))
                     {
                         direction = "MX";
                         forceStart = (double)linearForceStart.LinearMomentX.Value;
                         forceEnd = (double)linearForceEnd.LinearMomentX.Value;
                     }
 
-                    if (linearForceStart.LinearMomentY.HasValue)
+                    if (linearForceStart.LinearMomentY.HasValue && ((double)linearForceStart.LinearMomentY.Value != 0 || (double)linearForceEnd.LinearMomentY.Value != 0))
                     {
                         direction = "MY";
                         forceStart = (double)linearForceStart.LinearMomentY.Value;
                         forceEnd = (double)linearForceEnd.LinearMomentY.Value;
                     }
 
-                    if (linearForceStart.LinearMomentZ.HasValue)
+                    if (linearForceStart.LinearMomentZ.HasValue && ((double)linearForceStart.LinearMomentZ.Value != 0 || (double)linearForceEnd.LinearMomentZ.Value != 0))
                     {
                         direction = "MZ";
                         forceStart = (double)linearForceStart.LinearMomentZ.Value;
@@ -1290,7 +1290,7 @@ namespace Friends
                 // Convert the model to JSON
                 var json = JsonConvert.SerializeObject(analysisModel, Formatting.Indented);
 
-                string jsonFileName = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(filePath), analysisModel.name + ".osam");
+                string jsonFileName = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(filePath), System.IO.Path.GetFileName(analysisModel.name + ".osam"));
                 File.WriteAllText(jsonFileName, json);
 
                 var summary = $"Structural Analysis Model Data:\r\n" +

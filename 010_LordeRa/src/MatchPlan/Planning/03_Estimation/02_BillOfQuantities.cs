@@ -17,6 +17,7 @@ using Grasshopper.Kernel.Types;
 using TaldeLor.Licensing;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using static System.FormattableString;
 
 namespace Planning
 {
@@ -292,22 +293,22 @@ namespace Planning
                 writer.WriteLine("SpatialElement,GlobalID,Name,IfcClass,Type,Material,Volume_m3");
                 foreach (var item in boqData.Items)
                 {
-                    writer.WriteLine($"\"{item.SpatialElement}\",\"{item.GlobalId}\",\"{item.Name}\"," +
-                                  $"\"{item.IfcClass}\",\"{item.Type}\",\"{item.Material}\",{item.Volume:F3}");
+                    writer.WriteLine(Invariant($"\"{Escape(item.SpatialElement)}\",\"{item.GlobalId}\",\"{Escape(item.Name)}\",") +
+                                  Invariant($"\"{item.IfcClass}\",\"{Escape(item.Type)}\",\"{Escape(item.Material)}\",{item.Volume:F3}"));
                 }
                 writer.WriteLine();
 
                 // Write summaries
                 writer.WriteLine("SUMMARY");
                 writer.WriteLine($"Total Elements,{boqData.Items.Count}");
-                writer.WriteLine($"Total Volume (m³),{boqData.TotalVolume:F3}");
+                writer.WriteLine(Invariant($"Total Volume (m³),{boqData.TotalVolume:F3}"));
                 writer.WriteLine();
 
                 writer.WriteLine("VOLUME BY SPATIAL ELEMENT");
                 writer.WriteLine("SpatialElement,Count,Volume_m3");
                 foreach (var kvp in boqData.VolumePerSpatialElement.OrderByDescending(x => x.Value))
                 {
-                    writer.WriteLine($"\"{kvp.Key}\",{boqData.CountPerSpatialElement[kvp.Key]},{kvp.Value:F3}");
+                    writer.WriteLine(Invariant($"\"{Escape(kvp.Key)}\",{boqData.CountPerSpatialElement[kvp.Key]},{kvp.Value:F3}"));
                 }
                 writer.WriteLine();
 
@@ -315,7 +316,7 @@ namespace Planning
                 writer.WriteLine("IfcClass,Count,Volume_m3");
                 foreach (var kvp in boqData.VolumePerIfcClass.OrderByDescending(x => x.Value))
                 {
-                    writer.WriteLine($"\"{kvp.Key}\",{boqData.CountPerIfcClass[kvp.Key]},{kvp.Value:F3}");
+                    writer.WriteLine(Invariant($"\"{kvp.Key}\",{boqData.CountPerIfcClass[kvp.Key]},{kvp.Value:F3}"));
                 }
 
                 if (boqData.VolumePerType.Count > 0)
@@ -325,7 +326,7 @@ namespace Planning
                     writer.WriteLine("PredefinedType,Count,Volume_m3");
                     foreach (var kvp in boqData.VolumePerType.OrderByDescending(x => x.Value))
                     {
-                        writer.WriteLine($"\"{kvp.Key}\",{boqData.CountPerType[kvp.Key]},{kvp.Value:F3}");
+                        writer.WriteLine(Invariant($"\"{Escape(kvp.Key)}\",{boqData.CountPerType[kvp.Key]},{kvp.Value:F3}"));
                     }
                 }
 
@@ -336,11 +337,14 @@ namespace Planning
                     writer.WriteLine("Material,Count,Volume_m3");
                     foreach (var kvp in boqData.VolumePerMaterial.OrderByDescending(x => x.Value))
                     {
-                        writer.WriteLine($"\"{kvp.Key}\",{boqData.CountPerMaterial[kvp.Key]},{kvp.Value:F3}");
+                        writer.WriteLine(Invariant($"\"{Escape(kvp.Key)}\",{boqData.CountPerMaterial[kvp.Key]},{kvp.Value:F3}"));
                     }
                 }
             }
         }
+
+        // A CSV field in quotes writes each of its quotes twice
+        private static string Escape(string value) => value?.Replace("\"", "\"\"");
 
         private JObject GenerateJSONSummary(BoQData boqData)
         {

@@ -301,7 +301,7 @@ namespace Friends
                         });
 
                     });
-                    innerCurve.SelfIntersect = true;
+                    innerCurve.SelfIntersect = false;
 
                     ArbitraryProfileWithVoids.InnerCurves.Add(innerCurve);
                 }
