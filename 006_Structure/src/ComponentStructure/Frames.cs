@@ -352,10 +352,9 @@ namespace Structure
                         double Yj = Math.Round(PtEnd.Y, 3);
                         double Zj = Math.Round(PtEnd.Z, 3);
                         
-                        string lineKey = CreateLineKey(Xi, Yi, Zi, Xj, Yj, Zj);
-                        if (existedFrameDic.ContainsKey(lineKey))
+                        if (existedFrameDic.TryGetValue(CreateLineKey(Xi, Yi, Zi, Xj, Yj, Zj), out string existingFrameId))
                         {
-                            FramesIds.Add(existedFrameDic[lineKey]);
+                            FramesIds.Add(existingFrameId);
                             FLines.Add(feLines[i]);
                             continue;
                         }
