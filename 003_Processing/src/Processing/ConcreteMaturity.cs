@@ -176,10 +176,10 @@ namespace Processing
                 double timeIncrement = times[i] - times[i - 1];
 
                 // Calculate exp[(Ea/R)(1/(Ts+273)-1/(Tav(△t)+273))]
-                double exponent = Math.Exp(-EaOverR * (1 / Tav - 1 / Ts)) * timeIncrement;
+                double ageIncrement = Math.Exp(-EaOverR * (1 / Tav - 1 / Ts)) * timeIncrement;
 
                 // Sum the equivalent ages
-                cumulativeAge += exponent;
+                cumulativeAge += ageIncrement;
                 equivalentAge.Add(cumulativeAge);
             }
 
