@@ -262,25 +262,25 @@ namespace Sensors
 
             model.Instances.FirstOrDefault<IfcRelContainedInSpatialStructure>(d => d.Name == (IfcLabel)spatialStrucName)?.RelatedElements.Add(mySensor);
 
-            var relParticulate = model.Instances.New<IfcRelConnectsElements>();
+            var relConnects = model.Instances.New<IfcRelConnectsElements>();
             
-            relParticulate.RelatingElement = defaultElem;
-            relParticulate.RelatedElement = mySensor;
-            relParticulate.Name = (IfcLabel)((defaultElem.Name.HasValue ? (string)defaultElem.Name.Value : null) + "+" + name);
+            relConnects.RelatingElement = defaultElem;
+            relConnects.RelatedElement = mySensor;
+            relConnects.Name = (IfcLabel)((defaultElem.Name.HasValue ? (string)defaultElem.Name.Value : null) + "+" + name);
 
             if (unit != null)
             {
                 var property = model.Instances.New<IfcPropertySet>();
                 property.Name = (IfcLabel)"SensorsProperties";
-                var particulateMeasured = model.Instances.New<IfcPropertySingleValue>();
-                particulateMeasured.Name = (IfcIdentifier)"SensorUnitOfMeasure";
+                var unitProperty = model.Instances.New<IfcPropertySingleValue>();
+                unitProperty.Name = (IfcIdentifier)"SensorUnitOfMeasure";
 
-                particulateMeasured.NominalValue = (IfcLabel)unit;
-                property.HasProperties.Add(particulateMeasured);
+                unitProperty.NominalValue = (IfcLabel)unit;
+                property.HasProperties.Add(unitProperty);
 
-                var Relparticulates = model.Instances.New<IfcRelDefinesByProperties>();
-                Relparticulates.RelatedObjects.Add(mySensor);
-                Relparticulates.RelatingPropertyDefinition = property;
+                var relDefinesByProperties = model.Instances.New<IfcRelDefinesByProperties>();
+                relDefinesByProperties.RelatedObjects.Add(mySensor);
+                relDefinesByProperties.RelatingPropertyDefinition = property;
             }
 
             IfcSensorTypeEnum TypeOfSesnor = IfcSensorTypeEnum.CO2SENSOR;
