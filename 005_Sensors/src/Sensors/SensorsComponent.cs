@@ -181,8 +181,8 @@ namespace Sensors
             {
                 for (int j = 0; j < Parents.Count; j++)
                 {
-                    var DefaultElem = model.Instances.FirstOrDefault<IfcElement>(d => d.GlobalId == (IfcGloballyUniqueId)Parents[j]);
-                    if (DefaultElem == null)
+                    var parentElement = model.Instances.FirstOrDefault<IfcElement>(d => d.GlobalId == (IfcGloballyUniqueId)Parents[j]);
+                    if (parentElement == null)
                     {
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "One or more element parents do not exist in the IFC file, please check your inputs");
                         return;
@@ -255,18 +255,18 @@ namespace Sensors
             ifcLocalPlacement1.RelativePlacement = ax2Placement3D;
             mySensor.ObjectPlacement = ifcLocalPlacement1;
 
-            var defaultElem = model.Instances.OfType<IfcElement>().First(d => d.GlobalId == (IfcGloballyUniqueId)parent);
+            var parentElement = model.Instances.OfType<IfcElement>().First(d => d.GlobalId == (IfcGloballyUniqueId)parent);
 
-            var containerName = defaultElem.IsContainedIn?.Name;
+            var containerName = parentElement.IsContainedIn?.Name;
             string spatialStrucName = containerName.HasValue ? (string)containerName.Value : null;
 
             model.Instances.FirstOrDefault<IfcRelContainedInSpatialStructure>(d => d.Name == (IfcLabel)spatialStrucName)?.RelatedElements.Add(mySensor);
 
             var relConnects = model.Instances.New<IfcRelConnectsElements>();
             
-            relConnects.RelatingElement = defaultElem;
+            relConnects.RelatingElement = parentElement;
             relConnects.RelatedElement = mySensor;
-            relConnects.Name = (IfcLabel)((defaultElem.Name.HasValue ? (string)defaultElem.Name.Value : null) + "+" + name);
+            relConnects.Name = (IfcLabel)((parentElement.Name.HasValue ? (string)parentElement.Name.Value : null) + "+" + name);
 
             if (unit != null)
             {
