@@ -232,9 +232,9 @@ namespace Sensors
             shape.RepresentationIdentifier = (IfcLabel)"Body";
             shape.Items.Add(body);
 
-            var prst8 = model.Instances.New<IfcProductDefinitionShape>();
-            prst8.Representations.Add(shape);
-            mySensor.Representation = prst8;
+            var productShape = model.Instances.New<IfcProductDefinitionShape>();
+            productShape.Representations.Add(shape);
+            mySensor.Representation = productShape;
 
             var ifcLocalPlacement1 = model.Instances.New<IfcLocalPlacement>();
             var ax2Placement3D = model.Instances.New<IfcAxis2Placement3D>();
