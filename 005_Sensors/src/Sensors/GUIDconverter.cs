@@ -35,7 +35,7 @@ namespace Sensors
                 return;
             }
 
-            List<string> btmIds = new List<string>();
+            List<string> standardGuids = new List<string>();
 
             // Validate every IFC-GUID before converting
             for (int i = 0; i < ifcGuids.Count; i++)
@@ -50,11 +50,11 @@ namespace Sensors
 
             for (int i = 0; i < ifcGuids.Count; i++)
             {
-                btmIds.Add(GlobalId.HashGuid(ifcGuids[i]).ToString());
+                standardGuids.Add(GlobalId.HashGuid(ifcGuids[i]).ToString());
             }
 
             // Output results
-            DA.SetDataList(0, btmIds);
+            DA.SetDataList(0, standardGuids);
         }
 
         /// <summary>
