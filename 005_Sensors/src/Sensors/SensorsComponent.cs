@@ -181,8 +181,8 @@ namespace Sensors
             {
                 for (int j = 0; j < Parents.Count; j++)
                 {
-                    var DefaultElem = model.Instances.FirstOrDefault<IfcElement>(d => d.GlobalId == (IfcGloballyUniqueId)Parents[j]);
-                    if (DefaultElem == null)
+                    var parentElement = model.Instances.FirstOrDefault<IfcElement>(d => d.GlobalId == (IfcGloballyUniqueId)Parents[j]);
+                    if (parentElement == null)
                     {
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "One or more element parents do not exist in the IFC file, please check your inputs");
                         return;
@@ -232,9 +232,9 @@ namespace Sensors
             shape.RepresentationIdentifier = (IfcLabel)"Body";
             shape.Items.Add(body);
 
-            var prst8 = model.Instances.New<IfcProductDefinitionShape>();
-            prst8.Representations.Add(shape);
-            mySensor.Representation = prst8;
+            var productShape = model.Instances.New<IfcProductDefinitionShape>();
+            productShape.Representations.Add(shape);
+            mySensor.Representation = productShape;
 
             var ifcLocalPlacement1 = model.Instances.New<IfcLocalPlacement>();
             var ax2Placement3D = model.Instances.New<IfcAxis2Placement3D>();
@@ -255,32 +255,32 @@ namespace Sensors
             ifcLocalPlacement1.RelativePlacement = ax2Placement3D;
             mySensor.ObjectPlacement = ifcLocalPlacement1;
 
-            var defaultElem = model.Instances.OfType<IfcElement>().First(d => d.GlobalId == (IfcGloballyUniqueId)parent);
+            var parentElement = model.Instances.OfType<IfcElement>().First(d => d.GlobalId == (IfcGloballyUniqueId)parent);
 
-            var containerName = defaultElem.IsContainedIn?.Name;
+            var containerName = parentElement.IsContainedIn?.Name;
             string spatialStrucName = containerName.HasValue ? (string)containerName.Value : null;
 
             model.Instances.FirstOrDefault<IfcRelContainedInSpatialStructure>(d => d.Name == (IfcLabel)spatialStrucName)?.RelatedElements.Add(mySensor);
 
-            var relParticulate = model.Instances.New<IfcRelConnectsElements>();
+            var relConnects = model.Instances.New<IfcRelConnectsElements>();
             
-            relParticulate.RelatingElement = defaultElem;
-            relParticulate.RelatedElement = mySensor;
-            relParticulate.Name = (IfcLabel)((defaultElem.Name.HasValue ? (string)defaultElem.Name.Value : null) + "+" + name);
+            relConnects.RelatingElement = parentElement;
+            relConnects.RelatedElement = mySensor;
+            relConnects.Name = (IfcLabel)((parentElement.Name.HasValue ? (string)parentElement.Name.Value : null) + "+" + name);
 
             if (unit != null)
             {
                 var property = model.Instances.New<IfcPropertySet>();
                 property.Name = (IfcLabel)"SensorsProperties";
-                var particulateMeasured = model.Instances.New<IfcPropertySingleValue>();
-                particulateMeasured.Name = (IfcIdentifier)"SensorUnitOfMeasure";
+                var unitProperty = model.Instances.New<IfcPropertySingleValue>();
+                unitProperty.Name = (IfcIdentifier)"SensorUnitOfMeasure";
 
-                particulateMeasured.NominalValue = (IfcLabel)unit;
-                property.HasProperties.Add(particulateMeasured);
+                unitProperty.NominalValue = (IfcLabel)unit;
+                property.HasProperties.Add(unitProperty);
 
-                var Relparticulates = model.Instances.New<IfcRelDefinesByProperties>();
-                Relparticulates.RelatedObjects.Add(mySensor);
-                Relparticulates.RelatingPropertyDefinition = property;
+                var relDefinesByProperties = model.Instances.New<IfcRelDefinesByProperties>();
+                relDefinesByProperties.RelatedObjects.Add(mySensor);
+                relDefinesByProperties.RelatingPropertyDefinition = property;
             }
 
             IfcSensorTypeEnum TypeOfSesnor = IfcSensorTypeEnum.CO2SENSOR;
