@@ -1,5 +1,4 @@
 using Grasshopper.Kernel;
-using IFC;
 using System;
 using System.Collections.Generic;
 using System.Linq;

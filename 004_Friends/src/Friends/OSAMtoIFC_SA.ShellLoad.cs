@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using Grasshopper.Kernel;
-using IfcBIMclass;
 using Xbim.Common;
 using Xbim.Ifc4.Kernel;
 using Xbim.Ifc4.ProductExtension;
