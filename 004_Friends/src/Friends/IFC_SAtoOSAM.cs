@@ -360,8 +360,8 @@ namespace Friends
 
                 foreach (var structural_node in ifcModel.Instances.OfType<IfcStructuralPointConnection>())
                 {
-                    var d = (IfcCartesianPoint)((IfcVertexPoint)((IfcProduct)structural_node).Representation.Representations[0].Items[0]).VertexGeometry;
-                    var nodeid_str = (string)((IfcRoot)structural_node).Name;
+                    var d = (IfcCartesianPoint)((IfcVertexPoint)structural_node.Representation.Representations[0].Items[0]).VertexGeometry;
+                    var nodeid_str = (string)structural_node.Name;
                     int nodeid = int.Parse(nodeid_str);
 
                     var nodeClass = new Node(d.X, d.Y, d.Z, nodeid);
@@ -375,7 +375,7 @@ namespace Friends
 
                 foreach (var frame in ifcModel.Instances.OfType<IfcStructuralCurveMember>())
                 {
-                    var elementID_str = (string)((IfcRoot)frame).Name;
+                    var elementID_str = (string)frame.Name;
                     int elementID = int.Parse(elementID_str);
 
 
@@ -447,7 +447,7 @@ namespace Friends
                     //select the thikness of the shell
                     allShellsThikness.Add(Math.Round((double)shell.Thickness.Value, 3));
 
-                    var elementID = maxElementId + int.Parse((string)((IfcRoot)shell).Name);
+                    var elementID = maxElementId + int.Parse((string)shell.Name);
 
                     const string type = "SHELL";
 
@@ -473,7 +473,7 @@ namespace Friends
 
                     nodidList.Add(nodeids);
 
-                    var nnodes = (int)nodeids.Count;
+                    var nnodes = nodeids.Count;
 
                     var ext = new Element(elementID, type, dofs, nnodes, 1, "REDUCED", nodeids, nodidList, sectionRef, materialRef);
 
@@ -498,7 +498,7 @@ namespace Friends
                 foreach (var shellSection in shellSections)
                 {
                     var sectionID = Guid.NewGuid();
-                    Section sectionClass = new Section(sectionID.ToString(), "Shell_" + Math.Round((double)shellSection.thickness, 3).ToString(), "SHELL SECTION", null, shellSection);
+                    Section sectionClass = new Section(sectionID.ToString(), "Shell_" + Math.Round(shellSection.thickness, 3).ToString(), "SHELL SECTION", null, shellSection);
                     sections_data.Add(sectionClass);
                 }
 
@@ -527,7 +527,7 @@ namespace Friends
                     string nodeCondId_str = nodeCondId.ToString();
 
 
-                    var nodeid_str = (string)((IfcRoot)structural_node).Name;
+                    var nodeid_str = (string)structural_node.Name;
                     var nodeid = int.Parse(nodeid_str);
 
 
@@ -704,7 +704,7 @@ namespace Friends
                     List<int> node_constraint_list = new List<int> { nodeid };
 
 
-                    var condition_nodeset = new Nsets("BCnode-" + (string)((IfcRoot)structural_node).Name, node_constraint_list);
+                    var condition_nodeset = new Nsets("BCnode-" + (string)structural_node.Name, node_constraint_list);
                     nodeSets.Add(condition_nodeset);
 
                     //define the new constraints class
@@ -755,10 +755,10 @@ namespace Friends
                     if (loadCase.PredefinedType == IfcLoadGroupTypeEnum.LOAD_CASE)
                     {
 
-                        var nameLoadCase = (string)((IfcRoot)loadCase).Name;
+                        var nameLoadCase = (string)loadCase.Name;
 
                         // Generar el GUID
-                        Guid loadCaseID = IfcBIMmodel.GlobalId.HashGuid((string)((IfcRoot)loadCase).GlobalId);
+                        Guid loadCaseID = IfcBIMmodel.GlobalId.HashGuid((string)loadCase.GlobalId);
 
                         // Convertir el Guid a una cadena con formato específico ("D")
                         string loadCaseGUID_o_sam = loadCaseID.ToString();
@@ -880,7 +880,7 @@ namespace Friends
                     //load case and load GUIDs O-SAM
 
                     // Generar el GUID
-                    Guid NodeLoadID = IfcBIMmodel.GlobalId.HashGuid((string)((IfcRoot)nodalLoad).GlobalId);
+                    Guid NodeLoadID = IfcBIMmodel.GlobalId.HashGuid((string)nodalLoad.GlobalId);
 
                     // Convertir el Guid a una cadena con formato específico ("D")
                     string loadCaseGUID_o_sam = NodeLoadID.ToString();
@@ -1019,7 +1019,7 @@ namespace Friends
 
                     if (frameRef == null) continue;
 
-                    var frameID = int.Parse((string)((IfcRoot)frameRef).Name);
+                    var frameID = int.Parse((string)frameRef.Name);
 
                     //need to instantiate by medium steps because it's need to compare in the bucle
                     var element = elements_data.First(e => e.id == frameID);
@@ -1123,7 +1123,7 @@ namespace Friends
                     frameLoads.Add(frameLoadData);
 
                     // Generar el GUID
-                    Guid load_GUIDLoadCase = IfcBIMmodel.GlobalId.HashGuid((string)((IfcRoot)frameLoad).GlobalId);
+                    Guid load_GUIDLoadCase = IfcBIMmodel.GlobalId.HashGuid((string)frameLoad.GlobalId);
 
                     // Convertir el Guid a una cadena con formato específico ("D")
                     string loadCaseGUID_o_sam = load_GUIDLoadCase.ToString();
@@ -1157,7 +1157,7 @@ namespace Friends
 
                     if (shellRef == null) continue;
 
-                    var shellID = maxElementId + int.Parse((string)((IfcRoot)shellRef).Name);
+                    var shellID = maxElementId + int.Parse((string)shellRef.Name);
 
 
                     //Create a eset and save it in the distributedLoadBody for the surface load
@@ -1211,7 +1211,7 @@ namespace Friends
                     shellLoads.Add(shellLoadData);
 
                     // Generar el GUID
-                    Guid loadCase_GUIDLoadCase = IfcBIMmodel.GlobalId.HashGuid((string)((IfcRoot)shellLoad).GlobalId);
+                    Guid loadCase_GUIDLoadCase = IfcBIMmodel.GlobalId.HashGuid((string)shellLoad.GlobalId);
 
                     // Convertir el Guid a una cadena con formato específico ("D")
                     string loadCaseGUID_o_sam = loadCase_GUIDLoadCase.ToString();
@@ -1285,7 +1285,7 @@ namespace Friends
                 var analysisModelID = GUID.ToString();
 
                 var newUnits = new Units("KILONEWTON", "METRE", "CELSIUS", "SECOND", "KILOGRAM");
-                var analysisModel = new O_SAM((string)analysisModelID, modelName, newUnits, newStruObject, assembly, material_data, sections_data, bcs_data, loadCases, allLoads);
+                var analysisModel = new O_SAM(analysisModelID, modelName, newUnits, newStruObject, assembly, material_data, sections_data, bcs_data, loadCases, allLoads);
 
                 // Convert the model to JSON
                 var json = JsonConvert.SerializeObject(analysisModel, Formatting.Indented);

@@ -432,7 +432,7 @@ namespace Friends
             }
             finally
             {
-                if (model != null) ((IDisposable)model).Dispose();
+                if (model != null) model.Dispose();
             }
         }
 

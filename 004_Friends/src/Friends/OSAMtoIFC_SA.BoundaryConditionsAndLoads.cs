@@ -122,7 +122,7 @@ namespace Friends
       }
 
       //ASSIGN PointConnection
-      ((IfcStructuralConnection)model.Instances.Where<IfcStructuralPointConnection>(d => d.Name == nodeID).FirstOrDefault()).AppliedCondition = nodalBC;
+      model.Instances.Where<IfcStructuralPointConnection>(d => d.Name == nodeID).FirstOrDefault().AppliedCondition = nodalBC;
 
       return nodalBC;
     }

@@ -80,18 +80,18 @@ namespace Friends
             var nodeLine = model.Instances.New<IfcTopologyRepresentation>();
             var rep = model.Instances.FirstOrDefault<IfcGeometricRepresentationContext>();
             var vPoint = model.Instances.New<IfcEdge>();
-            var start = (IfcVertexPoint)((IfcTopologyRepresentation)((IfcProductDefinitionShape)startNode.Representation).Representations[0]).Items[0];
+            var start = (IfcVertexPoint)startNode.Representation.Representations[0].Items[0];
             vPoint.EdgeStart = start;
 
             var ifcStartNode = model.Instances.New<IfcRelConnectsStructuralMember>();
-            ifcStartNode.RelatingStructuralMember = (IfcStructuralMember)member;
-            ifcStartNode.RelatedStructuralConnection = (IfcStructuralConnection)startNode;
-            var end = (IfcVertexPoint)((IfcTopologyRepresentation)((IfcProductDefinitionShape)endNode.Representation).Representations[0]).Items[0];
+            ifcStartNode.RelatingStructuralMember = member;
+            ifcStartNode.RelatedStructuralConnection = startNode;
+            var end = (IfcVertexPoint)endNode.Representation.Representations[0].Items[0];
             vPoint.EdgeEnd = end;
 
             var ifcEndNode = model.Instances.New<IfcRelConnectsStructuralMember>();
-            ifcEndNode.RelatingStructuralMember = (IfcStructuralMember)member;
-            ifcEndNode.RelatedStructuralConnection = (IfcStructuralConnection)endNode;
+            ifcEndNode.RelatingStructuralMember = member;
+            ifcEndNode.RelatedStructuralConnection = endNode;
             nodeLine.ContextOfItems = rep;
             nodeLine.RepresentationType = "Edge";
             nodeLine.Items.Add(vPoint);
@@ -209,8 +209,8 @@ namespace Friends
 
                 //Connect nodes to the "shell"-member
                 var structuralCo = model.Instances.New<IfcRelConnectsStructuralMember>();
-                structuralCo.RelatingStructuralMember = (IfcStructuralMember)shell;
-                structuralCo.RelatedStructuralConnection = (IfcStructuralConnection)ifcNode;
+                structuralCo.RelatingStructuralMember = shell;
+                structuralCo.RelatedStructuralConnection = ifcNode;
             }
 
 
