@@ -73,8 +73,8 @@ namespace Friends
 
                 //IDENTIFY THE MODEL
 
-                IfcStructuralAnalysisModel ifcModel1 = ifcModel.Instances.FirstOrDefault<IfcStructuralAnalysisModel>();
-                if (ifcModel1 == null)
+                IfcStructuralAnalysisModel ifcAnalysisModel = ifcModel.Instances.FirstOrDefault<IfcStructuralAnalysisModel>();
+                if (ifcAnalysisModel == null)
                 {
                     this.AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "There is not an IfcStructuralAnalysisModel entity, please check your file");
                     return;
@@ -1224,7 +1224,7 @@ namespace Friends
 
                 //ANALYSIS MODELE
 
-                string modelName = ifcModel1.Name.HasValue ? (string)ifcModel1.Name.Value : null;
+                string modelName = ifcAnalysisModel.Name.HasValue ? (string)ifcAnalysisModel.Name.Value : null;
 
                 var completeMesh = new Mesh(nodes.Count, elements_data.Count, nodes, elements_data);
 
@@ -1279,7 +1279,7 @@ namespace Friends
                 var assembly = new Assembly(modelName + "_Assembly", instances);
 
                 // Generate the GUID
-                var GUID = IfcBIMmodel.GlobalId.HashGuid((string)ifcModel1.GlobalId);
+                var GUID = IfcBIMmodel.GlobalId.HashGuid((string)ifcAnalysisModel.GlobalId);
 
                 //create GUID
                 var analysisModelID = GUID.ToString();
