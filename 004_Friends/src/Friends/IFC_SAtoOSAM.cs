@@ -1177,25 +1177,25 @@ namespace Friends
 
                     //set arguments to store
                     double startLoad = 0.0;
-                    double typeLoadr = 0.0;
-                    double typeLoadd = 0.0;
-                    double typeLoadl = 0.0;
+                    double directionX = 0.0;
+                    double directionY = 0.0;
+                    double directionZ = 0.0;
 
 
                     if (structuralLoadPlanarForce.PlanarForceX.HasValue && Math.Round((double)structuralLoadPlanarForce.PlanarForceX.Value, 3) != 0)
                     {
                         startLoad = (double)structuralLoadPlanarForce.PlanarForceX.Value;
-                        typeLoadr = 1;
+                        directionX = 1;
                     }
                     else if (structuralLoadPlanarForce.PlanarForceY.HasValue && Math.Round((double)structuralLoadPlanarForce.PlanarForceY.Value, 3) != 0)
                     {
                         startLoad = (double)structuralLoadPlanarForce.PlanarForceY.Value;
-                        typeLoadd = 1;
+                        directionY = 1;
                     }
                     else if (structuralLoadPlanarForce.PlanarForceZ.HasValue && Math.Round((double)structuralLoadPlanarForce.PlanarForceZ.Value, 3) != 0)
                     {
                         startLoad = (double)structuralLoadPlanarForce.PlanarForceZ.Value;
-                        typeLoadl = 1;
+                        directionZ = 1;
                     }
                     else { continue; }
 
@@ -1203,9 +1203,9 @@ namespace Friends
 
                     var shellLoadData = new SurfaceLoadBody(ShellSetLoad.name,
                                                             startLoad,
-                                                            typeLoadr,
-                                                            typeLoadd,
-                                                            typeLoadl
+                                                            directionX,
+                                                            directionY,
+                                                            directionZ
                                                             );
 
                     shellLoads.Add(shellLoadData);
