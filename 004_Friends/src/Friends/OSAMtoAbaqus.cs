@@ -41,11 +41,11 @@ namespace Friends
                 return;
 
             string simulationFilePath = null;
-            string abaqusFilePath = null;
+            string abaqusFileName = null;
 
             if (!DA.GetData(0, ref simulationFilePath))
                 return;
-            if (!DA.GetData(1, ref abaqusFilePath))
+            if (!DA.GetData(1, ref abaqusFileName))
                 return;
 
             if (!File.Exists(simulationFilePath))
@@ -83,8 +83,8 @@ namespace Friends
             string inpTxt = INP.BuildInpText(sim);
 
             // ---- 3. Write the file to disk ----------------------------------------------------------
-            // "abaqusFilePath" is used here as the output file name (without .inp)
-            string outPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(simulationFilePath), abaqusFilePath + ".inp");
+            // "abaqusFileName" is the output file name (without .inp)
+            string outPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(simulationFilePath), abaqusFileName + ".inp");
             System.IO.File.WriteAllText(outPath, inpTxt);
 
             // ---- 4. Report the results ---------------------------------------------------------------
@@ -101,7 +101,7 @@ namespace Friends
 
             string conversionResults = $"Abaqus Input File Data:\r\n\r\n" +
             $"Model Name: {sim.name}\r\n" +
-            $"File Name: {abaqusFilePath}.inp\r\n" +
+            $"File Name: {abaqusFileName}.inp\r\n" +
             $"Number of Parts: {sim.objects.Count}\r\n" +
             $"Number of Nodes: {numberOfNodes}\r\n" +
             $"Number of Elements: {numberOfElements}\r\n" +
