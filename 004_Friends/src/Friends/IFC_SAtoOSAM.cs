@@ -534,14 +534,14 @@ namespace Friends
                     var nodeBound = (IfcBoundaryNodeCondition)structural_node.AppliedCondition;
 
                     //translational stiffness
-                    bool releaseX = false; double stiffX = 0.0;
-                    bool releaseY = false; double stiffY = 0.0;
-                    bool releaseZ = false; double stiffZ = 0.0;
+                    bool restrainedX = false; double stiffX = 0.0;
+                    bool restrainedY = false; double stiffY = 0.0;
+                    bool restrainedZ = false; double stiffZ = 0.0;
 
                     // Rotational stiffness
-                    bool rreleaseX = false; double stiffRX = 0.0;
-                    bool rreleaseY = false; double stiffRY = 0.0;
-                    bool rreleaseZ = false; double stiffRZ = 0.0;
+                    bool restrainedRX = false; double stiffRX = 0.0;
+                    bool restrainedRY = false; double stiffRY = 0.0;
+                    bool restrainedRZ = false; double stiffRZ = 0.0;
 
 
 
@@ -550,12 +550,12 @@ namespace Friends
                         case IfcBoolean ifcBoolean1:
                             if ((bool)ifcBoolean1)
                             {
-                                releaseX = true;
+                                restrainedX = true;
                                 stiffX = 0.0;
                             }
                             else if (!(bool)ifcBoolean1)
                             {
-                                releaseX = false;
+                                restrainedX = false;
                                 stiffX = 0.0;
                             }
                             break;
@@ -563,11 +563,11 @@ namespace Friends
                             switch (nodeBound.TranslationalStiffnessX)
                             {
                                 case IfcLinearStiffnessMeasure linearMeasure:
-                                    releaseX = true;
+                                    restrainedX = true;
                                     stiffX = (double)linearMeasure;
                                     break;
                                 default:
-                                    releaseX = false;
+                                    restrainedX = false;
                                     stiffX = 0.0;
                                     break;
                             }
@@ -577,19 +577,19 @@ namespace Friends
                     switch (nodeBound.TranslationalStiffnessY)
                     {
                         case IfcBoolean ifcBoolean2:
-                            if ((bool)ifcBoolean2) { releaseY = true; stiffY = 0.0; }
-                            else if (!(bool)ifcBoolean2) { releaseY = false; stiffY = 0.0; }
+                            if ((bool)ifcBoolean2) { restrainedY = true; stiffY = 0.0; }
+                            else if (!(bool)ifcBoolean2) { restrainedY = false; stiffY = 0.0; }
                             break;
 
                         default:
                             switch (nodeBound.TranslationalStiffnessY)
                             {
                                 case IfcLinearStiffnessMeasure linearMeasure:
-                                    releaseY = true;
+                                    restrainedY = true;
                                     stiffY = (double)linearMeasure;
                                     break;
                                 default:
-                                    releaseY = false;
+                                    restrainedY = false;
                                     stiffY = 0.0;
                                     break;
                             }
@@ -601,18 +601,18 @@ namespace Friends
                     switch (nodeBound.TranslationalStiffnessZ)
                     {
                         case IfcBoolean ifcBoolean3:
-                            if ((bool)ifcBoolean3) { releaseZ = true; stiffZ = 0.0; }
-                            else if (!(bool)ifcBoolean3) { releaseZ = false; stiffZ = 0.0; }
+                            if ((bool)ifcBoolean3) { restrainedZ = true; stiffZ = 0.0; }
+                            else if (!(bool)ifcBoolean3) { restrainedZ = false; stiffZ = 0.0; }
                             break;
                         default:
                             switch (nodeBound.TranslationalStiffnessZ)
                             {
                                 case IfcLinearStiffnessMeasure linearMeasure:
-                                    releaseZ = true;
+                                    restrainedZ = true;
                                     stiffZ = (double)linearMeasure;
                                     break;
                                 default:
-                                    releaseZ = false;
+                                    restrainedZ = false;
                                     stiffZ = 0.0;
                                     break;
                             }
@@ -622,18 +622,18 @@ namespace Friends
                     switch (nodeBound.RotationalStiffnessX)
                     {
                         case IfcBoolean ifcBoolean4:
-                            if ((bool)ifcBoolean4) { rreleaseX = true; stiffRX = 0.0; }
-                            else if (!(bool)ifcBoolean4) { rreleaseX = false; stiffRX = 0.0; }
+                            if ((bool)ifcBoolean4) { restrainedRX = true; stiffRX = 0.0; }
+                            else if (!(bool)ifcBoolean4) { restrainedRX = false; stiffRX = 0.0; }
                             break;
                         default:
                             switch (nodeBound.RotationalStiffnessX)
                             {
                                 case IfcRotationalStiffnessMeasure rotMeasure:
-                                    rreleaseX = true;
+                                    restrainedRX = true;
                                     stiffRX = (double)rotMeasure;
                                     break;
                                 default:
-                                    rreleaseX = false;
+                                    restrainedRX = false;
                                     stiffRX = 0.0;
                                     break;
 
@@ -645,19 +645,19 @@ namespace Friends
                     switch (nodeBound.RotationalStiffnessY)
                     {
                         case IfcBoolean ifcBoolean5:
-                            if ((bool)ifcBoolean5) { rreleaseY = true; stiffRY = 0.0; }
-                            else if (!(bool)ifcBoolean5) { rreleaseY = false; stiffRY = 0.0; }
+                            if ((bool)ifcBoolean5) { restrainedRY = true; stiffRY = 0.0; }
+                            else if (!(bool)ifcBoolean5) { restrainedRY = false; stiffRY = 0.0; }
                             break;
 
                         default:
                             switch (nodeBound.RotationalStiffnessY)
                             {
                                 case IfcRotationalStiffnessMeasure rotMeasure:
-                                    rreleaseY = true;
+                                    restrainedRY = true;
                                     stiffRY = (double)rotMeasure;
                                     break;
                                 default:
-                                    rreleaseY = false;
+                                    restrainedRY = false;
                                     stiffRY = 0.0;
                                     break;
 
@@ -669,19 +669,19 @@ namespace Friends
                     switch (nodeBound.RotationalStiffnessZ)
                     {
                         case IfcBoolean ifcBoolean6:
-                            if ((bool)ifcBoolean6) { rreleaseZ = true; stiffRZ = 0.0; }
-                            else if (!(bool)ifcBoolean6) { rreleaseZ = false; stiffRZ = 0.0; }
+                            if ((bool)ifcBoolean6) { restrainedRZ = true; stiffRZ = 0.0; }
+                            else if (!(bool)ifcBoolean6) { restrainedRZ = false; stiffRZ = 0.0; }
                             break;
 
                         default:
                             switch (nodeBound.RotationalStiffnessZ)
                             {
                                 case IfcRotationalStiffnessMeasure rotMeasure:
-                                    rreleaseZ = true;
+                                    restrainedRZ = true;
                                     stiffRZ = (double)rotMeasure;
                                     break;
                                 default:
-                                    rreleaseZ = false;
+                                    restrainedRZ = false;
                                     stiffRZ = 0.0;
                                     break;
                             }
@@ -691,13 +691,13 @@ namespace Friends
 
                     //Create the sets to save the released values
 
-                    var stiffness_conditions_list_x = new List<object> { releaseX, stiffX };
-                    var stiffness_conditions_list_y = new List<object> { releaseY, stiffY };
-                    var stiffness_conditions_list_z = new List<object> { releaseZ, stiffZ };
+                    var stiffness_conditions_list_x = new List<object> { restrainedX, stiffX };
+                    var stiffness_conditions_list_y = new List<object> { restrainedY, stiffY };
+                    var stiffness_conditions_list_z = new List<object> { restrainedZ, stiffZ };
 
-                    var rotstiffness_conditions_list_x = new List<object> { rreleaseX, stiffRX };
-                    var rotstiffness_conditions_list_y = new List<object> { rreleaseY, stiffRY };
-                    var rotstiffness_conditions_list_z = new List<object> { rreleaseZ, stiffRZ };
+                    var rotstiffness_conditions_list_x = new List<object> { restrainedRX, stiffRX };
+                    var rotstiffness_conditions_list_y = new List<object> { restrainedRY, stiffRY };
+                    var rotstiffness_conditions_list_z = new List<object> { restrainedRZ, stiffRZ };
 
                     //local nodesets to save to save in the analysisModel
 
