@@ -360,11 +360,11 @@ namespace Friends
 
                 foreach (var structural_node in ifcModel.Instances.OfType<IfcStructuralPointConnection>())
                 {
-                    var d = (IfcCartesianPoint)((IfcVertexPoint)structural_node.Representation.Representations[0].Items[0]).VertexGeometry;
+                    var point = (IfcCartesianPoint)((IfcVertexPoint)structural_node.Representation.Representations[0].Items[0]).VertexGeometry;
                     var nodeid_str = (string)structural_node.Name;
                     int nodeid = int.Parse(nodeid_str);
 
-                    var nodeClass = new Node(d.X, d.Y, d.Z, nodeid);
+                    var nodeClass = new Node(point.X, point.Y, point.Z, nodeid);
 
                     nodes.Add(nodeClass);
                 }
