@@ -246,10 +246,10 @@ namespace Friends
         SLSF.MomentZ = Mz;
       curLoad.AppliedLoad = SLSF;
 
-      var Rel1 = model.Instances.New<IfcRelConnectsStructuralActivity>();
-      Rel1.RelatedStructuralActivity = curLoad;
+      var loadRelationship = model.Instances.New<IfcRelConnectsStructuralActivity>();
+      loadRelationship.RelatedStructuralActivity = curLoad;
       var point = model.Instances.Where<IfcStructuralPointConnection>(d => d.Name == nodeID).FirstOrDefault();
-      Rel1.RelatingElement = point;
+      loadRelationship.RelatingElement = point;
 
       LGroup.RelatedObjects.Add(curLoad);//ASSIGN TO GROUP
 
@@ -305,10 +305,10 @@ namespace Friends
       curLoad.GlobalOrLocal = IfcGlobalOrLocalEnum.GLOBAL_COORDS;
       curLoad.ProjectedOrTrue = IfcProjectedOrTrueLengthEnum.TRUE_LENGTH;
 
-      var Rel1 = model.Instances.New<IfcRelConnectsStructuralActivity>();
-      Rel1.RelatedStructuralActivity = curLoad;
+      var loadRelationship = model.Instances.New<IfcRelConnectsStructuralActivity>();
+      loadRelationship.RelatedStructuralActivity = curLoad;
       var frame = model.Instances.Where<IfcStructuralCurveMember>(d => d.Name == frameID.ToString()).FirstOrDefault();
-      Rel1.RelatingElement = frame;
+      loadRelationship.RelatingElement = frame;
 
       LGroup.RelatedObjects.Add(curLoad);
 
