@@ -10,8 +10,6 @@ namespace Xbim.Ifc4.PresentationResource { internal static class NamespacePlaceh
 namespace Xbim.Ifc4.PresentationDefinitionResource { internal static class NamespacePlaceholder { } }
 namespace Xbim.Ifc4.PresentationAppearanceResource { internal static class NamespacePlaceholder { } }
 namespace Xbim.Ifc4.ExternalReferenceResource { internal static class NamespacePlaceholder { } }
-namespace Xbim.Ifc4.AnalysisResource { internal static class NamespacePlaceholder { } }
-namespace Xbim.Ifc4.AnalysisModelResource { internal static class NamespacePlaceholder { } }
 namespace Xbim.Ifc4.CostResource { internal static class NamespacePlaceholder { } }
 namespace Xbim.Ifc4.QuantityResource { internal static class NamespacePlaceholder { } }
 namespace Xbim.Ifc4.StructuralElementsDomain { internal static class NamespacePlaceholder { } }

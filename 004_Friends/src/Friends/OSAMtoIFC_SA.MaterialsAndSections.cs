@@ -16,7 +16,6 @@ using Xbim.Ifc4.TopologyResource;
 using Xbim.Ifc4.UtilityResource;
 using Xbim.Ifc4.PresentationAppearanceResource;
 using Xbim.Ifc4.PresentationOrganizationResource;
-using Xbim.Ifc4.AnalysisModelResource;
 using MatchFEM.Licensing;
 using Grasshopper.Kernel;
 

@@ -7,7 +7,6 @@ using Xbim.Ifc4.ProductExtension;
 using Xbim.Ifc4.PropertyResource;
 using Xbim.Ifc4;
 using Xbim.Ifc;
-using Xbim.Ifc4.AnalysisResource;
 using Xbim.Ifc4.CostResource;
 using Xbim.Ifc4.ExternalReferenceResource;
 using Xbim.Ifc4.GeometricConstraintResource;
