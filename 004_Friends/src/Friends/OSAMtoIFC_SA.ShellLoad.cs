@@ -1,14 +1,12 @@
 using System;
 using System.Drawing;
 using Grasshopper.Kernel;
-using IfcBIMclass;
 using Xbim.Common;
 using Xbim.Ifc4.Kernel;
 using Xbim.Ifc4.ProductExtension;
 using Xbim.Ifc4.PropertyResource;
 using Xbim.Ifc4;
 using Xbim.Ifc;
-using Xbim.Ifc4.AnalysisResource;
 using Xbim.Ifc4.CostResource;
 using Xbim.Ifc4.ExternalReferenceResource;
 using Xbim.Ifc4.GeometricConstraintResource;

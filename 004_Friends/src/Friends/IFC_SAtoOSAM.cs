@@ -73,8 +73,8 @@ namespace Friends
 
                 //IDENTIFY THE MODEL
 
-                IfcStructuralAnalysisModel ifcModel1 = ifcModel.Instances.FirstOrDefault<IfcStructuralAnalysisModel>();
-                if (ifcModel1 == null)
+                IfcStructuralAnalysisModel ifcAnalysisModel = ifcModel.Instances.FirstOrDefault<IfcStructuralAnalysisModel>();
+                if (ifcAnalysisModel == null)
                 {
                     this.AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "There is not an IfcStructuralAnalysisModel entity, please check your file");
                     return;
@@ -360,11 +360,11 @@ namespace Friends
 
                 foreach (var structural_node in ifcModel.Instances.OfType<IfcStructuralPointConnection>())
                 {
-                    var d = (IfcCartesianPoint)((IfcVertexPoint)((IfcProduct)structural_node).Representation.Representations[0].Items[0]).VertexGeometry;
-                    var nodeid_str = (string)((IfcRoot)structural_node).Name;
+                    var point = (IfcCartesianPoint)((IfcVertexPoint)structural_node.Representation.Representations[0].Items[0]).VertexGeometry;
+                    var nodeid_str = (string)structural_node.Name;
                     int nodeid = int.Parse(nodeid_str);
 
-                    var nodeClass = new Node(d.X, d.Y, d.Z, nodeid);
+                    var nodeClass = new Node(point.X, point.Y, point.Z, nodeid);
 
                     nodes.Add(nodeClass);
                 }
@@ -375,7 +375,7 @@ namespace Friends
 
                 foreach (var frame in ifcModel.Instances.OfType<IfcStructuralCurveMember>())
                 {
-                    var elementID_str = (string)((IfcRoot)frame).Name;
+                    var elementID_str = (string)frame.Name;
                     int elementID = int.Parse(elementID_str);
 
 
@@ -447,7 +447,7 @@ namespace Friends
                     //select the thikness of the shell
                     allShellsThikness.Add(Math.Round((double)shell.Thickness.Value, 3));
 
-                    var elementID = maxElementId + int.Parse((string)((IfcRoot)shell).Name);
+                    var elementID = maxElementId + int.Parse((string)shell.Name);
 
                     const string type = "SHELL";
 
@@ -473,7 +473,7 @@ namespace Friends
 
                     nodidList.Add(nodeids);
 
-                    var nnodes = (int)nodeids.Count;
+                    var nnodes = nodeids.Count;
 
                     var ext = new Element(elementID, type, dofs, nnodes, 1, "REDUCED", nodeids, nodidList, sectionRef, materialRef);
 
@@ -498,7 +498,7 @@ namespace Friends
                 foreach (var shellSection in shellSections)
                 {
                     var sectionID = Guid.NewGuid();
-                    Section sectionClass = new Section(sectionID.ToString(), "Shell_" + Math.Round((double)shellSection.thickness, 3).ToString(), "SHELL SECTION", null, shellSection);
+                    Section sectionClass = new Section(sectionID.ToString(), "Shell_" + Math.Round(shellSection.thickness, 3).ToString(), "SHELL SECTION", null, shellSection);
                     sections_data.Add(sectionClass);
                 }
 
@@ -527,21 +527,21 @@ namespace Friends
                     string nodeCondId_str = nodeCondId.ToString();
 
 
-                    var nodeid_str = (string)((IfcRoot)structural_node).Name;
+                    var nodeid_str = (string)structural_node.Name;
                     var nodeid = int.Parse(nodeid_str);
 
 
                     var nodeBound = (IfcBoundaryNodeCondition)structural_node.AppliedCondition;
 
                     //translational stiffness
-                    bool releaseX = false; double stiffX = 0.0;
-                    bool releaseY = false; double stiffY = 0.0;
-                    bool releaseZ = false; double stiffZ = 0.0;
+                    bool restrainedX = false; double stiffX = 0.0;
+                    bool restrainedY = false; double stiffY = 0.0;
+                    bool restrainedZ = false; double stiffZ = 0.0;
 
                     // Rotational stiffness
-                    bool rreleaseX = false; double stiffRX = 0.0;
-                    bool rreleaseY = false; double stiffRY = 0.0;
-                    bool rreleaseZ = false; double stiffRZ = 0.0;
+                    bool restrainedRX = false; double stiffRX = 0.0;
+                    bool restrainedRY = false; double stiffRY = 0.0;
+                    bool restrainedRZ = false; double stiffRZ = 0.0;
 
 
 
@@ -550,12 +550,12 @@ namespace Friends
                         case IfcBoolean ifcBoolean1:
                             if ((bool)ifcBoolean1)
                             {
-                                releaseX = true;
+                                restrainedX = true;
                                 stiffX = 0.0;
                             }
                             else if (!(bool)ifcBoolean1)
                             {
-                                releaseX = false;
+                                restrainedX = false;
                                 stiffX = 0.0;
                             }
                             break;
@@ -563,11 +563,11 @@ namespace Friends
                             switch (nodeBound.TranslationalStiffnessX)
                             {
                                 case IfcLinearStiffnessMeasure linearMeasure:
-                                    releaseX = true;
+                                    restrainedX = true;
                                     stiffX = (double)linearMeasure;
                                     break;
                                 default:
-                                    releaseX = false;
+                                    restrainedX = false;
                                     stiffX = 0.0;
                                     break;
                             }
@@ -577,19 +577,19 @@ namespace Friends
                     switch (nodeBound.TranslationalStiffnessY)
                     {
                         case IfcBoolean ifcBoolean2:
-                            if ((bool)ifcBoolean2) { releaseY = true; stiffY = 0.0; }
-                            else if (!(bool)ifcBoolean2) { releaseY = false; stiffY = 0.0; }
+                            if ((bool)ifcBoolean2) { restrainedY = true; stiffY = 0.0; }
+                            else if (!(bool)ifcBoolean2) { restrainedY = false; stiffY = 0.0; }
                             break;
 
                         default:
                             switch (nodeBound.TranslationalStiffnessY)
                             {
                                 case IfcLinearStiffnessMeasure linearMeasure:
-                                    releaseY = true;
+                                    restrainedY = true;
                                     stiffY = (double)linearMeasure;
                                     break;
                                 default:
-                                    releaseY = false;
+                                    restrainedY = false;
                                     stiffY = 0.0;
                                     break;
                             }
@@ -601,18 +601,18 @@ namespace Friends
                     switch (nodeBound.TranslationalStiffnessZ)
                     {
                         case IfcBoolean ifcBoolean3:
-                            if ((bool)ifcBoolean3) { releaseZ = true; stiffZ = 0.0; }
-                            else if (!(bool)ifcBoolean3) { releaseZ = false; stiffZ = 0.0; }
+                            if ((bool)ifcBoolean3) { restrainedZ = true; stiffZ = 0.0; }
+                            else if (!(bool)ifcBoolean3) { restrainedZ = false; stiffZ = 0.0; }
                             break;
                         default:
                             switch (nodeBound.TranslationalStiffnessZ)
                             {
                                 case IfcLinearStiffnessMeasure linearMeasure:
-                                    releaseZ = true;
+                                    restrainedZ = true;
                                     stiffZ = (double)linearMeasure;
                                     break;
                                 default:
-                                    releaseZ = false;
+                                    restrainedZ = false;
                                     stiffZ = 0.0;
                                     break;
                             }
@@ -622,18 +622,18 @@ namespace Friends
                     switch (nodeBound.RotationalStiffnessX)
                     {
                         case IfcBoolean ifcBoolean4:
-                            if ((bool)ifcBoolean4) { rreleaseX = true; stiffRX = 0.0; }
-                            else if (!(bool)ifcBoolean4) { rreleaseX = false; stiffRX = 0.0; }
+                            if ((bool)ifcBoolean4) { restrainedRX = true; stiffRX = 0.0; }
+                            else if (!(bool)ifcBoolean4) { restrainedRX = false; stiffRX = 0.0; }
                             break;
                         default:
                             switch (nodeBound.RotationalStiffnessX)
                             {
                                 case IfcRotationalStiffnessMeasure rotMeasure:
-                                    rreleaseX = true;
+                                    restrainedRX = true;
                                     stiffRX = (double)rotMeasure;
                                     break;
                                 default:
-                                    rreleaseX = false;
+                                    restrainedRX = false;
                                     stiffRX = 0.0;
                                     break;
 
@@ -645,19 +645,19 @@ namespace Friends
                     switch (nodeBound.RotationalStiffnessY)
                     {
                         case IfcBoolean ifcBoolean5:
-                            if ((bool)ifcBoolean5) { rreleaseY = true; stiffRY = 0.0; }
-                            else if (!(bool)ifcBoolean5) { rreleaseY = false; stiffRY = 0.0; }
+                            if ((bool)ifcBoolean5) { restrainedRY = true; stiffRY = 0.0; }
+                            else if (!(bool)ifcBoolean5) { restrainedRY = false; stiffRY = 0.0; }
                             break;
 
                         default:
                             switch (nodeBound.RotationalStiffnessY)
                             {
                                 case IfcRotationalStiffnessMeasure rotMeasure:
-                                    rreleaseY = true;
+                                    restrainedRY = true;
                                     stiffRY = (double)rotMeasure;
                                     break;
                                 default:
-                                    rreleaseY = false;
+                                    restrainedRY = false;
                                     stiffRY = 0.0;
                                     break;
 
@@ -669,19 +669,19 @@ namespace Friends
                     switch (nodeBound.RotationalStiffnessZ)
                     {
                         case IfcBoolean ifcBoolean6:
-                            if ((bool)ifcBoolean6) { rreleaseZ = true; stiffRZ = 0.0; }
-                            else if (!(bool)ifcBoolean6) { rreleaseZ = false; stiffRZ = 0.0; }
+                            if ((bool)ifcBoolean6) { restrainedRZ = true; stiffRZ = 0.0; }
+                            else if (!(bool)ifcBoolean6) { restrainedRZ = false; stiffRZ = 0.0; }
                             break;
 
                         default:
                             switch (nodeBound.RotationalStiffnessZ)
                             {
                                 case IfcRotationalStiffnessMeasure rotMeasure:
-                                    rreleaseZ = true;
+                                    restrainedRZ = true;
                                     stiffRZ = (double)rotMeasure;
                                     break;
                                 default:
-                                    rreleaseZ = false;
+                                    restrainedRZ = false;
                                     stiffRZ = 0.0;
                                     break;
                             }
@@ -691,20 +691,20 @@ namespace Friends
 
                     //Create the sets to save the released values
 
-                    var stiffness_conditions_list_x = new List<object> { releaseX, stiffX };
-                    var stiffness_conditions_list_y = new List<object> { releaseY, stiffY };
-                    var stiffness_conditions_list_z = new List<object> { releaseZ, stiffZ };
+                    var stiffness_conditions_list_x = new List<object> { restrainedX, stiffX };
+                    var stiffness_conditions_list_y = new List<object> { restrainedY, stiffY };
+                    var stiffness_conditions_list_z = new List<object> { restrainedZ, stiffZ };
 
-                    var rotstiffness_conditions_list_x = new List<object> { rreleaseX, stiffRX };
-                    var rotstiffness_conditions_list_y = new List<object> { rreleaseY, stiffRY };
-                    var rotstiffness_conditions_list_z = new List<object> { rreleaseZ, stiffRZ };
+                    var rotstiffness_conditions_list_x = new List<object> { restrainedRX, stiffRX };
+                    var rotstiffness_conditions_list_y = new List<object> { restrainedRY, stiffRY };
+                    var rotstiffness_conditions_list_z = new List<object> { restrainedRZ, stiffRZ };
 
                     //local nodesets to save to save in the analysisModel
 
                     List<int> node_constraint_list = new List<int> { nodeid };
 
 
-                    var condition_nodeset = new Nsets("BCnode-" + (string)((IfcRoot)structural_node).Name, node_constraint_list);
+                    var condition_nodeset = new Nsets("BCnode-" + (string)structural_node.Name, node_constraint_list);
                     nodeSets.Add(condition_nodeset);
 
                     //define the new constraints class
@@ -755,10 +755,10 @@ namespace Friends
                     if (loadCase.PredefinedType == IfcLoadGroupTypeEnum.LOAD_CASE)
                     {
 
-                        var nameLoadCase = (string)((IfcRoot)loadCase).Name;
+                        var nameLoadCase = (string)loadCase.Name;
 
                         // Generar el GUID
-                        Guid loadCaseID = IfcBIMmodel.GlobalId.HashGuid((string)((IfcRoot)loadCase).GlobalId);
+                        Guid loadCaseID = IfcBIMmodel.GlobalId.HashGuid((string)loadCase.GlobalId);
 
                         // Convertir el Guid a una cadena con formato específico ("D")
                         string loadCaseGUID_o_sam = loadCaseID.ToString();
@@ -880,7 +880,7 @@ namespace Friends
                     //load case and load GUIDs O-SAM
 
                     // Generar el GUID
-                    Guid NodeLoadID = IfcBIMmodel.GlobalId.HashGuid((string)((IfcRoot)nodalLoad).GlobalId);
+                    Guid NodeLoadID = IfcBIMmodel.GlobalId.HashGuid((string)nodalLoad.GlobalId);
 
                     // Convertir el Guid a una cadena con formato específico ("D")
                     string loadCaseGUID_o_sam = NodeLoadID.ToString();
@@ -1019,7 +1019,7 @@ namespace Friends
 
                     if (frameRef == null) continue;
 
-                    var frameID = int.Parse((string)((IfcRoot)frameRef).Name);
+                    var frameID = int.Parse((string)frameRef.Name);
 
                     //need to instantiate by medium steps because it's need to compare in the bucle
                     var element = elements_data.First(e => e.id == frameID);
@@ -1123,7 +1123,7 @@ namespace Friends
                     frameLoads.Add(frameLoadData);
 
                     // Generar el GUID
-                    Guid load_GUIDLoadCase = IfcBIMmodel.GlobalId.HashGuid((string)((IfcRoot)frameLoad).GlobalId);
+                    Guid load_GUIDLoadCase = IfcBIMmodel.GlobalId.HashGuid((string)frameLoad.GlobalId);
 
                     // Convertir el Guid a una cadena con formato específico ("D")
                     string loadCaseGUID_o_sam = load_GUIDLoadCase.ToString();
@@ -1157,7 +1157,7 @@ namespace Friends
 
                     if (shellRef == null) continue;
 
-                    var shellID = maxElementId + int.Parse((string)((IfcRoot)shellRef).Name);
+                    var shellID = maxElementId + int.Parse((string)shellRef.Name);
 
 
                     //Create a eset and save it in the distributedLoadBody for the surface load
@@ -1177,25 +1177,25 @@ namespace Friends
 
                     //set arguments to store
                     double startLoad = 0.0;
-                    double typeLoadr = 0.0;
-                    double typeLoadd = 0.0;
-                    double typeLoadl = 0.0;
+                    double directionX = 0.0;
+                    double directionY = 0.0;
+                    double directionZ = 0.0;
 
 
                     if (structuralLoadPlanarForce.PlanarForceX.HasValue && Math.Round((double)structuralLoadPlanarForce.PlanarForceX.Value, 3) != 0)
                     {
                         startLoad = (double)structuralLoadPlanarForce.PlanarForceX.Value;
-                        typeLoadr = 1;
+                        directionX = 1;
                     }
                     else if (structuralLoadPlanarForce.PlanarForceY.HasValue && Math.Round((double)structuralLoadPlanarForce.PlanarForceY.Value, 3) != 0)
                     {
                         startLoad = (double)structuralLoadPlanarForce.PlanarForceY.Value;
-                        typeLoadd = 1;
+                        directionY = 1;
                     }
                     else if (structuralLoadPlanarForce.PlanarForceZ.HasValue && Math.Round((double)structuralLoadPlanarForce.PlanarForceZ.Value, 3) != 0)
                     {
                         startLoad = (double)structuralLoadPlanarForce.PlanarForceZ.Value;
-                        typeLoadl = 1;
+                        directionZ = 1;
                     }
                     else { continue; }
 
@@ -1203,15 +1203,15 @@ namespace Friends
 
                     var shellLoadData = new SurfaceLoadBody(ShellSetLoad.name,
                                                             startLoad,
-                                                            typeLoadr,
-                                                            typeLoadd,
-                                                            typeLoadl
+                                                            directionX,
+                                                            directionY,
+                                                            directionZ
                                                             );
 
                     shellLoads.Add(shellLoadData);
 
                     // Generar el GUID
-                    Guid loadCase_GUIDLoadCase = IfcBIMmodel.GlobalId.HashGuid((string)((IfcRoot)shellLoad).GlobalId);
+                    Guid loadCase_GUIDLoadCase = IfcBIMmodel.GlobalId.HashGuid((string)shellLoad.GlobalId);
 
                     // Convertir el Guid a una cadena con formato específico ("D")
                     string loadCaseGUID_o_sam = loadCase_GUIDLoadCase.ToString();
@@ -1224,7 +1224,7 @@ namespace Friends
 
                 //ANALYSIS MODELE
 
-                string modelName = ifcModel1.Name.HasValue ? (string)ifcModel1.Name.Value : null;
+                string modelName = ifcAnalysisModel.Name.HasValue ? (string)ifcAnalysisModel.Name.Value : null;
 
                 var completeMesh = new Mesh(nodes.Count, elements_data.Count, nodes, elements_data);
 
@@ -1279,13 +1279,13 @@ namespace Friends
                 var assembly = new Assembly(modelName + "_Assembly", instances);
 
                 // Generate the GUID
-                var GUID = IfcBIMmodel.GlobalId.HashGuid((string)ifcModel1.GlobalId);
+                var GUID = IfcBIMmodel.GlobalId.HashGuid((string)ifcAnalysisModel.GlobalId);
 
                 //create GUID
                 var analysisModelID = GUID.ToString();
 
                 var newUnits = new Units("KILONEWTON", "METRE", "CELSIUS", "SECOND", "KILOGRAM");
-                var analysisModel = new O_SAM((string)analysisModelID, modelName, newUnits, newStruObject, assembly, material_data, sections_data, bcs_data, loadCases, allLoads);
+                var analysisModel = new O_SAM(analysisModelID, modelName, newUnits, newStruObject, assembly, material_data, sections_data, bcs_data, loadCases, allLoads);
 
                 // Convert the model to JSON
                 var json = JsonConvert.SerializeObject(analysisModel, Formatting.Indented);
