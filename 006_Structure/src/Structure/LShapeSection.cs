@@ -353,91 +353,91 @@ namespace Structure
                 {
                     p.Name = "CrossSectionArea";
                     p.NominalValue = new IfcAreaMeasure(MechProp[0]);
-                    p.Unit = (IfcUnit)areaUnit;
+                    p.Unit = areaUnit;
                 });
 
                 var perimeter = myWorld.New<IfcPropertySingleValue>(p =>
                 {
                     p.Name = "Perimeter";
-                    p.NominalValue = new IfcPositiveLengthMeasure((double)MechProp[1]);
-                    p.Unit = (IfcUnit)lengthUnit;
+                    p.NominalValue = new IfcPositiveLengthMeasure(MechProp[1]);
+                    p.Unit = lengthUnit;
                 });
 
                 var CoGX = myWorld.New<IfcPropertySingleValue>(p =>
                 {
                     p.Name = "CentreOfGravityInX";
-                    p.NominalValue = new IfcLengthMeasure((double)MechProp[2]);
-                    p.Unit = (IfcUnit)lengthUnit;
+                    p.NominalValue = new IfcLengthMeasure(MechProp[2]);
+                    p.Unit = lengthUnit;
                 });
 
                 var CoGY = myWorld.New<IfcPropertySingleValue>(p =>
                 {
                     p.Name = "CentreOfGravityInY";
-                    p.NominalValue = new IfcLengthMeasure((double)MechProp[3]);
-                    p.Unit = (IfcUnit)lengthUnit;
+                    p.NominalValue = new IfcLengthMeasure(MechProp[3]);
+                    p.Unit = lengthUnit;
                 });
 
                 var shearAreaZ = myWorld.New<IfcPropertySingleValue>(p =>
                 {
                     p.Name = "ShearAreaZ";
                     p.NominalValue = new IfcAreaMeasure(MechProp[4]);
-                    p.Unit = (IfcUnit)areaUnit;
+                    p.Unit = areaUnit;
                 });
 
                 var shearAreaY = myWorld.New<IfcPropertySingleValue>(p =>
                 {
                     p.Name = "ShearAreaY";
                     p.NominalValue = new IfcAreaMeasure(MechProp[5]);
-                    p.Unit = (IfcUnit)areaUnit;
+                    p.Unit = areaUnit;
                 });
 
                 var momentOfInertiaY = myWorld.New<IfcPropertySingleValue>(p =>
                 {
                     p.Name = "MomentOfInertiaY";
                     p.NominalValue = new IfcMomentOfInertiaMeasure(MechProp[6]);
-                    p.Unit = (IfcUnit)momentOfInertiaUnit;
+                    p.Unit = momentOfInertiaUnit;
                 });
 
                 var momentOfInertiaZ = myWorld.New<IfcPropertySingleValue>(p =>
                 {
                     p.Name = "MomentOfInertiaZ";
                     p.NominalValue = new IfcMomentOfInertiaMeasure(MechProp[7]);
-                    p.Unit = (IfcUnit)momentOfInertiaUnit;
+                    p.Unit = momentOfInertiaUnit;
                 });
 
                 var torsionalConstantX = myWorld.New<IfcPropertySingleValue>(p =>
                 {
                     p.Name = "TorsionalConstantX";
                     p.NominalValue = new IfcMomentOfInertiaMeasure(MechProp[8]);
-                    p.Unit = (IfcUnit)momentOfInertiaUnit;
+                    p.Unit = momentOfInertiaUnit;
                 });
 
                 var minimumSectionModulusY = myWorld.New<IfcPropertySingleValue>(p =>
                 {
                     p.Name = "MinimumSectionModulusY";
                     p.NominalValue = new IfcSectionModulusMeasure(MechProp[9]);
-                    p.Unit = (IfcUnit)sectionModulusUnit;
+                    p.Unit = sectionModulusUnit;
                 });
 
                 var minimumSectionModulusZ = myWorld.New<IfcPropertySingleValue>(p =>
                 {
                     p.Name = "MinimumSectionModulusZ";
                     p.NominalValue = new IfcSectionModulusMeasure(MechProp[10]);
-                    p.Unit = (IfcUnit)sectionModulusUnit;
+                    p.Unit = sectionModulusUnit;
                 });
 
                 var maximumSectionModulusY = myWorld.New<IfcPropertySingleValue>(p =>
                 {
                     p.Name = "MaximumSectionModulusY";
                     p.NominalValue = new IfcSectionModulusMeasure(MechProp[11]);
-                    p.Unit = (IfcUnit)sectionModulusUnit;
+                    p.Unit = sectionModulusUnit;
                 });
 
                 var maximumSectionModulusZ = myWorld.New<IfcPropertySingleValue>(p =>
                 {
                     p.Name = "MaximumSectionModulusZ";
                     p.NominalValue = new IfcSectionModulusMeasure(MechProp[12]);
-                    p.Unit = (IfcUnit)sectionModulusUnit;
+                    p.Unit = sectionModulusUnit;
                 });
 
 

@@ -175,10 +175,10 @@ namespace Structure
                 properties.Name = name;
                 properties.Description = "Mechanical Properties of the Cross Section";
                 //areaProperty
-                IfcSIUnit areaUnit = (IfcSIUnit)model.Instances.FirstOrDefault<IfcSIUnit>(u => u.UnitType == IfcUnitEnum.AREAUNIT && u.Name == IfcSIUnitName.SQUARE_METRE);
+                IfcSIUnit areaUnit = model.Instances.FirstOrDefault<IfcSIUnit>(u => u.UnitType == IfcUnitEnum.AREAUNIT && u.Name == IfcSIUnitName.SQUARE_METRE);
                 properties.Properties.Add(model.Instances.New<IfcPropertySingleValue>(p => { p.Name = "CrossSectionArea"; p.NominalValue = new IfcAreaMeasure(MechProp[0]); p.Unit = areaUnit; }));
                 //perimeter           
-                IfcSIUnit lengthUnit = (IfcSIUnit)model.Instances.FirstOrDefault<IfcSIUnit>(u => u.UnitType == IfcUnitEnum.LENGTHUNIT && u.Name == IfcSIUnitName.METRE);
+                IfcSIUnit lengthUnit = model.Instances.FirstOrDefault<IfcSIUnit>(u => u.UnitType == IfcUnitEnum.LENGTHUNIT && u.Name == IfcSIUnitName.METRE);
                 properties.Properties.Add(model.Instances.New<IfcPropertySingleValue>(p => { p.Name = "Perimeter"; p.NominalValue = new IfcPositiveLengthMeasure(MechProp[1]); p.Unit = lengthUnit; }));
                 //centreOfGravityInX         
                 properties.Properties.Add(model.Instances.New<IfcPropertySingleValue>(p => { p.Name = "CentreOfGravityInX"; p.NominalValue = new IfcLengthMeasure(MechProp[2]); p.Unit = lengthUnit; }));
@@ -189,14 +189,14 @@ namespace Structure
                 //shearAreaY        
                 properties.Properties.Add(model.Instances.New<IfcPropertySingleValue>(p => { p.Name = "ShearAreaY"; p.NominalValue = new IfcAreaMeasure(MechProp[5]); p.Unit = areaUnit; }));
                 //momentOfInertiaY
-                IfcDerivedUnit momentOfInertiaUnit = (IfcDerivedUnit)model.Instances.FirstOrDefault<IfcDerivedUnit>(u => u.UnitType == IfcDerivedUnitEnum.MOMENTOFINERTIAUNIT);
+                IfcDerivedUnit momentOfInertiaUnit = model.Instances.FirstOrDefault<IfcDerivedUnit>(u => u.UnitType == IfcDerivedUnitEnum.MOMENTOFINERTIAUNIT);
                 properties.Properties.Add(model.Instances.New<IfcPropertySingleValue>(p => { p.Name = "MomentOfInertiaY"; p.NominalValue = new IfcMomentOfInertiaMeasure(MechProp[6]); p.Unit = momentOfInertiaUnit; }));
                 //momentOfInertiaZ
                 properties.Properties.Add(model.Instances.New<IfcPropertySingleValue>(p => { p.Name = "MomentOfInertiaZ"; p.NominalValue = new IfcMomentOfInertiaMeasure(MechProp[7]); p.Unit = momentOfInertiaUnit; }));
                 //torsionalConstantX
                 properties.Properties.Add(model.Instances.New<IfcPropertySingleValue>(p => { p.Name = "TorsionalConstantX"; p.NominalValue = new IfcMomentOfInertiaMeasure(MechProp[8]); p.Unit = momentOfInertiaUnit; }));
                 //sectionModulus
-                IfcDerivedUnit sectionModulusUnit = (IfcDerivedUnit)model.Instances.FirstOrDefault<IfcDerivedUnit>(u => u.UnitType == IfcDerivedUnitEnum.SECTIONMODULUSUNIT);
+                IfcDerivedUnit sectionModulusUnit = model.Instances.FirstOrDefault<IfcDerivedUnit>(u => u.UnitType == IfcDerivedUnitEnum.SECTIONMODULUSUNIT);
                 //minimumSectionModulusY
                 properties.Properties.Add(model.Instances.New<IfcPropertySingleValue>(p => { p.Name = "MinimumSectionModulusY"; p.NominalValue = new IfcSectionModulusMeasure(MechProp[9]); p.Unit = sectionModulusUnit; }));
                 //minimumSectionModulusZ

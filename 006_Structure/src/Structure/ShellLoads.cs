@@ -128,9 +128,9 @@ namespace Structure
                 foreach (var shell in shellIDs)
                 {
 
-                    var surface = structuredSurfaceMembers[shell] as IfcStructuralSurfaceMember;
+                    var surface = structuredSurfaceMembers[shell];
                     var sfaceSurfaceGeometry =
-                        ((IfcProduct)surface).Representation.Representations[0].Items[0] as IfcFaceSurface;
+                        surface.Representation.Representations[0].Items[0] as IfcFaceSurface;
                     var faceBasedSurface =
                         sfaceSurfaceGeometry.FaceSurface as IfcPlane;
                     var cartesianPoint = faceBasedSurface.Position.Location;

@@ -211,9 +211,9 @@ namespace Structure
                         foreach (var existingNode in existingNodes)
                         {
                             var repr = (existingNode.Representation.Representations[0].Items[0] as IfcVertexPoint)?.VertexGeometry as IfcCartesianPoint;
-                            double X = Math.Round((double)repr.X, 3);
-                            double Y = Math.Round((double)repr.Y, 3);
-                            double Z = Math.Round((double)repr.Z, 3);
+                            double X = Math.Round(repr.X, 3);
+                            double Y = Math.Round(repr.Y, 3);
+                            double Z = Math.Round(repr.Z, 3);
                             string key = $"{X}_{Y}_{Z}";
                             if (!existingLookup.ContainsKey(key))
                             {
@@ -251,7 +251,7 @@ namespace Structure
                         foreach (var shell in pointsConnectIfc)
                         {
                             var repr = (shell.Representation.Representations[0].Items[0] as IfcVertexPoint)?.VertexGeometry as IfcCartesianPoint;
-                            shellsPoints.Add(new List<double> { (double)repr.X, (double)repr.Y, (double)repr.Z });
+                            shellsPoints.Add(new List<double> { repr.X, repr.Y, repr.Z });
                         }
 
                         var GHShellsNodesPoints = new List<List<IfcStructuralPointConnection>>();
