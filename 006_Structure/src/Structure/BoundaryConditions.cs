@@ -472,8 +472,7 @@ namespace Structure
                 Height = height * scale
             };
 
-            var brepFromCone = Brep.CreateFromCone(c, true);
-            return brepFromCone;
+            return Brep.CreateFromCone(c, true);
         }
         private static Brep DrawBrep(double X, double Y, double Z, int dirX, int dirY, int dirZ, double scale)
         {
@@ -509,8 +508,7 @@ namespace Structure
 
             }
 
-            var brepFromTriangles = Brep.CreateFromCornerPoints(point1, point2, point3, point4, 0.001);
-            return brepFromTriangles;
+            return Brep.CreateFromCornerPoints(point1, point2, point3, point4, 0.001);
         }
         private static List<Brep> DrawCylinders(double X, double Y, double Z, int dirXx, int dirYx, int dirZx, int dirXy, int dirYy, int dirZy, int dirXz, int dirYz, int dirZz, int aux, double scale)
         {
@@ -628,8 +626,7 @@ namespace Structure
 
                 Curve curve = cirs.ToNurbsCurve();
 
-                var brep = new Brep();
-                brep = Brep.CreatePipe(curve, 0.02 * scale, false, PipeCapMode.None, true, 0.001, 0.001)[0];
+                var brep = Brep.CreatePipe(curve, 0.02 * scale, false, PipeCapMode.None, true, 0.001, 0.001)[0];
                 breps.Add(brep);
 
             }

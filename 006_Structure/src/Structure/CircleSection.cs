@@ -120,7 +120,7 @@ namespace Structure
             var sectionModulusUnit = model.Instances.FirstOrDefault<IfcDerivedUnit>(u => u.UnitType == IfcDerivedUnitEnum.SECTIONMODULUSUNIT);
             var circSec = model.Instances.New<IfcProfileProperties>(pp =>
                 {
-                    pp.Name = $"{name}";
+                    pp.Name = name;
                     pp.Description = "Mechanical Properties of the Cross Section";
                 });
             // Areas and Perimeter

@@ -171,8 +171,7 @@ namespace Structure
             double J = 0.25 * (bf_top * bf_top * tf_top + hw * tw * tw + bf_bot * bf_bot * tf_bot);
             double I_w = (bf_bot * Math.Pow(tf_bot, 3) + bf_top * Math.Pow(tf_top, 3) + (hw + (tf_bot + tf_top) / 2) * Math.Pow(tw, 3)) / 3;
 
-            List<double> MechProp = new List<double> { (A), (Perimeter), (cg_x), (cg_y), (shear_Ay), (shear_Az), (I_Z), (I_Y), (I_w), (W_ymin), (W_zmin), (y_zeroShear), (J) };
-            return MechProp;
+            return new List<double> { (A), (Perimeter), (cg_x), (cg_y), (shear_Ay), (shear_Az), (I_Z), (I_Y), (I_w), (W_ymin), (W_zmin), (y_zeroShear), (J) };
 
         }
         private static IfcProfileProperties CreateIShapeSection(IfcStore model, string name, double b, double h, double tw, double tf, List<double> MechProp)

@@ -132,7 +132,7 @@ namespace Structure
                 using (var txn = model.BeginTransaction("Creating content"))
                 {
                     // Create the material
-                    var ifcMaterial = CreateMaterial(model, Materialname, MaterialDescription, MaterialCategory, Properties, PropertiesValues);
+                    CreateMaterial(model, Materialname, MaterialDescription, MaterialCategory, Properties, PropertiesValues);
 
                     txn.Commit();
                 }

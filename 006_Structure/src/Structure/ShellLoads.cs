@@ -167,7 +167,7 @@ namespace Structure
 
                     for (int i = 0; i < shellIDs.Count; i++)
                     {
-                        var Load = CreateShellLoad(model, shellIDs[i], LGroup, loadDir, loadValues[i]);
+                        CreateShellLoad(model, shellIDs[i], LGroup, loadDir, loadValues[i]);
 
                     }
 

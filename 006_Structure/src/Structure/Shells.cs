@@ -122,7 +122,6 @@ namespace Structure
                 }
                 else
                 {
-                    var ifcMaterial = material;
                     IfcOwnershipUtils.ReuseExistingOwnerHistoryStructural(model);
                     // We need a transaction to perform any model modifications
 
@@ -303,7 +302,7 @@ namespace Structure
                         {
                             string nameNum = (i + 1 + num).ToString();
 
-                            var shell = CreateShell(model, RelAssign, nameNum, Zdir[i], Xdir[i], AverPointLocation[i], GHShellsNodesPoints[i], ifcMaterial, Thickness, shellType);
+                            var shell = CreateShell(model, RelAssign, nameNum, Zdir[i], Xdir[i], AverPointLocation[i], GHShellsNodesPoints[i], material, Thickness, shellType);
                             shellsNames.Add(shell.Name);
                         }
                         NodesGeometryCullDuplicates = Enumerable.ToList(cullPoints);
