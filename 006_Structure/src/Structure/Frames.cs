@@ -162,7 +162,6 @@ namespace Structure
                     {
                         Line currentLine = feLines[i];
                         Point3d from = currentLine.PointAtLength(0);
-                        currentLine = feLines[i];
                         Point3d to = currentLine.PointAtLength(currentLine.Length);
                         NodesPts.Add(from);
                         NodesPts.Add(to);
@@ -341,7 +340,6 @@ namespace Structure
                         var currentLine = feLines[i];
                         // Line ends take the node they were culled into
                         Point3d PtStart = TreatedNodesPtsList.OrderBy(p => p.DistanceTo(currentLine.PointAtLength(0))).First(); ;
-                        currentLine = feLines[i];
                         Line LineI = feLines[i];
                         Point3d PtEnd = TreatedNodesPtsList.OrderBy(p => p.DistanceTo(currentLine.PointAtLength(LineI.Length))).First();
                         // Round coordinates to 3 decimal places to match lookup keys

@@ -374,7 +374,7 @@ namespace Structure
             {
                 load.ForceZ = Fz;
             }
-            if (!(Mx == 0.0))
+            if (Mx != 0.0)
             {
                 load.MomentX = Mx;
             }
@@ -487,7 +487,6 @@ namespace Structure
             Plane ArrowArcPlane = new Plane(ArcPlane);
             if (aux == 2) { ArrowArcPlane.Origin = arcCurve1.PointAtEnd; }
             else { ArrowArcPlane.Origin = arcCurve1.PointAtStart; }
-            ArrowArcPlane.OriginX = ArrowArcPlane.OriginX;
             ArrowArcPlane.OriginY = ArrowArcPlane.OriginY - deslDislY;
             ArrowArcPlane.OriginZ = ArrowArcPlane.OriginZ - deslDislZ;
             ArrowArcPlane.Rotate(1.57079, vectorY);
