@@ -595,15 +595,15 @@ namespace Structure
             	return null;
         	}
             
-            // Step	: Choose the reference up-vector depending on whether X-axis is near vertical
+            // Choose the reference up-vector depending on whether X-axis is near vertical
 	        Vector3d childVer = Math.Abs(dir * MemberUp) >= MemberVerticalCosThreshold ? MemberVerticalRef : MemberUp;//Math.Abs() is important here before making comparison
 	        
-		    // Step : Computation to have N, perpendicular to the axis, then normalized
+		    // Computation to have N, perpendicular to the axis, then normalized
 		    var localY = Vector3d.CrossProduct(childVer, dir);
 	        if (!localY.Unitize())
                 return null;
     		
-		    // Step 	: Computation to have H, perpendicular to both axes, then normalized
+		    // Computation to have H, perpendicular to both axes, then normalized
 	        var yDir = Vector3d.CrossProduct(dir, localY);
 	        if (!yDir.Unitize())
     	        return null;
