@@ -127,15 +127,15 @@ namespace Structure
             }
 
             string filePath = SA.Path; //Take Paht from FEA_2 component
-            Xbim.Ifc.XbimEditorCredentials msg = SA.Credentials; //Take Credentials from FEA_2 component
+            Xbim.Ifc.XbimEditorCredentials credentials = SA.Credentials; //Take Credentials from FEA_2 component
 
             List<string> NodesIds = new List<string>();
             List<Point3d> NodesPts = new List<Point3d>();
-            List<Point3d> FramesP = new List<Point3d>();
+            List<Point3d> OutputNodes = new List<Point3d>();
             List<string> FramesIds = new List<string>();
             List<Line> FLines = new List<Line>();
 
-            using (var model = IfcStore.Open(filePath, msg))
+            using (var model = IfcStore.Open(filePath, credentials))
             {
                 if (model.Instances.FirstOrDefault<IfcMaterial>(d => d.Name == Material) == null)
                 {
@@ -367,14 +367,14 @@ namespace Structure
                     }
 
                     // Need to show nodes index 
-                    FramesP = TreatedNodesPts.ToList();
+                    OutputNodes = TreatedNodesPts.ToList();
 
                     txn.Commit();
                 }
 
                 // this in the end returns the user defined IfcSA to FEA_2
                 model.SaveAs(filePath, StorageType.Ifc);
-                IfcSA OutIfcSA = new IfcSA(filePath, msg);
+                IfcSA OutIfcSA = new IfcSA(filePath, credentials);
                 DA.SetData(0, OutIfcSA);
             }
 
@@ -391,7 +391,7 @@ namespace Structure
             for (int i = 0; i < NodesIds.Count; i++)
             {
                 string nodeName = NodesIds[i];
-                Point3d labelPoint = FramesP[i];
+                Point3d labelPoint = OutputNodes[i];
                 Point3d textPoint = new Point3d(labelPoint.X + offset, labelPoint.Y, labelPoint.Z + offset);
                 Plane textPlane = new Plane(textPoint, -Vector3d.XAxis, -Vector3d.ZAxis);
                 TextEntity nodeText = TextEntity.Create(nodeName, textPlane, dimStyle, false, 2, 0);
@@ -414,7 +414,7 @@ namespace Structure
 
             //this in the end returns the user defined Ifc information about the Ifc elements being made
             DA.SetDataList(1, NodesIds);
-            DA.SetDataList(2, FramesP);
+            DA.SetDataList(2, OutputNodes);
             DA.SetDataList(3, FramesIds);
             DA.SetDataList(4, FLines);
             DA.SetDataList(5, nodeLabelBreps);
@@ -424,11 +424,11 @@ namespace Structure
         private static (IfcStructuralPointConnection point, IfcVertexPoint vertex) CreateNode(IfcStore model, IfcRelAssignsToGroup relAssigns, string name, double Xd, double Yd, double Zd)
         {
             //Defines a Node type in ifc element and assign a name to it
-            var wallPointConnection = model.Instances.New<IfcStructuralPointConnection>();
-            wallPointConnection.Name = name;
+            var pointConnection = model.Instances.New<IfcStructuralPointConnection>();
+            pointConnection.Name = name;
 
             //defines that this node belongs to a product model shape, for the model to be built in Revit
-            var wallBody = model.Instances.New<IfcProductDefinitionShape>();
+            var nodeBody = model.Instances.New<IfcProductDefinitionShape>();
 
             //give node an IfcStructuralPointConnection where instead of having a traditional shape, it has an IfcVertexPoint
             var shape = model.Instances.New<IfcTopologyRepresentation>();
@@ -450,14 +450,14 @@ namespace Structure
             shape.Items.Add(vertexP);
 
             //control that it is part of a product
-            wallBody.Representations.Add(shape);
-            wallPointConnection.Representation = wallBody;
+            nodeBody.Representations.Add(shape);
+            pointConnection.Representation = nodeBody;
 
             //link it to the analysis mode
-            relAssigns.RelatedObjects.Add(wallPointConnection);
+            relAssigns.RelatedObjects.Add(pointConnection);
 
             // Return both the point connection and vertex point
-            return (wallPointConnection, vertexP);
+            return (pointConnection, vertexP);
         }
 
         private static IfcStructuralCurveMember CreateElement(IfcStore model,
@@ -481,12 +481,12 @@ namespace Structure
             var repContext = model.Instances.FirstOrDefault<IfcGeometricRepresentationContext>();
     
             //A block to confirm that the starting node of the line is an existing node
-            var edgestart = model.Instances.New<IfcEdge>();
+            var edge = model.Instances.New<IfcEdge>();
             for (int j = 0; j < vertexIfc.Count; j++)
             {
                 if (Xi == Vx[j] && Yi == Vy[j] && Zi == Vz[j])
                 {
-                    edgestart.EdgeStart = vertexIfc[j];
+                    edge.EdgeStart = vertexIfc[j];
                     //connecting node to element
                     var pointconnect = model.Instances.New<IfcRelConnectsStructuralMember>();
                     pointconnect.RelatingStructuralMember = element;
@@ -499,7 +499,7 @@ namespace Structure
             {
                 if (Xj == Vx[j] && Yj == Vy[j] && Zj == Vz[j])
                 {
-                    edgestart.EdgeEnd = vertexIfc[j];
+                    edge.EdgeEnd = vertexIfc[j];
                     
                     //connecting node to element
                     var pointconnect = model.Instances.New<IfcRelConnectsStructuralMember>();
@@ -511,7 +511,7 @@ namespace Structure
             //build IfcEdge representativity
             shape.ContextOfItems = repContext;
             shape.RepresentationType = "Edge";
-            shape.Items.Add(edgestart);
+            shape.Items.Add(edge);
     
             //control that it is part of a product
             elementBody.Representations.Add(shape);
@@ -596,10 +596,10 @@ namespace Structure
         	}
             
             // Choose the reference up-vector depending on whether X-axis is near vertical
-	        Vector3d childVer = Math.Abs(dir * MemberUp) >= MemberVerticalCosThreshold ? MemberVerticalRef : MemberUp;//Math.Abs() is important here before making comparison
+	        Vector3d upVector = Math.Abs(dir * MemberUp) >= MemberVerticalCosThreshold ? MemberVerticalRef : MemberUp;//Math.Abs() is important here before making comparison
 	        
 		    // Computation to have N, perpendicular to the axis, then normalized
-		    var localY = Vector3d.CrossProduct(childVer, dir);
+		    var localY = Vector3d.CrossProduct(upVector, dir);
 	        if (!localY.Unitize())
                 return null;
     		
