@@ -247,9 +247,9 @@ namespace Structure
                         foreach (var point in pointsConnectIfc) { pointsIds.Add(point.Name); };
 
                         var shellsPoints = new List<List<double>>();
-                        foreach (var shell in pointsConnectIfc)
+                        foreach (var node in pointsConnectIfc)
                         {
-                            var repr = (shell.Representation.Representations[0].Items[0] as IfcVertexPoint)?.VertexGeometry as IfcCartesianPoint;
+                            var repr = (node.Representation.Representations[0].Items[0] as IfcVertexPoint)?.VertexGeometry as IfcCartesianPoint;
                             shellsPoints.Add(new List<double> { repr.X, repr.Y, repr.Z });
                         }
 
@@ -282,10 +282,10 @@ namespace Structure
 
                         // Compute the last ID
                         var shellsExisting = model.Instances.OfType<IfcStructuralSurfaceMember>();
-                        int num;
+                        int maxShellID;
                         if (shellsExisting.Count() == 0)
                         {
-                            num = 0;
+                            maxShellID = 0;
                         }
                         else
                         {
@@ -294,13 +294,13 @@ namespace Structure
                             {
                                 existingId.Add(int.Parse(shellExisting.Name));
                             }
-                            num = existingId.Max();
+                            maxShellID = existingId.Max();
                         }
 
                         // Create members
                         for (int i = 0; i < shells.Count; i++)
                         {
-                            string nameNum = (i + 1 + num).ToString();
+                            string nameNum = (i + 1 + maxShellID).ToString();
 
                             var shell = CreateShell(model, RelAssign, nameNum, Zdir[i], Xdir[i], AverPointLocation[i], GHShellsNodesPoints[i], material, Thickness, shellType);
                             shellsNames.Add(shell.Name);
@@ -311,8 +311,8 @@ namespace Structure
                     }
                 }
                 model.SaveAs(modelPath, StorageType.Ifc);
-                IfcSA IfcStructuralAnalysis = new IfcSA(modelPath, credentials);
-                DA.SetData(0, IfcStructuralAnalysis);
+                IfcSA outputIfcSA = new IfcSA(modelPath, credentials);
+                DA.SetData(0, outputIfcSA);
             }
 
             // Preparate nodes nodes output
@@ -348,8 +348,8 @@ namespace Structure
             {
                 var label = shellsNames[i];
                 var location = AreaMassProperties.Compute(shells[i]).Centroid;
-                var location_1 = new Point3d(location.X, location.Y, location.Z + offset);
-                var planeText = new Plane(location_1, -Vector3d.XAxis, -Vector3d.ZAxis);
+                var labelPoint = new Point3d(location.X, location.Y, location.Z + offset);
+                var planeText = new Plane(labelPoint, -Vector3d.XAxis, -Vector3d.ZAxis);
                 var labelBreps = TextEntity.Create(label, planeText, dimStyle, false, 2.0, 0.0).CreateSurfaces(dimStyle, 1.0, 0.0);
                 shellLabels.AddRange(labelBreps);
             }
@@ -403,13 +403,13 @@ namespace Structure
 
             var reprDef = model.Instances.New<IfcProductDefinitionShape>();
             var topoRepr = model.Instances.New<IfcTopologyRepresentation>();
-            var modelShape = model.Instances.FirstOrDefault<IfcGeometricRepresentationContext>();
+            var repContext = model.Instances.FirstOrDefault<IfcGeometricRepresentationContext>();
             var vertexIfc = model.Instances.New<IfcVertexPoint>();
             var cartesianIfc = model.Instances.New<IfcCartesianPoint>();
 
             cartesianIfc.SetXYZ(Xd, Yd, Zd);
             vertexIfc.VertexGeometry = cartesianIfc;
-            topoRepr.ContextOfItems = modelShape;
+            topoRepr.ContextOfItems = repContext;
             topoRepr.RepresentationType = "Vertex";
             topoRepr.Items.Add(vertexIfc);
             reprDef.Representations.Add(topoRepr);
@@ -432,9 +432,9 @@ namespace Structure
             // Create the representation
             var reprDef = model.Instances.New<IfcProductDefinitionShape>();
             var topoRepr = model.Instances.New<IfcTopologyRepresentation>();
-            var modelShape = model.Instances.FirstOrDefault<IfcGeometricRepresentationContext>();
+            var repContext = model.Instances.FirstOrDefault<IfcGeometricRepresentationContext>();
             var faceIfc = model.Instances.New<IfcFaceSurface>();
-            topoRepr.ContextOfItems = modelShape;
+            topoRepr.ContextOfItems = repContext;
             topoRepr.RepresentationType = "Face";
             topoRepr.Items.Add(faceIfc);
             reprDef.Representations.Add(topoRepr);
@@ -496,11 +496,11 @@ namespace Structure
             bound.Orientation = true;
 
             // Create material representation
-            var IfcRelAssociatesMaterial = model.Instances.New<IfcRelAssociatesMaterial>();
-            IfcRelAssociatesMaterial.Name = "shell_" + name;
+            var materialAssociation = model.Instances.New<IfcRelAssociatesMaterial>();
+            materialAssociation.Name = "shell_" + name;
 
-            IfcRelAssociatesMaterial.RelatingMaterial = material;
-            IfcRelAssociatesMaterial.RelatedObjects.Add(shellIfc);
+            materialAssociation.RelatingMaterial = material;
+            materialAssociation.RelatedObjects.Add(shellIfc);
 
             // Set type
             var typeElement = IfcStructuralSurfaceMemberTypeEnum.BENDING_ELEMENT;
