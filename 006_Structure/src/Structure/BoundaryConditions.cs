@@ -55,7 +55,7 @@ namespace Structure
             if (!GHInputUtils.CheckSingleItemInput(this, 0, "IfcSA"))
                 return;
 
-            IfcSA model = null;
+            IfcSA ifcSA = null;
             List<int> nodesIDs = new List<int>();
             List<string> Tx = new List<string>();
             List<string> Ty = new List<string>();
@@ -65,7 +65,7 @@ namespace Structure
             List<string> Rz = new List<string>();
             double scale = 0;
 
-            if (!DA.GetData(0, ref model))
+            if (!DA.GetData(0, ref ifcSA))
                 return;
             if (!DA.GetDataList(1, nodesIDs))
                 return;
@@ -95,8 +95,8 @@ namespace Structure
             }
 
 
-            string modelPath = model.Path;
-            var editor = model.Credentials;
+            string modelPath = ifcSA.Path;
+            var editor = ifcSA.Credentials;
 
             List<int> modelnodeIDs = new List<int>();
             List<double> X = new List<double>();
@@ -329,7 +329,7 @@ namespace Structure
         /// <summary>
         /// Creates a boundary condition and applies it to the node with the given ID
         /// </summary>
-        private static IfcBoundaryNodeCondition CreateBC(IfcStore model, int nodesIDs, string Tx, string Ty, string Tz, string Rx, string Ry, string Rz)
+        private static IfcBoundaryNodeCondition CreateBC(IfcStore model, int nodeID, string Tx, string Ty, string Tz, string Rx, string Ry, string Rz)
         {
             double dblValue;
             var nodeAttribute = model.Instances.New<IfcBoundaryNodeCondition>();
@@ -428,7 +428,7 @@ namespace Structure
 
             model.Instances
                  .OfType<IfcStructuralPointConnection>()
-                 .FirstOrDefault(d => d.Name == nodesIDs.ToString())
+                 .FirstOrDefault(d => d.Name == nodeID.ToString())
                  .AppliedCondition = nodeAttribute;
 
             return nodeAttribute;
@@ -510,21 +510,21 @@ namespace Structure
 
             return Brep.CreateFromCornerPoints(point1, point2, point3, point4, 0.001);
         }
-        private static List<Brep> DrawCylinders(double X, double Y, double Z, int dirXx, int dirYx, int dirZx, int dirXy, int dirYy, int dirZy, int dirXz, int dirYz, int dirZz, int aux, double scale)
+        private static List<Brep> DrawCylinders(double X, double Y, double Z, int dirXx, int dirYx, int dirZx, int dirXy, int dirYy, int dirZy, int dirXz, int dirYz, int dirZz, int axis, double scale)
         {
             List<Brep> breps = new List<Brep>();
             double dx = 0;
             double dy = 0;
             double dz = 0;
-            if (aux == 1)
+            if (axis == 1)
             {
                 dx = 0.15 * scale;
             }
-            if (aux == 2)
+            if (axis == 2)
             {
                 dy = 0.15 * scale;
             }
-            if (aux == 3)
+            if (axis == 3)
             {
                 dz = 0.15 * scale;
             }
@@ -568,21 +568,21 @@ namespace Structure
             }
             return breps;
         }
-        private static List<Brep> DrawPipes(double X, double Y, double Z, int dirXx, int dirYx, int dirZx, int dirXy, int dirYy, int dirZy, int dirXz, int dirYz, int dirZz, int aux, double scale)
+        private static List<Brep> DrawPipes(double X, double Y, double Z, int dirXx, int dirYx, int dirZx, int dirXy, int dirYy, int dirZy, int dirXz, int dirYz, int dirZz, int axis, double scale)
         {
             List<Brep> breps = new List<Brep>();
             double dx = 0;
             double dy = 0;
             double dz = 0;
-            if (aux == 1)
+            if (axis == 1)
             {
                 dx = 0.5 * scale;
             }
-            if (aux == 2)
+            if (axis == 2)
             {
                 dy = 0.5 * scale;
             }
-            if (aux == 3)
+            if (axis == 3)
             {
                 dz = 0.5 * scale;
             }
@@ -617,14 +617,14 @@ namespace Structure
                 plane.YAxis = vectorY;
                 plane.ZAxis = vectorZ;
 
-                Circle cirs = new Circle
+                Circle circle = new Circle
                 {
                     Radius = (0.25 + i * 0.07) * scale,
                     Plane = plane
 
                 };
 
-                Curve curve = cirs.ToNurbsCurve();
+                Curve curve = circle.ToNurbsCurve();
 
                 var brep = Brep.CreatePipe(curve, 0.02 * scale, false, PipeCapMode.None, true, 0.001, 0.001)[0];
                 breps.Add(brep);
