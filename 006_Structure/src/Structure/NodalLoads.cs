@@ -348,13 +348,13 @@ namespace Structure
             rel.RelatedObjects.Add(loadG);
 
 
-            IfcRelAssignsToGroup grupLC = model.Instances.New<IfcRelAssignsToGroup>();
-            grupLC.RelatingGroup = loadG;
+            IfcRelAssignsToGroup groupAssignment = model.Instances.New<IfcRelAssignsToGroup>();
+            groupAssignment.RelatingGroup = loadG;
 
-            return grupLC;
+            return groupAssignment;
         }
 
-        private static IfcStructuralPointAction CreateNodalLoad(IfcStore model, int nodesIDs, IfcRelAssignsToGroup LGroup,
+        private static IfcStructuralPointAction CreateNodalLoad(IfcStore model, int nodeID, IfcRelAssignsToGroup LGroup,
                                                                 double Fx, double Fy, double Fz, double Mx, double My, double Mz)
         {
             IfcStructuralPointAction nodalLoad = model.Instances.New<IfcStructuralPointAction>();
@@ -388,11 +388,11 @@ namespace Structure
             }
             nodalLoad.AppliedLoad = load;
 
-            IfcRelConnectsStructuralActivity stractloadPoint = model.Instances.New<IfcRelConnectsStructuralActivity>();
-            stractloadPoint.RelatedStructuralActivity = nodalLoad;
+            IfcRelConnectsStructuralActivity loadConnection = model.Instances.New<IfcRelConnectsStructuralActivity>();
+            loadConnection.RelatedStructuralActivity = nodalLoad;
             IfcStructuralPointConnection point = model.Instances
-                .FirstOrDefault<IfcStructuralPointConnection>(d => d.Name == nodesIDs.ToString());
-            stractloadPoint.RelatingElement = point;
+                .FirstOrDefault<IfcStructuralPointConnection>(d => d.Name == nodeID.ToString());
+            loadConnection.RelatingElement = point;
 
             LGroup.RelatedObjects.Add(nodalLoad);
 
