@@ -129,10 +129,10 @@ namespace Structure
                 {
 
                     var surface = structuredSurfaceMembers[shell];
-                    var sfaceSurfaceGeometry =
+                    var faceSurface =
                         surface.Representation.Representations[0].Items[0] as IfcFaceSurface;
                     var faceBasedSurface =
-                        sfaceSurfaceGeometry.FaceSurface as IfcPlane;
+                        faceSurface.FaceSurface as IfcPlane;
                     var cartesianPoint = faceBasedSurface.Position.Location;
                     var shellCenter = new Point3d(cartesianPoint.X, cartesianPoint.Y, cartesianPoint.Z);
                     shellCenters.Add(shellCenter);
