@@ -156,12 +156,12 @@ namespace Structure
             var kilogram = entityCollection.New<IfcSIUnit>(u => { u.UnitType = IfcUnitEnum.MASSUNIT; u.Prefix = IfcSIPrefix.KILO; u.Name = IfcSIUnitName.GRAM; });
             var celsius = entityCollection.New<IfcSIUnit>(u => { u.UnitType = IfcUnitEnum.THERMODYNAMICTEMPERATUREUNIT; u.Name = IfcSIUnitName.DEGREE_CELSIUS; });
             var kiloNewton = entityCollection.New<IfcSIUnit>(u => { u.UnitType = IfcUnitEnum.FORCEUNIT; u.Prefix = IfcSIPrefix.KILO; u.Name = IfcSIUnitName.NEWTON; });
-            var kilopascal = entityCollection.New<IfcSIUnit>(u => { u.UnitType = IfcUnitEnum.PRESSUREUNIT; u.Prefix = IfcSIPrefix.MEGA; u.Name = IfcSIUnitName.PASCAL; });
+            var megapascal = entityCollection.New<IfcSIUnit>(u => { u.UnitType = IfcUnitEnum.PRESSUREUNIT; u.Prefix = IfcSIPrefix.MEGA; u.Name = IfcSIUnitName.PASCAL; });
 
             // Unit assignment
             var unitAssignment = entityCollection.New<IfcUnitAssignment>();
             unitAssignment.Units.AddRange(new IfcUnit[] {
-             metre, squareMetre, cubicMetre, radian, kilogram, kiloNewton, kilopascal, celsius });
+             metre, squareMetre, cubicMetre, radian, kilogram, kiloNewton, megapascal, celsius });
             project.UnitsInContext = unitAssignment;
 
             // Global derived units
