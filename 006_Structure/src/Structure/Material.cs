@@ -187,14 +187,14 @@ namespace Structure
             materialProperties.Description = new IfcText("Pset_MaterialMechanical");
             materialProperties.Material = material; // Link the properties to this material
 
-            var ifcUnitsAll = model.Instances;
-            var pressureUnit = ifcUnitsAll.FirstOrDefault<IfcSIUnit>(u =>
+            var instances = model.Instances;
+            var pressureUnit = instances.FirstOrDefault<IfcSIUnit>(u =>
                 u.Name == IfcSIUnitName.PASCAL && u.Prefix == IfcSIPrefix.MEGA);
-            var densityUnit = ifcUnitsAll.FirstOrDefault<IfcDerivedUnit>(u =>
+            var densityUnit = instances.FirstOrDefault<IfcDerivedUnit>(u =>
                 u.UnitType == IfcDerivedUnitEnum.MASSDENSITYUNIT);
-            var lengthUnit = ifcUnitsAll.FirstOrDefault<IfcSIUnit>(u =>
+            var lengthUnit = instances.FirstOrDefault<IfcSIUnit>(u =>
                 u.Name == IfcSIUnitName.METRE && u.UnitType == IfcUnitEnum.LENGTHUNIT);
-            var thermalExpansionUnit = ifcUnitsAll.FirstOrDefault<IfcDerivedUnit>(u =>
+            var thermalExpansionUnit = instances.FirstOrDefault<IfcDerivedUnit>(u =>
                 u.UnitType == IfcDerivedUnitEnum.THERMALEXPANSIONCOEFFICIENTUNIT);
 
             for (int i = 0; i < Properties.Count; i++)
@@ -202,7 +202,7 @@ namespace Structure
                 string propertyName = Properties[i];
                 double propertyValue = PropertiesValues[i];
 
-                var propertySingleValue = ifcUnitsAll.New<IfcPropertySingleValue>(p =>
+                var propertySingleValue = instances.New<IfcPropertySingleValue>(p =>
                 {
                     p.Name = propertyName;
                 });                
