@@ -266,7 +266,7 @@ namespace Structure
         }
         static Grasshopper.Kernel.Data.GH_Structure<Grasshopper.Kernel.Types.GH_Number> ListOfListToTreeNumbers(List<List<double>> ListOfList)
         {
-            Grasshopper.Kernel.Data.GH_Structure<Grasshopper.Kernel.Types.GH_Number> RandomStuff = new Grasshopper.Kernel.Data.GH_Structure<Grasshopper.Kernel.Types.GH_Number>();
+            Grasshopper.Kernel.Data.GH_Structure<Grasshopper.Kernel.Types.GH_Number> tree = new Grasshopper.Kernel.Data.GH_Structure<Grasshopper.Kernel.Types.GH_Number>();
             for (int i = 0; i < ListOfList.Count; i++)
             {
                 List<double> SubList = ListOfList[i];
@@ -277,9 +277,9 @@ namespace Structure
                     list.Add(new Grasshopper.Kernel.Types.GH_Number(item));
                 }
 
-                RandomStuff.AppendRange(list, P);
+                tree.AppendRange(list, P);
             }
-            return RandomStuff;
+            return tree;
         }
 
         protected override System.Drawing.Bitmap Icon
