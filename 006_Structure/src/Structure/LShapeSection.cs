@@ -329,111 +329,111 @@ namespace Structure
                11 MaximumSectionModulusY
                12 MaximumSectionModulusZ
             */
-            var myWorld = model.Instances;
+            var instances = model.Instances;
 
-            var areaUnit = myWorld.FirstOrDefault<IfcSIUnit>(u =>
+            var areaUnit = instances.FirstOrDefault<IfcSIUnit>(u =>
                u.UnitType == IfcUnitEnum.AREAUNIT && u.Name == IfcSIUnitName.SQUARE_METRE);
 
-            var lengthUnit = myWorld.FirstOrDefault<IfcSIUnit>(u =>
+            var lengthUnit = instances.FirstOrDefault<IfcSIUnit>(u =>
                     u.UnitType == IfcUnitEnum.LENGTHUNIT && u.Name == IfcSIUnitName.METRE);
 
-            var momentOfInertiaUnit = myWorld.FirstOrDefault<IfcDerivedUnit>(u =>
+            var momentOfInertiaUnit = instances.FirstOrDefault<IfcDerivedUnit>(u =>
                     u.UnitType == IfcDerivedUnitEnum.MOMENTOFINERTIAUNIT);
 
-            var sectionModulusUnit = myWorld.FirstOrDefault<IfcDerivedUnit>(u =>
+            var sectionModulusUnit = instances.FirstOrDefault<IfcDerivedUnit>(u =>
                     u.UnitType == IfcDerivedUnitEnum.SECTIONMODULUSUNIT);
 
 
-            var profileProperties = myWorld.New<IfcProfileProperties>(pp =>
+            var profileProperties = instances.New<IfcProfileProperties>(pp =>
             {
                 pp.Name = name;
                 pp.Description = "Mechanical Properties of the Cross Section";
 
-                var cross_sec_area = myWorld.New<IfcPropertySingleValue>(p =>
+                var cross_sec_area = instances.New<IfcPropertySingleValue>(p =>
                 {
                     p.Name = "CrossSectionArea";
                     p.NominalValue = new IfcAreaMeasure(MechProp[0]);
                     p.Unit = areaUnit;
                 });
 
-                var perimeter = myWorld.New<IfcPropertySingleValue>(p =>
+                var perimeter = instances.New<IfcPropertySingleValue>(p =>
                 {
                     p.Name = "Perimeter";
                     p.NominalValue = new IfcPositiveLengthMeasure(MechProp[1]);
                     p.Unit = lengthUnit;
                 });
 
-                var CoGX = myWorld.New<IfcPropertySingleValue>(p =>
+                var CoGX = instances.New<IfcPropertySingleValue>(p =>
                 {
                     p.Name = "CentreOfGravityInX";
                     p.NominalValue = new IfcLengthMeasure(MechProp[2]);
                     p.Unit = lengthUnit;
                 });
 
-                var CoGY = myWorld.New<IfcPropertySingleValue>(p =>
+                var CoGY = instances.New<IfcPropertySingleValue>(p =>
                 {
                     p.Name = "CentreOfGravityInY";
                     p.NominalValue = new IfcLengthMeasure(MechProp[3]);
                     p.Unit = lengthUnit;
                 });
 
-                var shearAreaZ = myWorld.New<IfcPropertySingleValue>(p =>
+                var shearAreaZ = instances.New<IfcPropertySingleValue>(p =>
                 {
                     p.Name = "ShearAreaZ";
                     p.NominalValue = new IfcAreaMeasure(MechProp[4]);
                     p.Unit = areaUnit;
                 });
 
-                var shearAreaY = myWorld.New<IfcPropertySingleValue>(p =>
+                var shearAreaY = instances.New<IfcPropertySingleValue>(p =>
                 {
                     p.Name = "ShearAreaY";
                     p.NominalValue = new IfcAreaMeasure(MechProp[5]);
                     p.Unit = areaUnit;
                 });
 
-                var momentOfInertiaY = myWorld.New<IfcPropertySingleValue>(p =>
+                var momentOfInertiaY = instances.New<IfcPropertySingleValue>(p =>
                 {
                     p.Name = "MomentOfInertiaY";
                     p.NominalValue = new IfcMomentOfInertiaMeasure(MechProp[6]);
                     p.Unit = momentOfInertiaUnit;
                 });
 
-                var momentOfInertiaZ = myWorld.New<IfcPropertySingleValue>(p =>
+                var momentOfInertiaZ = instances.New<IfcPropertySingleValue>(p =>
                 {
                     p.Name = "MomentOfInertiaZ";
                     p.NominalValue = new IfcMomentOfInertiaMeasure(MechProp[7]);
                     p.Unit = momentOfInertiaUnit;
                 });
 
-                var torsionalConstantX = myWorld.New<IfcPropertySingleValue>(p =>
+                var torsionalConstantX = instances.New<IfcPropertySingleValue>(p =>
                 {
                     p.Name = "TorsionalConstantX";
                     p.NominalValue = new IfcMomentOfInertiaMeasure(MechProp[8]);
                     p.Unit = momentOfInertiaUnit;
                 });
 
-                var minimumSectionModulusY = myWorld.New<IfcPropertySingleValue>(p =>
+                var minimumSectionModulusY = instances.New<IfcPropertySingleValue>(p =>
                 {
                     p.Name = "MinimumSectionModulusY";
                     p.NominalValue = new IfcSectionModulusMeasure(MechProp[9]);
                     p.Unit = sectionModulusUnit;
                 });
 
-                var minimumSectionModulusZ = myWorld.New<IfcPropertySingleValue>(p =>
+                var minimumSectionModulusZ = instances.New<IfcPropertySingleValue>(p =>
                 {
                     p.Name = "MinimumSectionModulusZ";
                     p.NominalValue = new IfcSectionModulusMeasure(MechProp[10]);
                     p.Unit = sectionModulusUnit;
                 });
 
-                var maximumSectionModulusY = myWorld.New<IfcPropertySingleValue>(p =>
+                var maximumSectionModulusY = instances.New<IfcPropertySingleValue>(p =>
                 {
                     p.Name = "MaximumSectionModulusY";
                     p.NominalValue = new IfcSectionModulusMeasure(MechProp[11]);
                     p.Unit = sectionModulusUnit;
                 });
 
-                var maximumSectionModulusZ = myWorld.New<IfcPropertySingleValue>(p =>
+                var maximumSectionModulusZ = instances.New<IfcPropertySingleValue>(p =>
                 {
                     p.Name = "MaximumSectionModulusZ";
                     p.NominalValue = new IfcSectionModulusMeasure(MechProp[12]);
@@ -459,13 +459,13 @@ namespace Structure
             var section = model.Instances.New<IfcLShapeProfileDef>();
             var placement = model.Instances.New<IfcAxis2Placement2D>();
             var location = model.Instances.New<IfcCartesianPoint>();
-            var normalAxis = model.Instances.New<IfcDirection>();
+            var xDirection = model.Instances.New<IfcDirection>();
             location.Coordinates.Add(0.0);
             location.Coordinates.Add(0.0);
-            normalAxis.DirectionRatios.Add(1.0);
-            normalAxis.DirectionRatios.Add(0.0);
+            xDirection.DirectionRatios.Add(1.0);
+            xDirection.DirectionRatios.Add(0.0);
             placement.Location = location;
-            placement.RefDirection = normalAxis;
+            placement.RefDirection = xDirection;
             section.ProfileType = IfcProfileTypeEnum.AREA;
             section.ProfileName = name;
             section.Depth = depth;
@@ -482,19 +482,19 @@ namespace Structure
 
         private static GH_Structure<GH_Number> ListOfListToTreeNumbers(List<List<double>> ListOfList)
         {
-            GH_Structure<GH_Number> GHpath1 = new GH_Structure<GH_Number>();
+            GH_Structure<GH_Number> tree = new GH_Structure<GH_Number>();
             for (int ii = 0; ii < ListOfList.Count; ii++)
             {
-                var list_0 = ListOfList[ii];
+                var subList = ListOfList[ii];
                 GH_Path path = new GH_Path(ii);
                 List<GH_Number> ghList = new List<GH_Number>();
-                foreach (var item in list_0)
+                foreach (var item in subList)
                 {
                     ghList.Add(new GH_Number(item));
                 }
-                GHpath1.AppendRange(ghList, path);
+                tree.AppendRange(ghList, path);
             }
-            return GHpath1;
+            return tree;
         }
 
         #endregion
