@@ -43,10 +43,10 @@ namespace Structure
         protected override void SolveMatchFEMInstance(IGH_DataAccess DA)
         {
             if (!GHInputUtils.CheckSingleItemInput(this, 0, "IfcSA")) return;
-            IfcSA idfSA = null;
+            IfcSA ifcSA = null;
             List<string> names = new List<string>();
             List<double> radius = new List<double>();
-            if (!DA.GetData(0, ref idfSA)) return;
+            if (!DA.GetData(0, ref ifcSA)) return;
             if (!DA.GetDataList(1, names)) return;
             if (!DA.GetDataList(2, radius)) return;
             if (names.Count != radius.Count)
@@ -63,8 +63,8 @@ namespace Structure
                 }
             }
 
-            string outputPath = idfSA.Path;
-            var credentials = idfSA.Credentials;
+            string outputPath = ifcSA.Path;
+            var credentials = ifcSA.Credentials;
             List<string> mechPropNames = new List<string>();
             List<List<double>> mechPropValues = new List<List<double>>();
             using (var store = IfcStore.Open(outputPath, credentials))
@@ -74,9 +74,9 @@ namespace Structure
                 {
                     for (int i = 0; i < names.Count; i++)
                     {
-                        var ml = CircleMechProp(radius[i]);
-                        mechPropValues.Add(ml);
-                        CreateCircleSection(store, names[i], radius[i], ml);
+                        var mechProp = CircleMechProp(radius[i]);
+                        mechPropValues.Add(mechProp);
+                        CreateCircleSection(store, names[i], radius[i], mechProp);
                     }
                     txn.Commit();
                 }
