@@ -274,7 +274,7 @@ namespace Structure
             });
 
             var rectangleHollowSection = model.Instances.New<IfcRectangleHollowProfileDef>();
-            var location = model.Instances.New<IfcAxis2Placement2D>();
+            var placement = model.Instances.New<IfcAxis2Placement2D>();
             var originPoint = model.Instances.New<IfcCartesianPoint>();
             originPoint.Coordinates.Add(0.0);
             originPoint.Coordinates.Add(0.0);
@@ -282,14 +282,14 @@ namespace Structure
             directionVector.DirectionRatios.Add(1.0);
             directionVector.DirectionRatios.Add(0.0);
 
-            location.Location = originPoint;
-            location.RefDirection = directionVector;
+            placement.Location = originPoint;
+            placement.RefDirection = directionVector;
             rectangleHollowSection.ProfileType = IfcProfileTypeEnum.AREA;
             rectangleHollowSection.ProfileName = name;
             rectangleHollowSection.XDim = width;
             rectangleHollowSection.YDim = depth;
             rectangleHollowSection.WallThickness = thickness;                        
-            rectangleHollowSection.Position = location;
+            rectangleHollowSection.Position = placement;
             profileProperties.ProfileDefinition = rectangleHollowSection;
 
             return profileProperties;
