@@ -171,8 +171,7 @@ namespace Structure
             double J = 0.25 * (bf_top * bf_top * tf_top + hw * tw * tw + bf_bot * bf_bot * tf_bot);
             double I_w = (bf_bot * Math.Pow(tf_bot, 3) + bf_top * Math.Pow(tf_top, 3) + (hw + (tf_bot + tf_top) / 2) * Math.Pow(tw, 3)) / 3;
 
-            List<double> MechProp = new List<double> { (A), (Perimeter), (cg_x), (cg_y), (shear_Ay), (shear_Az), (I_Z), (I_Y), (I_w), (W_ymin), (W_zmin), (y_zeroShear), (J) };
-            return MechProp;
+            return new List<double> { (A), (Perimeter), (cg_x), (cg_y), (shear_Ay), (shear_Az), (I_Z), (I_Y), (I_w), (W_ymin), (W_zmin), (y_zeroShear), (J) };
 
         }
         private static IfcProfileProperties CreateIShapeSection(IfcStore model, string name, double b, double h, double tw, double tf, List<double> MechProp)
@@ -267,7 +266,7 @@ namespace Structure
         }
         static Grasshopper.Kernel.Data.GH_Structure<Grasshopper.Kernel.Types.GH_Number> ListOfListToTreeNumbers(List<List<double>> ListOfList)
         {
-            Grasshopper.Kernel.Data.GH_Structure<Grasshopper.Kernel.Types.GH_Number> RandomStuff = new Grasshopper.Kernel.Data.GH_Structure<Grasshopper.Kernel.Types.GH_Number>();
+            Grasshopper.Kernel.Data.GH_Structure<Grasshopper.Kernel.Types.GH_Number> tree = new Grasshopper.Kernel.Data.GH_Structure<Grasshopper.Kernel.Types.GH_Number>();
             for (int i = 0; i < ListOfList.Count; i++)
             {
                 List<double> SubList = ListOfList[i];
@@ -278,9 +277,9 @@ namespace Structure
                     list.Add(new Grasshopper.Kernel.Types.GH_Number(item));
                 }
 
-                RandomStuff.AppendRange(list, P);
+                tree.AppendRange(list, P);
             }
-            return RandomStuff;
+            return tree;
         }
 
         protected override System.Drawing.Bitmap Icon

@@ -128,11 +128,11 @@ namespace Structure
                 foreach (var shell in shellIDs)
                 {
 
-                    var surface = structuredSurfaceMembers[shell] as IfcStructuralSurfaceMember;
-                    var sfaceSurfaceGeometry =
-                        ((IfcProduct)surface).Representation.Representations[0].Items[0] as IfcFaceSurface;
+                    var surface = structuredSurfaceMembers[shell];
+                    var faceSurface =
+                        surface.Representation.Representations[0].Items[0] as IfcFaceSurface;
                     var faceBasedSurface =
-                        sfaceSurfaceGeometry.FaceSurface as IfcPlane;
+                        faceSurface.FaceSurface as IfcPlane;
                     var cartesianPoint = faceBasedSurface.Position.Location;
                     var shellCenter = new Point3d(cartesianPoint.X, cartesianPoint.Y, cartesianPoint.Z);
                     shellCenters.Add(shellCenter);
@@ -167,7 +167,7 @@ namespace Structure
 
                     for (int i = 0; i < shellIDs.Count; i++)
                     {
-                        var Load = CreateShellLoad(model, shellIDs[i], LGroup, loadDir, loadValues[i]);
+                        CreateShellLoad(model, shellIDs[i], LGroup, loadDir, loadValues[i]);
 
                     }
 

@@ -348,13 +348,13 @@ namespace Structure
             rel.RelatedObjects.Add(loadG);
 
 
-            IfcRelAssignsToGroup grupLC = model.Instances.New<IfcRelAssignsToGroup>();
-            grupLC.RelatingGroup = loadG;
+            IfcRelAssignsToGroup groupAssignment = model.Instances.New<IfcRelAssignsToGroup>();
+            groupAssignment.RelatingGroup = loadG;
 
-            return grupLC;
+            return groupAssignment;
         }
 
-        private static IfcStructuralPointAction CreateNodalLoad(IfcStore model, int nodesIDs, IfcRelAssignsToGroup LGroup,
+        private static IfcStructuralPointAction CreateNodalLoad(IfcStore model, int nodeID, IfcRelAssignsToGroup LGroup,
                                                                 double Fx, double Fy, double Fz, double Mx, double My, double Mz)
         {
             IfcStructuralPointAction nodalLoad = model.Instances.New<IfcStructuralPointAction>();
@@ -374,7 +374,7 @@ namespace Structure
             {
                 load.ForceZ = Fz;
             }
-            if (!(Mx == 0.0))
+            if (Mx != 0.0)
             {
                 load.MomentX = Mx;
             }
@@ -388,11 +388,11 @@ namespace Structure
             }
             nodalLoad.AppliedLoad = load;
 
-            IfcRelConnectsStructuralActivity stractloadPoint = model.Instances.New<IfcRelConnectsStructuralActivity>();
-            stractloadPoint.RelatedStructuralActivity = nodalLoad;
+            IfcRelConnectsStructuralActivity loadConnection = model.Instances.New<IfcRelConnectsStructuralActivity>();
+            loadConnection.RelatedStructuralActivity = nodalLoad;
             IfcStructuralPointConnection point = model.Instances
-                .FirstOrDefault<IfcStructuralPointConnection>(d => d.Name == nodesIDs.ToString());
-            stractloadPoint.RelatingElement = point;
+                .FirstOrDefault<IfcStructuralPointConnection>(d => d.Name == nodeID.ToString());
+            loadConnection.RelatingElement = point;
 
             LGroup.RelatedObjects.Add(nodalLoad);
 
@@ -487,7 +487,6 @@ namespace Structure
             Plane ArrowArcPlane = new Plane(ArcPlane);
             if (aux == 2) { ArrowArcPlane.Origin = arcCurve1.PointAtEnd; }
             else { ArrowArcPlane.Origin = arcCurve1.PointAtStart; }
-            ArrowArcPlane.OriginX = ArrowArcPlane.OriginX;
             ArrowArcPlane.OriginY = ArrowArcPlane.OriginY - deslDislY;
             ArrowArcPlane.OriginZ = ArrowArcPlane.OriginZ - deslDislZ;
             ArrowArcPlane.Rotate(1.57079, vectorY);
