@@ -59,7 +59,6 @@ namespace Models
             List<string> Properties = new List<string>();
             List<double> PropertiesValues = new List<double>();
 
-            //Step 2
             if (!DA.GetData(0, ref IfcB)) { return; }
             if (!DA.GetData(1, ref name)) { return; }
             if (!DA.GetData(2, ref description)) { return; }
@@ -106,7 +105,6 @@ namespace Models
             ValidateMaterialPropertyCombinations(material_category.ToLower(), Properties);
 
 
-            //Step 3 IfcBIM
             var path = IfcB.Path;
             var credentials = IfcB.credentials;
             List<string> messages_editIfc = new List<string>();
@@ -128,10 +126,8 @@ namespace Models
                 // Save the changes to the existing IFC file
                 model.SaveAs(path, StorageType.Ifc);
 
-                // Step 4 IfcBIM
                 var ifcb = new IfcBIM(path, credentials);
 
-                //Step 5
                 DA.SetData(0, ifcb);
             }
             //Output
