@@ -394,12 +394,12 @@ namespace Models
                 du.UnitType = Xbim.Ifc4x3.MeasureResource.IfcDerivedUnitEnum.LINEARFORCEUNIT;
                 du.Elements.Add(instances.New<Xbim.Ifc4x3.MeasureResource.IfcDerivedUnitElement>(e =>
                 {
-                    e.Unit = (IfcNamedUnit)kiloNewton;
+                    e.Unit = kiloNewton;
                     e.Exponent = 1;
                 }));
                 du.Elements.Add(instances.New<Xbim.Ifc4x3.MeasureResource.IfcDerivedUnitElement>(e =>
                 {
-                    e.Unit = (IfcNamedUnit)metre;
+                    e.Unit = metre;
                     e.Exponent = -1;
                 }));
             }));
@@ -408,17 +408,17 @@ namespace Models
                 du.UnitType = Xbim.Ifc4x3.MeasureResource.IfcDerivedUnitEnum.LINEARMOMENTUNIT;
                 du.Elements.Add(instances.New<Xbim.Ifc4x3.MeasureResource.IfcDerivedUnitElement>(e =>
                 {
-                    e.Unit = (IfcNamedUnit)kiloNewton;
+                    e.Unit = kiloNewton;
                     e.Exponent = 1;
                 }));
                 du.Elements.Add(instances.New<Xbim.Ifc4x3.MeasureResource.IfcDerivedUnitElement>(e =>
                 {
-                    e.Unit = (IfcNamedUnit)metre;
+                    e.Unit = metre;
                     e.Exponent = 1;
                 }));
                 du.Elements.Add(instances.New<Xbim.Ifc4x3.MeasureResource.IfcDerivedUnitElement>(e =>
                 {
-                    e.Unit = (IfcNamedUnit)metre;
+                    e.Unit = metre;
                     e.Exponent = -1;
                 }));
             }));
@@ -427,12 +427,12 @@ namespace Models
                 du.UnitType = Xbim.Ifc4x3.MeasureResource.IfcDerivedUnitEnum.LINEARSTIFFNESSUNIT;
                 du.Elements.Add(instances.New<Xbim.Ifc4x3.MeasureResource.IfcDerivedUnitElement>(e =>
                 {
-                    e.Unit = (IfcNamedUnit)kiloNewton;
+                    e.Unit = kiloNewton;
                     e.Exponent = 1;
                 }));
                 du.Elements.Add(instances.New<Xbim.Ifc4x3.MeasureResource.IfcDerivedUnitElement>(e =>
                 {
-                    e.Unit = (IfcNamedUnit)metre;
+                    e.Unit = metre;
                     e.Exponent = -1;
                 }));
             }));
@@ -441,17 +441,17 @@ namespace Models
                 du.UnitType = Xbim.Ifc4x3.MeasureResource.IfcDerivedUnitEnum.ROTATIONALSTIFFNESSUNIT;
                 du.Elements.Add(instances.New<Xbim.Ifc4x3.MeasureResource.IfcDerivedUnitElement>(e =>
                 {
-                    e.Unit = (IfcNamedUnit)kiloNewton;
+                    e.Unit = kiloNewton;
                     e.Exponent = 1;
                 }));
                 du.Elements.Add(instances.New<Xbim.Ifc4x3.MeasureResource.IfcDerivedUnitElement>(e =>
                 {
-                    e.Unit = (IfcNamedUnit)metre;
+                    e.Unit = metre;
                     e.Exponent = 1;
                 }));
                 du.Elements.Add(instances.New<Xbim.Ifc4x3.MeasureResource.IfcDerivedUnitElement>(e =>
                 {
-                    e.Unit = (IfcNamedUnit)radian;
+                    e.Unit = radian;
                     e.Exponent = -1;
                 }));
             }));
@@ -460,12 +460,12 @@ namespace Models
                 du.UnitType = Xbim.Ifc4x3.MeasureResource.IfcDerivedUnitEnum.PLANARFORCEUNIT;
                 du.Elements.Add(instances.New<Xbim.Ifc4x3.MeasureResource.IfcDerivedUnitElement>(e =>
                 {
-                    e.Unit = (IfcNamedUnit)kiloNewton;
+                    e.Unit = kiloNewton;
                     e.Exponent = 1;
                 }));
                 du.Elements.Add(instances.New<Xbim.Ifc4x3.MeasureResource.IfcDerivedUnitElement>(e =>
                 {
-                    e.Unit = (IfcNamedUnit)metre;
+                    e.Unit = metre;
                     e.Exponent = -2;
                 }));
             }));
@@ -474,12 +474,12 @@ namespace Models
                 du.UnitType = Xbim.Ifc4x3.MeasureResource.IfcDerivedUnitEnum.MASSDENSITYUNIT;
                 du.Elements.Add(instances.New<Xbim.Ifc4x3.MeasureResource.IfcDerivedUnitElement>(e =>
                 {
-                    e.Unit = (IfcNamedUnit)kilogram;
+                    e.Unit = kilogram;
                     e.Exponent = 1;
                 }));
                 du.Elements.Add(instances.New<Xbim.Ifc4x3.MeasureResource.IfcDerivedUnitElement>(e =>
                 {
-                    e.Unit = (IfcNamedUnit)metre;
+                    e.Unit = metre;
                     e.Exponent = -3;
                 }));
             }));
@@ -488,7 +488,7 @@ namespace Models
                 du.UnitType = Xbim.Ifc4x3.MeasureResource.IfcDerivedUnitEnum.SECTIONMODULUSUNIT;
                 du.Elements.Add(instances.New<Xbim.Ifc4x3.MeasureResource.IfcDerivedUnitElement>(e =>
                 {
-                    e.Unit = (IfcNamedUnit)metre;
+                    e.Unit = metre;
                     e.Exponent = 3;
                 }));
             }));
@@ -497,7 +497,7 @@ namespace Models
                 du.UnitType = Xbim.Ifc4x3.MeasureResource.IfcDerivedUnitEnum.MOMENTOFINERTIAUNIT;
                 du.Elements.Add(instances.New<Xbim.Ifc4x3.MeasureResource.IfcDerivedUnitElement>(e =>
                 {
-                    e.Unit = (IfcNamedUnit)metre;
+                    e.Unit = metre;
                     e.Exponent = 4;
                 }));
             }));
@@ -506,7 +506,7 @@ namespace Models
                 du.UnitType = Xbim.Ifc4x3.MeasureResource.IfcDerivedUnitEnum.THERMALEXPANSIONCOEFFICIENTUNIT;
                 du.Elements.Add(instances.New<Xbim.Ifc4x3.MeasureResource.IfcDerivedUnitElement>(e =>
                 {
-                    e.Unit = (IfcNamedUnit)celsius;
+                    e.Unit = celsius;
                     e.Exponent = -1;
                 }));
             }));
