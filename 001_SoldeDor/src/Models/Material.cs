@@ -184,7 +184,7 @@ namespace Models
             var instances = model.Instances;
 
             // Define IFC units for different property types
-            IfcSIUnit forceUnit = instances.FirstOrDefault<IfcSIUnit>(u =>
+            IfcSIUnit pressureUnit = instances.FirstOrDefault<IfcSIUnit>(u =>
                         u.Name == IfcSIUnitName.PASCAL && u.Prefix == IfcSIPrefix.MEGA);
             
             IfcDerivedUnit densityUnit = instances.FirstOrDefault<IfcDerivedUnit>(u =>
@@ -207,12 +207,12 @@ namespace Models
                 {
                     case "CompressiveStrength":
                         materialProperty.NominalValue = new IfcPressureMeasure(propertyValue);
-                        materialProperty.Unit = forceUnit;
+                        materialProperty.Unit = pressureUnit;
                         break;
                     
                     case "YoungModulus":
                         materialProperty.NominalValue = new IfcPressureMeasure(propertyValue);
-                        materialProperty.Unit = forceUnit;
+                        materialProperty.Unit = pressureUnit;
                         break;
                     
                     case "MassDensity":
@@ -222,7 +222,7 @@ namespace Models
                     
                     case "ShearModulus":
                         materialProperty.NominalValue = new IfcPressureMeasure(propertyValue);
-                        materialProperty.Unit = forceUnit;
+                        materialProperty.Unit = pressureUnit;
                         break;
                     
                     case "PoissonRatio":
@@ -231,7 +231,7 @@ namespace Models
                     
                     case "TensileStrength":
                         materialProperty.NominalValue = new IfcPressureMeasure(propertyValue);
-                        materialProperty.Unit = forceUnit;
+                        materialProperty.Unit = pressureUnit;
                         break;
                                         
                     case "ThermalExpansionCoefficient":
@@ -241,12 +241,12 @@ namespace Models
                     
                     case "YieldStress":
                         materialProperty.NominalValue = new IfcPressureMeasure(propertyValue);
-                        materialProperty.Unit = forceUnit;
+                        materialProperty.Unit = pressureUnit;
                         break;
                     
                     case "UltimateStress":
                         materialProperty.NominalValue = new IfcPressureMeasure(propertyValue);
-                        materialProperty.Unit = forceUnit;
+                        materialProperty.Unit = pressureUnit;
                         break;
                     
                     case "UltimateStrain":
