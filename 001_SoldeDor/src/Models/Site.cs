@@ -99,9 +99,9 @@ namespace Models
 
 
             // === ABRIR MODELO EXISTENTE ===
-            string p = ifcBIM.Path;
+            string path = ifcBIM.Path;
             var editor = ifcBIM.credentials;
-            using (var model = Xbim.Ifc.IfcStore.Open(p, editor))
+            using (var model = Xbim.Ifc.IfcStore.Open(path, editor))
             {
                 IfcOwnershipUtils.ReuseExistingOwnerHistory(model);
                 // === HACER MODIFICACIONES ===
@@ -111,8 +111,8 @@ namespace Models
                     txn.Commit();
                 }
 
-                model.SaveAs(p, Xbim.IO.StorageType.Ifc);
-                var ifcB = new IfcBIM(p, editor);
+                model.SaveAs(path, Xbim.IO.StorageType.Ifc);
+                var ifcB = new IfcBIM(path, editor);
                 DA.SetData("IfcBIM", ifcB);
             }
 
