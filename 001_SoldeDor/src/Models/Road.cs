@@ -334,9 +334,9 @@ namespace Models
                     rel.RelatedObjects.Add(roadPart);
                 }
 
-                var s = model.Instances.New<IfcRelContainedInSpatialStructure>();
-                s.Name = roadPart.Name;
-                s.RelatingStructure = roadPart;
+                var containmentRel = model.Instances.New<IfcRelContainedInSpatialStructure>();
+                containmentRel.Name = roadPart.Name;
+                containmentRel.RelatingStructure = roadPart;
 
                 roadParts.Add(roadPart);
             }
