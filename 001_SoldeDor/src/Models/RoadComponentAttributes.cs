@@ -22,23 +22,23 @@ namespace Models
             int padding = 2; 
 
             //Convert the bounds of the component to a rectangle
-            Rectangle rec0 = GH_Convert.ToRectangle(Bounds);
+            Rectangle componentRec = GH_Convert.ToRectangle(Bounds);
 
             //Expand the bounds
-            rec0.Height += buttonHeight + padding * 2;
+            componentRec.Height += buttonHeight + padding * 2;
 
 
             //Define the button bounds
-            Rectangle rec1 = rec0;
-            rec1.Y = rec1.Bottom - buttonHeight-padding;
-            rec1.Height = buttonHeight;
-            rec1.Inflate(-padding * 2, 0);
+            Rectangle buttonRec = componentRec;
+            buttonRec.Y = buttonRec.Bottom - buttonHeight-padding;
+            buttonRec.Height = buttonHeight;
+            buttonRec.Inflate(-padding * 2, 0);
 
             //Update the component bounds
-            Bounds = rec0;
+            Bounds = componentRec;
 
             //Store the button bounds
-            ButtonBounds = rec1;
+            ButtonBounds = buttonRec;
 
 
         }
@@ -49,11 +49,11 @@ namespace Models
 
             if (channel == Grasshopper.GUI.Canvas.GH_CanvasChannel.Objects)
             {
-                Grasshopper.GUI.Canvas.GH_Capsule but;
-                 but = Grasshopper.GUI.Canvas.GH_Capsule.CreateTextCapsule(ButtonBounds, ButtonBounds, Grasshopper.GUI.Canvas.GH_Palette.Black, "Refresh IFC", 2, 0);
+                Grasshopper.GUI.Canvas.GH_Capsule button;
+                 button = Grasshopper.GUI.Canvas.GH_Capsule.CreateTextCapsule(ButtonBounds, ButtonBounds, Grasshopper.GUI.Canvas.GH_Palette.Black, "Refresh IFC", 2, 0);
 
-                but.Render(graphics, Selected, Owner.Locked, false);
-                but.Dispose();
+                button.Render(graphics, Selected, Owner.Locked, false);
+                button.Dispose();
             }
 
         }
