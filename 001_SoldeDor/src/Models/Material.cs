@@ -59,7 +59,6 @@ namespace Models
             List<string> Properties = new List<string>();
             List<double> PropertiesValues = new List<double>();
 
-            //Step 2
             if (!DA.GetData(0, ref IfcB)) { return; }
             if (!DA.GetData(1, ref name)) { return; }
             if (!DA.GetData(2, ref description)) { return; }
@@ -106,7 +105,6 @@ namespace Models
             ValidateMaterialPropertyCombinations(material_category.ToLower(), Properties);
 
 
-            //Step 3 IfcBIM
             var path = IfcB.Path;
             var credentials = IfcB.credentials;
             List<string> messages_editIfc = new List<string>();
@@ -128,10 +126,8 @@ namespace Models
                 // Save the changes to the existing IFC file
                 model.SaveAs(path, StorageType.Ifc);
 
-                // Step 4 IfcBIM
                 var ifcb = new IfcBIM(path, credentials);
 
-                //Step 5
                 DA.SetData(0, ifcb);
             }
             //Output
@@ -188,7 +184,7 @@ namespace Models
             var instances = model.Instances;
 
             // Define IFC units for different property types
-            IfcSIUnit forceUnit = instances.FirstOrDefault<IfcSIUnit>(u =>
+            IfcSIUnit pressureUnit = instances.FirstOrDefault<IfcSIUnit>(u =>
                         u.Name == IfcSIUnitName.PASCAL && u.Prefix == IfcSIPrefix.MEGA);
             
             IfcDerivedUnit densityUnit = instances.FirstOrDefault<IfcDerivedUnit>(u =>
@@ -211,12 +207,12 @@ namespace Models
                 {
                     case "CompressiveStrength":
                         materialProperty.NominalValue = new IfcPressureMeasure(propertyValue);
-                        materialProperty.Unit = forceUnit;
+                        materialProperty.Unit = pressureUnit;
                         break;
                     
                     case "YoungModulus":
                         materialProperty.NominalValue = new IfcPressureMeasure(propertyValue);
-                        materialProperty.Unit = forceUnit;
+                        materialProperty.Unit = pressureUnit;
                         break;
                     
                     case "MassDensity":
@@ -226,7 +222,7 @@ namespace Models
                     
                     case "ShearModulus":
                         materialProperty.NominalValue = new IfcPressureMeasure(propertyValue);
-                        materialProperty.Unit = forceUnit;
+                        materialProperty.Unit = pressureUnit;
                         break;
                     
                     case "PoissonRatio":
@@ -235,7 +231,7 @@ namespace Models
                     
                     case "TensileStrength":
                         materialProperty.NominalValue = new IfcPressureMeasure(propertyValue);
-                        materialProperty.Unit = forceUnit;
+                        materialProperty.Unit = pressureUnit;
                         break;
                                         
                     case "ThermalExpansionCoefficient":
@@ -245,12 +241,12 @@ namespace Models
                     
                     case "YieldStress":
                         materialProperty.NominalValue = new IfcPressureMeasure(propertyValue);
-                        materialProperty.Unit = forceUnit;
+                        materialProperty.Unit = pressureUnit;
                         break;
                     
                     case "UltimateStress":
                         materialProperty.NominalValue = new IfcPressureMeasure(propertyValue);
-                        materialProperty.Unit = forceUnit;
+                        materialProperty.Unit = pressureUnit;
                         break;
                     
                     case "UltimateStrain":
