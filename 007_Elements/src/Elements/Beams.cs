@@ -233,7 +233,7 @@ namespace Elements
             beam.ObjectPlacement = localPlacement;
 
             //Associating the material to the beam
-            var material_ = (IfcRelAssociatesMaterial)model.Instances.FirstOrDefault<IfcRelAssociatesMaterial>(d => d.Name == material);
+            var material_ = model.Instances.FirstOrDefault<IfcRelAssociatesMaterial>(d => d.Name == material);
             material_.RelatedObjects.Add(beam);
 
             //Creating a quantity object
