@@ -107,7 +107,7 @@ namespace Elements
                 //Checking that material, contexts and bridge parts/storeys exist 
                 if (m.Instances.FirstOrDefault<IfcMaterial>(d => d.Name == Material) == null) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "One or more materials do not exist in the IFC file, please check your inputs"); return; }
                 var bridge = m.Instances.FirstOrDefault<IfcBridge>();
-                var r = m.Instances.FirstOrDefault<IfcRoad>();
+                var road = m.Instances.FirstOrDefault<IfcRoad>();
                 if (bridge != null)
                 {
                     foreach (var parent in Spatial)
@@ -115,7 +115,7 @@ namespace Elements
                         if (m.Instances.Where<IfcBridgePart>(d => d.Name == parent).Count() == 0) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "One or more bridge parts do not exist in the IFC file, please check your inputs"); return; }
                     }
                 }
-                else if (r != null) 
+                else if (road != null) 
                 {
                     foreach (var parent in Spatial)
                     {
@@ -141,12 +141,12 @@ namespace Elements
                         //Multiple elements                        
                         for (int i = 0; i < GeometricalRepresentations.Count; i++)
                         {
-                            var b = new List<IfcRepresentationItem>();
+                            var bodies = new List<IfcRepresentationItem>();
                             var basebody = CreateBodies.CreateBody(m, GeometricalRepresentations[i], Names[i]);
-                            b.Add(basebody.Item1);
+                            bodies.Add(basebody.Item1);
                             var basevolume = basebody.Item2;
                             
-                            var created_element = CreateBeam(m, b, Names[i], Material, Spatial[i], Type, basevolume);
+                            var created_element = CreateBeam(m, bodies, Names[i], Material, Spatial[i], Type, basevolume);
                             //Output
                             created_elements.Add(created_element.GlobalId);
                         }
@@ -154,15 +154,15 @@ namespace Elements
                     else
                     {
                         //Single element with multiple geometries                        
-                        var b = new List<IfcRepresentationItem>();
+                        var bodies = new List<IfcRepresentationItem>();
                         double basevolume = 0;
                         for (int i = 0; i < GeometricalRepresentations.Count; i++)
                         {
                             var basebody = CreateBodies.CreateBody(m, GeometricalRepresentations[i], Names[0]);
-                            b.Add(basebody.Item1);
+                            bodies.Add(basebody.Item1);
                             basevolume = basevolume + basebody.Item2;
                         }
-                        var created_element = CreateBeam(m, b, Names[0], Material, Spatial[0], Type, basevolume);
+                        var created_element = CreateBeam(m, bodies, Names[0], Material, Spatial[0], Type, basevolume);
                         //Output
                         created_elements.Add(created_element.GlobalId);
                     }
@@ -202,9 +202,9 @@ namespace Elements
             {
                 rep.Items.Add(brep);
             }
-            IfcProductDefinitionShape gr = model.Instances.New<IfcProductDefinitionShape>();            
-            gr.Representations.Add(rep);
-            beam.Representation = gr;
+            IfcProductDefinitionShape shape = model.Instances.New<IfcProductDefinitionShape>();            
+            shape.Representations.Add(rep);
+            beam.Representation = shape;
  
             //Placement
             var localPlacement = model.Instances.New<IfcLocalPlacement>();
@@ -215,11 +215,11 @@ namespace Elements
             axis2Placement3D.Location = cartesianPoint;
 
             //Placing
-            IfcBridge b = model.Instances.FirstOrDefault<IfcBridge>();
+            IfcBridge bridge = model.Instances.FirstOrDefault<IfcBridge>();
             IfcRoad road = model.Instances.FirstOrDefault<IfcRoad>();
-            if (b != null)
+            if (bridge != null)
             {
-                localPlacement.PlacementRelTo = b.ObjectPlacement;
+                localPlacement.PlacementRelTo = bridge.ObjectPlacement;
             }
             else if (road != null)
             {
