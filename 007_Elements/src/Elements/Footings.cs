@@ -82,7 +82,7 @@ namespace Elements
 
             string Path = ifcBIMModel.Path;
             var credentials = ifcBIMModel.credentials;
-            var names = new List<string>();
+            var globalIds = new List<string>();
 
             using (var model = IfcStore.Open(Path, credentials))
             {
@@ -149,8 +149,8 @@ namespace Elements
                             bodies1.Add(elem1.Item1);
                             var volume = elem1.Item2;
 
-                            var slab = CreateFooting(model, bodies1, name[i], Material, parent[i], elemType, volume);
-                            names.Add(slab.GlobalId);
+                            var footing = CreateFooting(model, bodies1, name[i], Material, parent[i], elemType, volume);
+                            globalIds.Add(footing.GlobalId);
                         }
 
                     }
@@ -165,8 +165,8 @@ namespace Elements
                             bodies1.Add(elem1.Item1);
                             volume += elem1.Item2;
                         }
-                        var slab = CreateFooting(model, bodies1, name[0], Material, parent[0], elemType, volume);
-                        names.Add(slab.GlobalId);
+                        var footing = CreateFooting(model, bodies1, name[0], Material, parent[0], elemType, volume);
+                        globalIds.Add(footing.GlobalId);
                     }
 
                     txn.Commit();
@@ -178,7 +178,7 @@ namespace Elements
                 DA.SetData(0, ifcBIM);
             }
 
-            DA.SetDataList(1, names);
+            DA.SetDataList(1, globalIds);
 
         }
 
@@ -273,41 +273,41 @@ namespace Elements
             relDef.RelatingPropertyDefinition = qset;
 
 
-            var element = Xbim.Ifc4x3.StructuralElementsDomain.IfcFootingTypeEnum.CAISSON_FOUNDATION;
+            var footingType = Xbim.Ifc4x3.StructuralElementsDomain.IfcFootingTypeEnum.CAISSON_FOUNDATION;
 
             if (elemType == "CAISSON_FOUNDATION")
             {
-                element = Xbim.Ifc4x3.StructuralElementsDomain.IfcFootingTypeEnum.CAISSON_FOUNDATION;
+                footingType = Xbim.Ifc4x3.StructuralElementsDomain.IfcFootingTypeEnum.CAISSON_FOUNDATION;
             }
             else if (elemType == "FOOTING_BEAM")
             {
-                element = Xbim.Ifc4x3.StructuralElementsDomain.IfcFootingTypeEnum.FOOTING_BEAM;
+                footingType = Xbim.Ifc4x3.StructuralElementsDomain.IfcFootingTypeEnum.FOOTING_BEAM;
             }
             else if (elemType =="PAD_FOOTING")
             {
-               element = Xbim.Ifc4x3.StructuralElementsDomain.IfcFootingTypeEnum.PAD_FOOTING; }
+               footingType = Xbim.Ifc4x3.StructuralElementsDomain.IfcFootingTypeEnum.PAD_FOOTING; }
             else if (elemType =="PILE_CAP")
             {
-                element = Xbim.Ifc4x3.StructuralElementsDomain.IfcFootingTypeEnum.PILE_CAP; }
+                footingType = Xbim.Ifc4x3.StructuralElementsDomain.IfcFootingTypeEnum.PILE_CAP; }
             else if (elemType =="STRIP_FOOTING")
             {
-                element = Xbim.Ifc4x3.StructuralElementsDomain.IfcFootingTypeEnum.STRIP_FOOTING;
+                footingType = Xbim.Ifc4x3.StructuralElementsDomain.IfcFootingTypeEnum.STRIP_FOOTING;
             }
             else if (elemType.StartsWith("USERDEFINED"))
             {
-                element = Xbim.Ifc4x3.StructuralElementsDomain.IfcFootingTypeEnum.USERDEFINED;
+                footingType = Xbim.Ifc4x3.StructuralElementsDomain.IfcFootingTypeEnum.USERDEFINED;
                 string def = elemType.Substring(12);
                 elem.ObjectType = def;
             }
             else if (elemType =="NOTDEFINED")
             {
-                element = Xbim.Ifc4x3.StructuralElementsDomain.IfcFootingTypeEnum.NOTDEFINED;
+                footingType = Xbim.Ifc4x3.StructuralElementsDomain.IfcFootingTypeEnum.NOTDEFINED;
             }
 
 
 
             
-            elem.PredefinedType = element;
+            elem.PredefinedType = footingType;
 
             return elem;
         }
