@@ -51,14 +51,14 @@ namespace Elements
             List<string> name = new List<string>();
             string Material = null;
             List<string> parent = new List<string>();
-            List<Geometries> bodies = new List<Geometries>();
+            List<Geometries> geometries = new List<Geometries>();
             string elemType = null;
 
             if (!DA.GetData(0, ref ifcBIMModel)) return;
             if (!DA.GetDataList(1, name)) return;
             if (!DA.GetData(2, ref Material)) return;
             if (!DA.GetDataList(3, parent)) return;
-            if (!DA.GetDataList(4, bodies)) return;
+            if (!DA.GetDataList(4, geometries)) return;
             if (!DA.GetData(5, ref elemType)) return;
 
 
@@ -68,7 +68,7 @@ namespace Elements
                 return;
             }
 
-            if (bodies.Count != name.Count && bodies.Count != name.Count && name.Count != 1)
+            if (geometries.Count != name.Count && geometries.Count != name.Count && name.Count != 1)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Multiple geometries can be added to an entity only for a single element");
                 return;
@@ -141,31 +141,31 @@ namespace Elements
                 {
                     if (name.Count > 1)
                     {
-                        for (int i = 0; i < bodies.Count; i++)
+                        for (int i = 0; i < geometries.Count; i++)
                         {
 
-                            var bodies1 = new List<Xbim.Ifc4x3.GeometryResource.IfcRepresentationItem>();
-                            var elem1 = CreateBodies.CreateBody(model, bodies[i], name[i]);
-                            bodies1.Add(elem1.Item1);
-                            var volume = elem1.Item2;
+                            var bodies = new List<Xbim.Ifc4x3.GeometryResource.IfcRepresentationItem>();
+                            var result = CreateBodies.CreateBody(model, geometries[i], name[i]);
+                            bodies.Add(result.Item1);
+                            var volume = result.Item2;
 
-                            var footing = CreateFooting(model, bodies1, name[i], Material, parent[i], elemType, volume);
+                            var footing = CreateFooting(model, bodies, name[i], Material, parent[i], elemType, volume);
                             globalIds.Add(footing.GlobalId);
                         }
 
                     }
                     else
                     {
-                        var bodies1 = new List<Xbim.Ifc4x3.GeometryResource.IfcRepresentationItem>();
+                        var bodies = new List<Xbim.Ifc4x3.GeometryResource.IfcRepresentationItem>();
                         double volume = 0;
-                        for (int i = 0; i < bodies.Count; i++)
+                        for (int i = 0; i < geometries.Count; i++)
                         {
 
-                            var elem1 = CreateBodies.CreateBody(model, bodies[i], name[0]);
-                            bodies1.Add(elem1.Item1);
-                            volume += elem1.Item2;
+                            var result = CreateBodies.CreateBody(model, geometries[i], name[0]);
+                            bodies.Add(result.Item1);
+                            volume += result.Item2;
                         }
-                        var footing = CreateFooting(model, bodies1, name[0], Material, parent[0], elemType, volume);
+                        var footing = CreateFooting(model, bodies, name[0], Material, parent[0], elemType, volume);
                         globalIds.Add(footing.GlobalId);
                     }
 
