@@ -275,13 +275,13 @@ namespace Elements
             quantityVolume.Unit = model.Instances.FirstOrDefault<IfcSIUnit>(
                 d => d.Name == IfcSIUnitName.CUBIC_METRE);
 
-            var baseQuantityWallStandard = model.Instances.New<IfcElementQuantity>();
-            baseQuantityWallStandard.Name = "BaseQuantities";
-            baseQuantityWallStandard.Quantities.Add(quantityVolume);
+            var elementQuantity = model.Instances.New<IfcElementQuantity>();
+            elementQuantity.Name = "BaseQuantities";
+            elementQuantity.Quantities.Add(quantityVolume);
 
             var relDefinesByProperties = model.Instances.New<IfcRelDefinesByProperties>();
             relDefinesByProperties.RelatedObjects.Add(ifcSlab);
-            relDefinesByProperties.RelatingPropertyDefinition = baseQuantityWallStandard;
+            relDefinesByProperties.RelatingPropertyDefinition = elementQuantity;
             #endregion
 
             // Set Element Type Enum
