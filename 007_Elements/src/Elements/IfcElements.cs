@@ -213,8 +213,8 @@ namespace Elements
                             if (Type.StartsWith("USERDEFINED:"))
                             {
                                 var predefinedTypeProperty = Ent.GetType().GetProperty("PredefinedType");
-                                var indexOfUserDefined = enumValues.Length;
-                                predefinedTypeProperty.SetValue(Ent, enumValues.GetValue(indexOfUserDefined - 2)); //-2 because USERDEFINED.NOTDEFINED
+                                var enumCount = enumValues.Length;
+                                predefinedTypeProperty.SetValue(Ent, enumValues.GetValue(enumCount - 2)); //-2 because USERDEFINED.NOTDEFINED
 
                                 string objectType = Type.Substring(12);
                                 Ent.ObjectType = objectType;
@@ -234,22 +234,22 @@ namespace Elements
                         // (Single content to multi-geometries or multi-content to single geometry)
 
                         List<IfcRepresentationItem> bodies = new List<IfcRepresentationItem>();
-                        double firstvolume = 0;
+                        double totalVolume = 0;
 
                         for (int i = 0; i < GeometricalReps.Count; i ++)
                         {
                             (IfcRepresentationItem itemForshapeRep, double volume) = IfcBIMmodel.CreateBodies.CreateBody(model, GeometricalReps[i], Names[0]);
                             bodies.Add(itemForshapeRep);
-                            firstvolume = firstvolume + volume;
+                            totalVolume = totalVolume + volume;
                         }
 
-                        var Ent = CreateElement(model, ifcType, bodies, Names[0], Material, SpatialElements[0], firstvolume);
+                        var Ent = CreateElement(model, ifcType, bodies, Names[0], Material, SpatialElements[0], totalVolume);
 
                         if (Type.StartsWith("USERDEFINED:"))
                         {
                             var predefinedTypeProperty = Ent.GetType().GetProperty("PredefinedType");
-                            var indexOfUserDefined = enumValues.Length;
-                            predefinedTypeProperty.SetValue(Ent, enumValues.GetValue(indexOfUserDefined - 2)); //-2 because USERDEFINED.NOTDEFINED
+                            var enumCount = enumValues.Length;
+                            predefinedTypeProperty.SetValue(Ent, enumValues.GetValue(enumCount - 2)); //-2 because USERDEFINED.NOTDEFINED
 
                             string objectType = Type.Substring(12);
                             Ent.ObjectType = objectType;
