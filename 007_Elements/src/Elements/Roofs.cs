@@ -242,9 +242,9 @@ namespace Elements
                 shape.Items.Add(body);
             }
 
-            IfcProductDefinitionShape prof = model.Instances.New<IfcProductDefinitionShape>();
-            prof.Representations.Add(shape);
-            roof.Representation = prof;
+            IfcProductDefinitionShape productShape = model.Instances.New<IfcProductDefinitionShape>();
+            productShape.Representations.Add(shape);
+            roof.Representation = productShape;
 
             IfcLocalPlacement lp = model.Instances.New<IfcLocalPlacement>();
             IfcAxis2Placement3D ax = model.Instances.New<IfcAxis2Placement3D>();
