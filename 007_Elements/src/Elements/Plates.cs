@@ -182,17 +182,17 @@ namespace Elements
             {
                 representationType = "Solid";
             }
-            var catShapeRep = model.Instances.New<IfcShapeRepresentation>();
+            var shapeRep = model.Instances.New<IfcShapeRepresentation>();
             var bodyContext = model.Instances.OfType<IfcGeometricRepresentationContext>().FirstOrDefault();
-            catShapeRep.ContextOfItems = bodyContext;
-            catShapeRep.RepresentationType = representationType;
-            catShapeRep.RepresentationIdentifier = "Body";
+            shapeRep.ContextOfItems = bodyContext;
+            shapeRep.RepresentationType = representationType;
+            shapeRep.RepresentationIdentifier = "Body";
             foreach (IfcRepresentationItem body in bodies)
             {
-                catShapeRep.Items.Add(body);
+                shapeRep.Items.Add(body);
             }
             var rep = model.Instances.New<IfcProductDefinitionShape>();
-            rep.Representations.Add(catShapeRep);
+            rep.Representations.Add(shapeRep);
             plate.Representation = rep;
             IfcLocalPlacement localPlacement = model.Instances.New<IfcLocalPlacement>();
             IfcAxis2Placement3D ifcAxis2Placement3D = model.Instances.New<IfcAxis2Placement3D>();
