@@ -178,8 +178,8 @@ namespace Elements
                 }
 
                 model.SaveAs(Ipath, Xbim.IO.StorageType.Ifc);
-                IfcBIMmodel.IfcBIM Ifc = new IfcBIM(Ipath, Icredentials);
-                DA.SetData(0, Ifc);
+                IfcBIMmodel.IfcBIM output = new IfcBIM(Ipath, Icredentials);
+                DA.SetData(0, output);
             }
 
             DA.SetDataList(1, globalIDs);
