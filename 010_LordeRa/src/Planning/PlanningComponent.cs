@@ -106,16 +106,16 @@ namespace Planning
 
             var workplan = model.Instances.New<IfcWorkPlan>();
 
-            workplan.Name = (IfcLabel?)name;
-            workplan.Description = (IfcText?)description;
+            workplan.Name = name;
+            workplan.Description = description;
             workplan.CreationDate = PlanningValidationHelper.GetCurrentDateTimeISO();
-            workplan.Purpose = (IfcLabel?)purpose;
-            workplan.Duration = (IfcDuration?)duration;
-            workplan.StartTime = (IfcDateTime)start;
-            workplan.FinishTime = (IfcDateTime?)finish;
+            workplan.Purpose = purpose;
+            workplan.Duration = duration;
+            workplan.StartTime = start;
+            workplan.FinishTime = finish;
 
             var relDecl = model.Instances.New<IfcRelDeclares>();
-            relDecl.Name = (IfcLabel?)name;
+            relDecl.Name = name;
             relDecl.RelatingContext = project;
             relDecl.RelatedDefinitions.Add(workplan);
 

@@ -98,13 +98,13 @@ namespace Planning
         {
             var workcalendar = model.Instances.New<IfcWorkCalendar>();
 
-            workcalendar.Name = (IfcLabel?)name;
-            workcalendar.Description = (IfcText?)description;
+            workcalendar.Name = name;
+            workcalendar.Description = description;
 
             var worktime = model.Instances.New<Xbim.Ifc4x3.DateTimeResource.IfcWorkTime>();
             // The work time keeps the dates of the start and finish date-times
-            worktime.StartDate = (IfcDate?)start.Substring(0, 10);
-            worktime.FinishDate = (IfcDate?)finish.Substring(0, 10);
+            worktime.StartDate = start.Substring(0, 10);
+            worktime.FinishDate = finish.Substring(0, 10);
             workcalendar.WorkingTimes.Add(worktime);
 
             model.Instances.FirstOrDefault<Xbim.Ifc4x3.Kernel.IfcRelDeclares>(d => d.Name == WPname).RelatedDefinitions.Add(workcalendar);

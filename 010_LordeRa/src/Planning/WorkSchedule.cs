@@ -124,16 +124,16 @@ namespace Planning
 
             var workschedule = model.Instances.New<IfcWorkSchedule>();
 
-            workschedule.Name = (IfcLabel?)name;
-            workschedule.Description = (IfcText?)description;
+            workschedule.Name = name;
+            workschedule.Description = description;
             workschedule.CreationDate = PlanningValidationHelper.GetCurrentDateTimeISO();
-            workschedule.Purpose = (IfcLabel?)purpose;
-            workschedule.Duration = (IfcDuration?)duration;
-            workschedule.StartTime = (IfcDateTime)start;
-            workschedule.FinishTime = (IfcDateTime?)finish;
+            workschedule.Purpose = purpose;
+            workschedule.Duration = duration;
+            workschedule.StartTime = start;
+            workschedule.FinishTime = finish;
 
             var relAggr = model.Instances.New<IfcRelAggregates>();
-            relAggr.Name = (IfcLabel?)name;
+            relAggr.Name = name;
             var workplan = model.Instances.FirstOrDefault<IfcWorkPlan>(d => d.Name == WPname);
             model.Instances.FirstOrDefault<IfcRelDeclares>(d => d.Name == WPname).RelatedDefinitions.Add(workschedule);
             relAggr.RelatingObject = workplan;
