@@ -299,8 +299,8 @@ namespace Planning
 
         private IfcWorkCalendar GetWorkCalendar(IfcStore model, string workScheduleName)
         {
-            var workSchedule = model.Instances.FirstOrDefault<IfcRelAggregates>(d => d.Name == workScheduleName)?.RelatingObject;
-            if (workSchedule is IfcWorkPlan workPlan)
+            var relatingObject = model.Instances.FirstOrDefault<IfcRelAggregates>(d => d.Name == workScheduleName)?.RelatingObject;
+            if (relatingObject is IfcWorkPlan workPlan)
             {
                 var relDeclare = model.Instances.FirstOrDefault<IfcRelDeclares>(d => d.Name == workPlan.Name);
                 if (relDeclare != null && relDeclare.RelatedDefinitions.Count > 1)
@@ -366,11 +366,11 @@ namespace Planning
             }
 
             // Create relationship to WorkCalendar
-            var relAssignsToControl2 = model.Instances.FirstOrDefault<IfcRelAssignsToControl>(d => d.Name == workScheduleName + "T")
+            var relAssignsToCalendar = model.Instances.FirstOrDefault<IfcRelAssignsToControl>(d => d.Name == workScheduleName + "T")
                                     ?? model.Instances.New<IfcRelAssignsToControl>(r => r.Name = workScheduleName + "T");
             var workCal = model.Instances.FirstOrDefault<IfcWorkCalendar>(d => d.Name == workCalendarName);
-            relAssignsToControl2.RelatedObjects.Add(task);
-            relAssignsToControl2.RelatingControl = workCal;
+            relAssignsToCalendar.RelatedObjects.Add(task);
+            relAssignsToCalendar.RelatingControl = workCal;
 
             return task;
         }
