@@ -118,8 +118,8 @@ namespace Planning
                     }
 
                     // Write to CSV
-                    string collectedPath = Path.Combine(FP, $"{FN}.csv");
-                    GenerateCSV(boqData, collectedPath);
+                    string csvPath = Path.Combine(FP, $"{FN}.csv");
+                    GenerateCSV(boqData, csvPath);
 
                     // Build JSON summary
                     GenerateJSONSummary(boqData);
@@ -135,7 +135,7 @@ namespace Planning
                     for (int i = 0; i < lists.Count; i++)
                     {
                         List<string> currentList = lists[i];
-                        GH_Path path2 = new GH_Path(i);
+                        GH_Path branchPath = new GH_Path(i);
 
                         List<GH_String> ghStrings = new List<GH_String>();
                         foreach (string str in currentList)
@@ -143,11 +143,11 @@ namespace Planning
                             ghStrings.Add(new GH_String(str));
                         }
 
-                        boqTree.AppendRange(ghStrings, path2);
+                        boqTree.AppendRange(ghStrings, branchPath);
                     }
 
                     // Output results
-                    DA.SetData(0, collectedPath);
+                    DA.SetData(0, csvPath);
                     DA.SetData(1, textSummary);
                     DA.SetData(2, boqData.TotalVolume);
                     DA.SetDataTree(3, boqTree);
@@ -194,10 +194,10 @@ namespace Planning
                 boqItem.Volume = GetElementVolume(ifcElement);
                 if (boqItem.Volume <= 0) continue;
 
-                var firstSpatialElement = ifcElement.ContainedInStructure.FirstOrDefault();
-                if (firstSpatialElement != null)
+                var containment = ifcElement.ContainedInStructure.FirstOrDefault();
+                if (containment != null)
                 {
-                    var spatialElement = firstSpatialElement.RelatingStructure;
+                    var spatialElement = containment.RelatingStructure;
 
                     boqItem.SpatialElement = spatialElement.Name.HasValue ? (string)spatialElement.Name.Value : null;
                     boqItem.SpatialElementId = spatialElement.GlobalId;
