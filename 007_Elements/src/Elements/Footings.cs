@@ -51,14 +51,14 @@ namespace Elements
             List<string> name = new List<string>();
             string Material = null;
             List<string> parent = new List<string>();
-            List<Geometries> bodies = new List<Geometries>();
+            List<Geometries> geometries = new List<Geometries>();
             string elemType = null;
 
             if (!DA.GetData(0, ref ifcBIMModel)) return;
             if (!DA.GetDataList(1, name)) return;
             if (!DA.GetData(2, ref Material)) return;
             if (!DA.GetDataList(3, parent)) return;
-            if (!DA.GetDataList(4, bodies)) return;
+            if (!DA.GetDataList(4, geometries)) return;
             if (!DA.GetData(5, ref elemType)) return;
 
 
@@ -68,7 +68,7 @@ namespace Elements
                 return;
             }
 
-            if (bodies.Count != name.Count && bodies.Count != name.Count && name.Count != 1)
+            if (geometries.Count != name.Count && geometries.Count != name.Count && name.Count != 1)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Multiple geometries can be added to an entity only for a single element");
                 return;
@@ -82,7 +82,7 @@ namespace Elements
 
             string Path = ifcBIMModel.Path;
             var credentials = ifcBIMModel.credentials;
-            var names = new List<string>();
+            var globalIds = new List<string>();
 
             using (var model = IfcStore.Open(Path, credentials))
             {
@@ -141,32 +141,32 @@ namespace Elements
                 {
                     if (name.Count > 1)
                     {
-                        for (int i = 0; i < bodies.Count; i++)
+                        for (int i = 0; i < geometries.Count; i++)
                         {
 
-                            var bodies1 = new List<Xbim.Ifc4x3.GeometryResource.IfcRepresentationItem>();
-                            var elem1 = CreateBodies.CreateBody(model, bodies[i], name[i]);
-                            bodies1.Add(elem1.Item1);
-                            var volume = elem1.Item2;
+                            var bodies = new List<Xbim.Ifc4x3.GeometryResource.IfcRepresentationItem>();
+                            var result = CreateBodies.CreateBody(model, geometries[i], name[i]);
+                            bodies.Add(result.Item1);
+                            var volume = result.Item2;
 
-                            var slab = CreateFooting(model, bodies1, name[i], Material, parent[i], elemType, volume);
-                            names.Add(slab.GlobalId);
+                            var footing = CreateFooting(model, bodies, name[i], Material, parent[i], elemType, volume);
+                            globalIds.Add(footing.GlobalId);
                         }
 
                     }
                     else
                     {
-                        var bodies1 = new List<Xbim.Ifc4x3.GeometryResource.IfcRepresentationItem>();
+                        var bodies = new List<Xbim.Ifc4x3.GeometryResource.IfcRepresentationItem>();
                         double volume = 0;
-                        for (int i = 0; i < bodies.Count; i++)
+                        for (int i = 0; i < geometries.Count; i++)
                         {
 
-                            var elem1 = CreateBodies.CreateBody(model, bodies[i], name[0]);
-                            bodies1.Add(elem1.Item1);
-                            volume += elem1.Item2;
+                            var result = CreateBodies.CreateBody(model, geometries[i], name[0]);
+                            bodies.Add(result.Item1);
+                            volume += result.Item2;
                         }
-                        var slab = CreateFooting(model, bodies1, name[0], Material, parent[0], elemType, volume);
-                        names.Add(slab.GlobalId);
+                        var footing = CreateFooting(model, bodies, name[0], Material, parent[0], elemType, volume);
+                        globalIds.Add(footing.GlobalId);
                     }
 
                     txn.Commit();
@@ -178,7 +178,7 @@ namespace Elements
                 DA.SetData(0, ifcBIM);
             }
 
-            DA.SetDataList(1, names);
+            DA.SetDataList(1, globalIds);
 
         }
 
@@ -273,41 +273,41 @@ namespace Elements
             relDef.RelatingPropertyDefinition = qset;
 
 
-            var element = Xbim.Ifc4x3.StructuralElementsDomain.IfcFootingTypeEnum.CAISSON_FOUNDATION;
+            var footingType = Xbim.Ifc4x3.StructuralElementsDomain.IfcFootingTypeEnum.CAISSON_FOUNDATION;
 
             if (elemType == "CAISSON_FOUNDATION")
             {
-                element = Xbim.Ifc4x3.StructuralElementsDomain.IfcFootingTypeEnum.CAISSON_FOUNDATION;
+                footingType = Xbim.Ifc4x3.StructuralElementsDomain.IfcFootingTypeEnum.CAISSON_FOUNDATION;
             }
             else if (elemType == "FOOTING_BEAM")
             {
-                element = Xbim.Ifc4x3.StructuralElementsDomain.IfcFootingTypeEnum.FOOTING_BEAM;
+                footingType = Xbim.Ifc4x3.StructuralElementsDomain.IfcFootingTypeEnum.FOOTING_BEAM;
             }
             else if (elemType =="PAD_FOOTING")
             {
-               element = Xbim.Ifc4x3.StructuralElementsDomain.IfcFootingTypeEnum.PAD_FOOTING; }
+               footingType = Xbim.Ifc4x3.StructuralElementsDomain.IfcFootingTypeEnum.PAD_FOOTING; }
             else if (elemType =="PILE_CAP")
             {
-                element = Xbim.Ifc4x3.StructuralElementsDomain.IfcFootingTypeEnum.PILE_CAP; }
+                footingType = Xbim.Ifc4x3.StructuralElementsDomain.IfcFootingTypeEnum.PILE_CAP; }
             else if (elemType =="STRIP_FOOTING")
             {
-                element = Xbim.Ifc4x3.StructuralElementsDomain.IfcFootingTypeEnum.STRIP_FOOTING;
+                footingType = Xbim.Ifc4x3.StructuralElementsDomain.IfcFootingTypeEnum.STRIP_FOOTING;
             }
             else if (elemType.StartsWith("USERDEFINED"))
             {
-                element = Xbim.Ifc4x3.StructuralElementsDomain.IfcFootingTypeEnum.USERDEFINED;
+                footingType = Xbim.Ifc4x3.StructuralElementsDomain.IfcFootingTypeEnum.USERDEFINED;
                 string def = elemType.Substring(12);
                 elem.ObjectType = def;
             }
             else if (elemType =="NOTDEFINED")
             {
-                element = Xbim.Ifc4x3.StructuralElementsDomain.IfcFootingTypeEnum.NOTDEFINED;
+                footingType = Xbim.Ifc4x3.StructuralElementsDomain.IfcFootingTypeEnum.NOTDEFINED;
             }
 
 
 
             
-            elem.PredefinedType = element;
+            elem.PredefinedType = footingType;
 
             return elem;
         }
