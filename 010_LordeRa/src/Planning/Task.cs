@@ -8,7 +8,6 @@ using Grasshopper.Kernel.Types;
 using IfcBIMmodel;
 using TaldeLor.Licensing;
 using Planning.Properties;
-using Planning.Utilities;
 using Xbim.Ifc;
 using Xbim.IO;
 using Xbim.Ifc4x3.DateTimeResource;
