@@ -64,29 +64,29 @@ namespace Geometry
 
             foreach (Brep item in Breps)
             {
-                VolumeMassProperties System = VolumeMassProperties.Compute(item);
-                if (System != null) { Bvolumes.Add(System.Volume); } else { Bvolumes.Add(0); }
+                VolumeMassProperties massProperties = VolumeMassProperties.Compute(item);
+                if (massProperties != null) { Bvolumes.Add(massProperties.Volume); } else { Bvolumes.Add(0); }
             }
 
-            List<List<BrepFace>> List = new List<List<BrepFace>>();
+            List<List<BrepFace>> brepFaces = new List<List<BrepFace>>();
 
             for (int i = 0; i < Breps.Count; i++)
             {
-                List.Add(new List<BrepFace>());
+                brepFaces.Add(new List<BrepFace>());
 
                 foreach (var face in Breps[i].Faces)
                 {
-                    List[i].Add(face);
+                    brepFaces[i].Add(face);
                 }
             }
 
             List<BrepFace> sFace = new List<BrepFace>();
             List<BrepFace> eFace = new List<BrepFace>();
 
-            for (int i = 0; i < List.Count; i++)
+            for (int i = 0; i < brepFaces.Count; i++)
             {
-                sFace.Add(List[i][sFaces[i]]);
-                eFace.Add(List[i][eFaces[i]]);
+                sFace.Add(brepFaces[i][sFaces[i]]);
+                eFace.Add(brepFaces[i][eFaces[i]]);
             }
 
             List<double> areas = new List<double>();
@@ -105,11 +105,11 @@ namespace Geometry
                 { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Brep number " + i + " does not have start and end faces with equal areas, SweptSolid only suports elements with a constant cross section"); return; }
             }
 
-            List<Vector3d> directions = new List<Vector3d>();
+            List<Vector3d> refXAxes = new List<Vector3d>();
 
             for (int i = 0; i < sFace.Count; i++)
             {
-                directions.Add(new Vector3d(1, 0, 0));
+                refXAxes.Add(new Vector3d(1, 0, 0));
             }
 
             List<Point3d> sCenters = new List<Point3d>();
@@ -427,7 +427,7 @@ namespace Geometry
 
             for (int i = 0; i < dists.Count; i++)
             {
-                IfcBIMmodel.SweptSolid solid = new IfcBIMmodel.SweptSolid(dists[i], vectors[i], directions[i], sCenters[i], facesPointsLines[i], innerfacesPointsLines[i], Bvolumes[i]);
+                IfcBIMmodel.SweptSolid solid = new IfcBIMmodel.SweptSolid(dists[i], vectors[i], refXAxes[i], sCenters[i], facesPointsLines[i], innerfacesPointsLines[i], Bvolumes[i]);
                 ifcSolids.Add(solid);
             }
 
