@@ -146,7 +146,7 @@ namespace Geometry
 
             for (int i = 0; i < sFace.Count; i++)
             {
-                axis.Add(new Line((Point3d)sCenters[i], (Point3d)eCenters[i]));
+                axis.Add(new Line(sCenters[i], eCenters[i]));
             }
 
 
