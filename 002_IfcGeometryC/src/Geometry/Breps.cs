@@ -43,17 +43,17 @@ namespace Geometry
         protected override void SolveMatchFEMInstance(IGH_DataAccess DA)
         {
             // Start inputs
-            List<Brep> Brep = new List<Brep>();
-            if (!DA.GetDataList(0, Brep)) { return; }
+            List<Brep> breps = new List<Brep>();
+            if (!DA.GetDataList(0, breps)) { return; }
 
             var tol = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
 
-            for (int i = 0; i < Brep.Count; i++) 
+            for (int i = 0; i < breps.Count; i++) 
             {
-                var face = Brep[i].Faces;
-                for (int j = 0; j < face.Count; j++) 
+                var faces = breps[i].Faces;
+                for (int j = 0; j < faces.Count; j++) 
                 {
-                    if (!face[j].IsPlanar(tol))
+                    if (!faces[j].IsPlanar(tol))
                     {
                         string Warning = $"Brep at index {i} has a non-planar face at index {j}. FacetedBrep only allows planar faces.";
                         this.AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, Warning);
@@ -61,7 +61,7 @@ namespace Geometry
                     }
                 }
 
-                if (!Brep[i].IsSolid)
+                if (!breps[i].IsSolid)
                 {
                     this.AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, $"Brep at index {i} is not a closed Brep.");
                     return;
@@ -69,23 +69,23 @@ namespace Geometry
 
             }
 
-            List<FacetedBrep> FacetedBrep = new List<FacetedBrep>();
+            List<FacetedBrep> facetedBreps = new List<FacetedBrep>();
 
-            for (int i = 0; i < Brep.Count; i++) 
+            for (int i = 0; i < breps.Count; i++) 
             {
-                var brep = BrepVertices.brepVertices(Brep[i]);
+                var vertices = BrepVertices.brepVertices(breps[i]);
 
-                Point3d Centroid = VolumeMassProperties.Compute(Brep[i]).Centroid;
-                double Volume = VolumeMassProperties.Compute(Brep[i]).Volume;
+                Point3d Centroid = VolumeMassProperties.Compute(breps[i]).Centroid;
+                double Volume = VolumeMassProperties.Compute(breps[i]).Volume;
                 
                 FacetedBrep tempBrep = new FacetedBrep(
-                    Centroid, brep.Item1, brep.Item2, Volume
+                    Centroid, vertices.Item1, vertices.Item2, Volume
                 );
 
-                FacetedBrep.Add(tempBrep); 
+                facetedBreps.Add(tempBrep); 
             }
 
-            DA.SetDataList(0, FacetedBrep);
+            DA.SetDataList(0, facetedBreps);
         }
 
         /// <summary>
