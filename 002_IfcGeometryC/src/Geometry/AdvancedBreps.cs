@@ -43,40 +43,40 @@ namespace Geometry
         protected override void SolveMatchFEMInstance(IGH_DataAccess DA)
         {
             // Start inputs
-            List<Brep> Brep = new List<Brep>();
-            if (!DA.GetDataList(0, Brep)) { return; }
+            List<Brep> breps = new List<Brep>();
+            if (!DA.GetDataList(0, breps)) { return; }
 
-            List<bool> planarCheck = new List<bool>();
+            List<bool> nonPlanarFaces = new List<bool>();
             var tol = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
 
-            for (int i = 0; i < Brep.Count; i++)
+            for (int i = 0; i < breps.Count; i++)
             {
-                foreach (var face in Brep[i].Faces)
+                foreach (var face in breps[i].Faces)
                 {
                     if (!face.IsPlanar(tol))
                     {
-                        planarCheck.Add(true);
+                        nonPlanarFaces.Add(true);
                     }
                     else
                     {
-                        planarCheck.Add(false);
+                        nonPlanarFaces.Add(false);
                     }
                 }
                 
-                if (!Brep[i].IsSolid)
+                if (!breps[i].IsSolid)
                 {
                     this.AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "One or several Breps are not Closed Breps");
                     return;
                 }
             }
 
-            if (planarCheck.All(f => !f)) 
+            if (nonPlanarFaces.All(f => !f)) 
             {
                 this.AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "All the faces of your brep are planar, please use Faceted Brep instead to simplify your model");
                 return;
             }
 
-            List<AdvancedBrep> AdvancedBrep = new List<AdvancedBrep>();
+            List<AdvancedBrep> advancedBreps = new List<AdvancedBrep>();
 
             List<List<List<int>>> EdgeIndices = new List<List<List<int>>>();
             List<List<List<Point3d>>> OuterCurvePoints = new List<List<List<Point3d>>>();
@@ -107,13 +107,13 @@ namespace Geometry
             List<List<List<double>>> FaceOuterBoundWeights = new List<List<List<double>>>();
 
 
-            for (int i = 0; i < Brep.Count; i++) 
+            for (int i = 0; i < breps.Count; i++) 
             {
-                var brepEdges = AdvancedBrepEdges.brepVertices(Brep[i]);
-                var brepFaces = AdvancedBrepFaces.brepVertices(Brep[i]);
+                var brepEdges = AdvancedBrepEdges.brepVertices(breps[i]);
+                var brepFaces = AdvancedBrepFaces.brepVertices(breps[i]);
 
-                Point3d Centroid = VolumeMassProperties.Compute(Brep[i]).Centroid;
-                double Volume = VolumeMassProperties.Compute(Brep[i]).Volume;
+                Point3d Centroid = VolumeMassProperties.Compute(breps[i]).Centroid;
+                double Volume = VolumeMassProperties.Compute(breps[i]).Volume;
                 EdgeIndices.Add(brepEdges.Item1);
                 OuterCurvePoints.Add(brepEdges.Item2);
                 InnerCurvesPoints.Add(brepEdges.Item3);
@@ -179,10 +179,10 @@ namespace Geometry
                     Volume
                 );
 
-                AdvancedBrep.Add(tempBrep);
+                advancedBreps.Add(tempBrep);
             }
 
-            DA.SetDataList(0, AdvancedBrep);
+            DA.SetDataList(0, advancedBreps);
         }
 
         /// <summary>
