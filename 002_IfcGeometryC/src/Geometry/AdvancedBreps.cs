@@ -109,8 +109,8 @@ namespace Geometry
 
             for (int i = 0; i < breps.Count; i++) 
             {
-                var brepEdges = AdvancedBrepEdges.brepVertices(breps[i]);
-                var brepFaces = AdvancedBrepFaces.brepVertices(breps[i]);
+                var brepEdges = AdvancedBrepEdges.brepEdges(breps[i]);
+                var brepFaces = AdvancedBrepFaces.brepFaces(breps[i]);
 
                 Point3d Centroid = VolumeMassProperties.Compute(breps[i]).Centroid;
                 double Volume = VolumeMassProperties.Compute(breps[i]).Volume;

@@ -33,7 +33,7 @@ namespace IfcBIMmodel
                 List<List<List<List<int>>>>, // TrmKMultiPerEdge      : inner loop curve KMultis
                 List<List<List<List<double>>>>, // TrmKnotsPerEdge       : inner loop curve Knots
                 List<List<List<List<double>>>> // TrmWeightsPerEdge     : inner loop curve Weights
-        ) brepVertices(Brep brep)
+        ) brepEdges(Brep brep)
         {
             List<List<int>> SrfDegreePerEdge = new List<List<int>>();
             List<List<Point3d>> SrfStartPtPerEdge = new List<List<Point3d>>();

@@ -27,7 +27,7 @@ namespace IfcBIMmodel
                 List<List<int>>, //SrfKNotsMultiplicities_v
                 List<List<double>>, //SrfKNots_u
                 List<List<double>> //SrfKNots_v
-        ) brepVertices(Brep brep)
+        ) brepFaces(Brep brep)
         {
             List<int> SrfUDegree = new List<int>();
             List<int> SrfVDegree = new List<int>();
