@@ -27,7 +27,7 @@ namespace IfcBIMmodel
             List<List<List<int>>>, // SrfKMultiPerEdge      : IfcBSplineCurveWithKnots.KnotMultiplicities
             List<List<List<double>>>, // SrfKnotsPerEdge       : IfcBSplineCurveWithKnots.Knots
             List<List<List<double>>>, // SrfWeightsPerEdge     : IfcBSplineCurveWithKnots.Weights
-            List<List<List<int>>>, // SrfLoopTypePerEdge    : inner loop curve degrees
+            List<List<List<int>>>, // TrmDegreePerEdge      : inner loop curve degrees
                 List<List<List<Point3d>>>, // TrmStartPtPerEdge     : inner loop curve StartNodePoints
                 List<List<List<List<Point3d>>>>, // TrmCPsPerEdge         : inner loop curve CPs
                 List<List<List<List<int>>>>, // TrmKMultiPerEdge      : inner loop curve KMultis
@@ -41,7 +41,7 @@ namespace IfcBIMmodel
             List<List<List<int>>> SrfKMultiPerEdge = new List<List<List<int>>>();
             List<List<List<double>>> SrfKnotsPerEdge = new List<List<List<double>>>();
             List<List<List<double>>> SrfWeightsPerEdge = new List<List<List<double>>>();
-            List<List<List<int>>> SrfLoopTypePerEdge = new List<List<List<int>>>();
+            List<List<List<int>>> TrmDegreePerEdge = new List<List<List<int>>>();
 
             List<List<List<Point3d>>> TrmStartPtPerEdge = new List<List<List<Point3d>>>();
             List<List<List<List<Point3d>>>> TrmCPsPerEdge = new List<List<List<List<Point3d>>>>();
@@ -133,7 +133,7 @@ namespace IfcBIMmodel
                 SrfKnotsPerEdge.Add(KnotsPerLoop);
                 SrfWeightsPerEdge.Add(WeightsPerLoop);
 
-                SrfLoopTypePerEdge.Add(trimDegreesPerLoop);
+                TrmDegreePerEdge.Add(trimDegreesPerLoop);
                 TrmStartPtPerEdge.Add(trimStartPts);
                 TrmCPsPerEdge.Add(trimPlList);
                 TrmKMultiPerEdge.Add(trimKMultiPerLoop);
@@ -148,7 +148,7 @@ namespace IfcBIMmodel
                 SrfKMultiPerEdge,
                 SrfKnotsPerEdge,
                 SrfWeightsPerEdge,
-                SrfLoopTypePerEdge,
+                TrmDegreePerEdge,
                     TrmStartPtPerEdge,
                     TrmCPsPerEdge,
                     TrmKMultiPerEdge,
