@@ -46,7 +46,7 @@ namespace IfcBIMmodel
             List<List<List<Rhino.Geometry.Point3d>>> IPs
         )
         {
-            // then your Brep → IfcFacetedBrep code:
+            // Brep → IfcFacetedBrep:
             var ifcFaces = new List<IfcFace>();
             for (int i = 0; i < BPs.Count; i++)
             {
@@ -63,7 +63,7 @@ namespace IfcBIMmodel
                 var ifcFace = model.Instances.New<IfcFace>();
                 ifcFace.Bounds.Add(outer);
 
-                // ——— 2) create the inner loops' IfcPolyLoop list ———
+                // ——— create the inner loops' IfcPolyLoop list ———
                 var innerPolyLoops = new List<IfcPolyLoop>();
                 if (IPs.Count > 0 && IPs[i].Count > 0)
                 {
@@ -81,7 +81,7 @@ namespace IfcBIMmodel
                         innerPolyLoops.Add(IpolyLoop);
                     }
                 }
-                // ——— 3) Turn each IfcPolyLoop into an IfcFaceBound & attach ———
+                // ——— Turn each IfcPolyLoop into an IfcFaceBound & attach ———
                 foreach (var pl in innerPolyLoops)
                 {
                     var infb = model.Instances.New<IfcFaceBound>();
