@@ -2,7 +2,6 @@
 // Each gets an internal placeholder so that its `using` resolves; remove a line once the namespace has a real type.
 namespace Xbim.Common.Geometry { internal static class NamespacePlaceholder { } }
 namespace Xbim.IO.Xml.BsConf { internal static class NamespacePlaceholder { } }
-namespace Xbim.Ifc4x3.GeometryExtensions { internal static class NamespacePlaceholder { } }
 namespace Xbim.Ifc4x3.SharedBldgServiceElements { internal static class NamespacePlaceholder { } }
 namespace Xbim.Ifc4x3.SharedFacilitiesElements { internal static class NamespacePlaceholder { } }
 namespace Xbim.Ifc4.SharedBldgElements { internal static class NamespacePlaceholder { } }

@@ -16,7 +16,6 @@ using Xbim.Ifc4x3.GeometryResource;
 using Xbim.Ifc4x3.GeometricModelResource;
 using Xbim.Common.Step21;
 using Xbim.Ifc4x3.ActorResource;
-using Xbim.Ifc4x3.GeometryExtensions;
 using Xbim.Ifc4x3.MaterialResource;
 using Xbim.Ifc4x3.PropertyResource;
 using Xbim.Common.Geometry;
