@@ -78,33 +78,33 @@ namespace Geometry
 
             List<AdvancedBrep> advancedBreps = new List<AdvancedBrep>();
 
-            List<List<List<int>>> EdgeIndices = new List<List<List<int>>>();
-            List<List<List<Point3d>>> OuterCurvePoints = new List<List<List<Point3d>>>();
-            List<List<List<List<Point3d>>>> InnerCurvesPoints = new List<List<List<List<Point3d>>>>();
-            List<List<List<List<int>>>> InnerCurveIndices = new List<List<List<List<int>>>>();
-            List<List<List<List<double>>>> InnerCurveWeights = new List<List<List<List<double>>>>();
+            List<List<List<int>>> Degrees = new List<List<List<int>>>();
+            List<List<List<Point3d>>> BoundPoints = new List<List<List<Point3d>>>();
+            List<List<List<List<Point3d>>>> ControlPoints = new List<List<List<List<Point3d>>>>();
+            List<List<List<List<int>>>> Kmultis = new List<List<List<List<int>>>>();
+            List<List<List<List<double>>>> Weights = new List<List<List<List<double>>>>();
 
-            List<List<List<List<double>>>> OuterCurveWeights = new List<List<List<List<double>>>>();
+            List<List<List<List<double>>>> Knots = new List<List<List<List<double>>>>();
 
-            List<List<List<List<int>>>> PolylineIndices = new List<List<List<List<int>>>>();
-            List<List<List<List<Point3d>>>> PolylinePoints = new List<List<List<List<Point3d>>>>();
-            List<List<List<List<List<Point3d>>>>> PolylinePointsInner = new List<List<List<List<List<Point3d>>>>>();
-            List<List<List<List<List<int>>>>> PolylineIndicesInner = new List<List<List<List<List<int>>>>>();
-            List<List<List<List<List<double>>>>> PolylineWeightOuter = new List<List<List<List<List<double>>>>>();
-            List<List<List<List<List<double>>>>> PolylineWeightInner = new List<List<List<List<List<double>>>>>();
+            List<List<List<List<int>>>> InnerDegrees = new List<List<List<List<int>>>>();
+            List<List<List<List<Point3d>>>> InnerBoundPoints = new List<List<List<List<Point3d>>>>();
+            List<List<List<List<List<Point3d>>>>> InnerControlPoints = new List<List<List<List<List<Point3d>>>>>();
+            List<List<List<List<List<int>>>>> InnerKmultis = new List<List<List<List<List<int>>>>>();
+            List<List<List<List<List<double>>>>> InnerKnots = new List<List<List<List<List<double>>>>>();
+            List<List<List<List<List<double>>>>> InnerWeights = new List<List<List<List<List<double>>>>>();
 
-            List<List<int>> FaceMainBoundsIndices = new List<List<int>>();
-            List<List<int>> FaceOuterBoundsIndices = new List<List<int>>();
-            List<List<int>> FaceInnerBoundsIndices = new List<List<int>>();
-            List<List<int>> HalfEdgeIndices = new List<List<int>>();
+            List<List<int>> Udegrees = new List<List<int>>();
+            List<List<int>> Vdegrees = new List<List<int>>();
+            List<List<int>> Ucount = new List<List<int>>();
+            List<List<int>> Vcount = new List<List<int>>();
 
-            List<List<List<List<Point3d>>>> FaceMainBoundsPoints = new List<List<List<List<Point3d>>>>();
-            List<List<List<List<double>>>> FaceMainBoundsWeights = new List<List<List<List<double>>>>();
-            List<List<List<int>>> FacesIndices = new List<List<List<int>>>();
+            List<List<List<List<Point3d>>>> ControlPointsSurf = new List<List<List<List<Point3d>>>>();
+            List<List<List<List<double>>>> WeightsSurf = new List<List<List<List<double>>>>();
+            List<List<List<int>>> Umultis = new List<List<List<int>>>();
 
-            List<List<List<int>>> FaceInnerBoundIndices = new List<List<List<int>>>();
-            List<List<List<double>>> FaceInnerBoundWeights = new List<List<List<double>>>();
-            List<List<List<double>>> FaceOuterBoundWeights = new List<List<List<double>>>();
+            List<List<List<int>>> Vmultis = new List<List<List<int>>>();
+            List<List<List<double>>> Uknots = new List<List<List<double>>>();
+            List<List<List<double>>> Vknots = new List<List<List<double>>>();
 
 
             for (int i = 0; i < breps.Count; i++) 
@@ -114,29 +114,29 @@ namespace Geometry
 
                 Point3d Centroid = VolumeMassProperties.Compute(breps[i]).Centroid;
                 double Volume = VolumeMassProperties.Compute(breps[i]).Volume;
-                EdgeIndices.Add(brepEdges.Item1);
-                OuterCurvePoints.Add(brepEdges.Item2);
-                InnerCurvesPoints.Add(brepEdges.Item3);
-                InnerCurveIndices.Add(brepEdges.Item4);
-                OuterCurveWeights.Add(brepEdges.Item5);
-                InnerCurveWeights.Add(brepEdges.Item6);
-                PolylineIndices.Add(brepEdges.Item7);
-                PolylinePoints.Add(brepEdges.Rest.Item1);
-                PolylinePointsInner.Add(brepEdges.Rest.Item2);
-                PolylineIndicesInner.Add(brepEdges.Rest.Item3);
-                PolylineWeightOuter.Add(brepEdges.Rest.Item4);
-                PolylineWeightInner.Add(brepEdges.Rest.Item5);
+                Degrees.Add(brepEdges.Item1);
+                BoundPoints.Add(brepEdges.Item2);
+                ControlPoints.Add(brepEdges.Item3);
+                Kmultis.Add(brepEdges.Item4);
+                Knots.Add(brepEdges.Item5);
+                Weights.Add(brepEdges.Item6);
+                InnerDegrees.Add(brepEdges.Item7);
+                InnerBoundPoints.Add(brepEdges.Rest.Item1);
+                InnerControlPoints.Add(brepEdges.Rest.Item2);
+                InnerKmultis.Add(brepEdges.Rest.Item3);
+                InnerKnots.Add(brepEdges.Rest.Item4);
+                InnerWeights.Add(brepEdges.Rest.Item5);
 
-                FaceMainBoundsIndices.Add(brepFaces.Item1);
-                FaceOuterBoundsIndices.Add(brepFaces.Item2);
-                FaceInnerBoundsIndices.Add(brepFaces.Item3);
-                HalfEdgeIndices.Add(brepFaces.Item4);
-                FaceMainBoundsPoints.Add(brepFaces.Item5);
-                FaceMainBoundsWeights.Add(brepFaces.Item6);
-                FacesIndices.Add(brepFaces.Item7);
-                FaceInnerBoundIndices.Add(brepFaces.Rest.Item1);
-                FaceInnerBoundWeights.Add(brepFaces.Rest.Item2);
-                FaceOuterBoundWeights.Add(brepFaces.Rest.Item3);
+                Udegrees.Add(brepFaces.Item1);
+                Vdegrees.Add(brepFaces.Item2);
+                Ucount.Add(brepFaces.Item3);
+                Vcount.Add(brepFaces.Item4);
+                ControlPointsSurf.Add(brepFaces.Item5);
+                WeightsSurf.Add(brepFaces.Item6);
+                Umultis.Add(brepFaces.Item7);
+                Vmultis.Add(brepFaces.Rest.Item1);
+                Uknots.Add(brepFaces.Rest.Item2);
+                Vknots.Add(brepFaces.Rest.Item3);
                 
 
                 if (brepEdges.Item6.Any(f1 => f1.Any(f2 => f2.Any(f3 => Math.Round(f3, 2) != 1)))
