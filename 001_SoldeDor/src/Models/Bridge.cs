@@ -173,10 +173,7 @@ namespace Models
 
             };
             string ifcFilePath = Path.Combine(filePath, fileName);
-            if (!ifcFilePath.EndsWith(".ifc", StringComparison.OrdinalIgnoreCase))
-            {
-                ifcFilePath += ".ifc";
-            }
+            ifcFilePath = IfcOwnershipUtils.WithIfcExtension(ifcFilePath);
             using (var model = IfcStore.Create(credentials, XbimSchemaVersion.Ifc4x3, Xbim.IO.XbimStoreType.EsentDatabase))
             {
                 using (var txn = model.BeginTransaction("Creating content"))

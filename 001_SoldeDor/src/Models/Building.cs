@@ -139,10 +139,7 @@ namespace Models
                 
             };
             string fileDir = Path.Combine(filePath, fileName);
-            if (!fileDir.EndsWith(".ifc", StringComparison.OrdinalIgnoreCase))
-            {
-                fileDir += ".ifc";
-            }
+            fileDir = IfcOwnershipUtils.WithIfcExtension(fileDir);
             using (var model = IfcStore.Create(credentials, XbimSchemaVersion.Ifc4x3, XbimStoreType.EsentDatabase))
             {             
                 using (var txn = model.BeginTransaction("Creating content"))

@@ -68,10 +68,7 @@ namespace Models
             }
 
             string newFilePath = Path.Combine(newPath, newFileName);
-            if (!newFilePath.EndsWith(".ifc", StringComparison.OrdinalIgnoreCase))
-            {
-                newFilePath += ".ifc";
-            }
+            newFilePath = IfcOwnershipUtils.WithIfcExtension(newFilePath);
             if (newFilePath == path)
             {
                 AddRuntimeMessage(Grasshopper.Kernel.GH_RuntimeMessageLevel.Error, "New file name and path is the same as the existing file");

@@ -166,10 +166,7 @@ namespace Models
                 EditorsGivenName = givenName,
                 EditorsOrganisationName = organisation
             };
-            if (!fileName.EndsWith(".ifc", StringComparison.OrdinalIgnoreCase))
-            {
-                fileName += ".ifc";
-            }
+            fileName = IfcOwnershipUtils.WithIfcExtension(fileName);
             var filePathFull = Path.Combine(filePath, fileName);
 
             using (IfcStore IfcModel = IfcStore.Create(credentialsUser, XbimSchemaVersion.Ifc4x3, Xbim.IO.XbimStoreType.InMemoryModel))

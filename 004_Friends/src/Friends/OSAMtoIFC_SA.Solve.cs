@@ -85,10 +85,7 @@ namespace Friends
                 EditorsOrganisationName = editorParts[2].Trim()
             };
 
-            if (!fileName.EndsWith(".ifc", StringComparison.OrdinalIgnoreCase))
-            {
-                fileName += ".ifc";
-            }
+            fileName = IfcOwnershipUtils.WithIfcExtension(fileName);
             var fullFilePath = Path.Combine(Path.GetDirectoryName(simulationFilePath), fileName);
 
             // mesh, sets and sections of the simulation

@@ -94,10 +94,7 @@ namespace Structure
             };
 
             var fullFilePath = Path.Combine(filePath, fileName);
-            if (!fullFilePath.EndsWith(".ifc", StringComparison.OrdinalIgnoreCase))
-            {
-                fullFilePath += ".ifc";
-            }
+            fullFilePath = IfcOwnershipUtils.WithIfcExtension(fullFilePath);
 
             using (var storeSA = IfcStore.Create(credentials, Xbim.Common.Step21.XbimSchemaVersion.Ifc4x1, Xbim.IO.XbimStoreType.EsentDatabase))
             {

@@ -146,15 +146,21 @@ namespace IfcBIMmodel
             app.ApplicationIdentifier = "MatchFEM";
         }
 
+        /// <summary>
+        /// The path ending in ".ifc", added when missing.
+        /// </summary>
+        public static string WithIfcExtension(string path)
+        {
+            return path.EndsWith(".ifc", StringComparison.OrdinalIgnoreCase) ? path : path + ".ifc";
+        }
+
         public static void ApplyHeader(Xbim.Ifc.IfcStore model, string savePath)
         {
             // Header description is set to the BIM view ("ReferenceView")
             model.Header.FileDescription.Description.Clear();
             model.Header.FileDescription.Description.Add("ViewDefinition [ReferenceView]");
 
-            string fileName = System.IO.Path.GetFileName(savePath);
-            if (!fileName.EndsWith(".ifc", StringComparison.OrdinalIgnoreCase))
-                fileName += ".ifc";
+            string fileName = WithIfcExtension(System.IO.Path.GetFileName(savePath));
             model.Header.FileName.Name = fileName;
         }
 
@@ -163,9 +169,7 @@ namespace IfcBIMmodel
             model.Header.FileDescription.Description.Clear();
             model.Header.FileDescription.Description.Add("ViewDefinition [StructuralAnalysisView]");
 
-            string fileName = System.IO.Path.GetFileName(savePath);
-            if (!fileName.EndsWith(".ifc", StringComparison.OrdinalIgnoreCase))
-                fileName += ".ifc";
+            string fileName = WithIfcExtension(System.IO.Path.GetFileName(savePath));
             model.Header.FileName.Name = fileName;
         }
     }
